@@ -1,0 +1,81 @@
+using System;
+using System.Data;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+using Common;
+
+namespace DataAccess
+{
+    public class AllPermissionDB
+    {
+        public AllPermissionDB()
+        {
+        }
+
+        private static string EscapeSql(string value)
+        {
+            return value == null ? null : value.Replace("'", "''");
+        }
+
+        public DataSet getAllPermissionAct(string fromTable, string selectCondi, string recorSourceFor)
+        {
+            DataBase db = new DataBase();
+            DataSet ds;
+            string sqlCmd = string.Empty;
+
+            if (selectCondi == null || selectCondi == string.Empty)
+            {
+                selectCondi = "1=1";
+            }
+            else
+            {
+                selectCondi =  selectCondi.ToLower().Replace("entityid", "AllMast.EntityId");
+                selectCondi =  selectCondi.ToLower().Replace("name", "Entity.Name");
+                selectCondi =  selectCondi.ToLower().Replace("softwareidlist", "Entity.SoftwareIdList");
+
+            }
+
+            if (recorSourceFor.ToLower() == "allact")
+            {
+                 sqlCmd = "Select AllMast.EntityId,Entity.Name From AllMast ";
+                sqlCmd += " Inner Join Entity  on AllMast.EntityID=Entity.EntityID ";
+                sqlCmd += "  where " + selectCondi + " And AllMast.T=0 and AllMast.R=0 group BY AllMast.EntityId,Entity.Name Order By Entity.Name";
+            }
+            else if (recorSourceFor.ToLower() == "allmast")
+            {
+                sqlCmd = "select AllMast.AllMastId,AllMast.Name from " + fromTable + " where R=0 and T=0 and type=2 and " + selectCondi + "  order by  AllMast.Name";
+            }
+            using (IDbConnection conn = db.GetConnection())
+            {
+                ds = db.ExecuteDataset(conn, CommandType.Text, sqlCmd);
+            }
+            return ds;
+        }
+        public string getNameByAllActId(string allActId)
+        {
+             DataBase db = new DataBase();
+             string sqlCmd = "SELECT Name,AllActId FROM AllAct " + Settings.dbNoLockString +
+                            "   WHERE R=0 AND T=0 AND AllActId='" + EscapeSql(allActId) + "' ";
+            string result;
+            using (IDbConnection conn = db.GetConnection())
+            {
+                result = (string)db.ExecuteScalar(conn, CommandType.Text, sqlCmd);
+            }
+            return result;
+
+        }
+        public string getNameByAllMastId(string allMastId)
+        {
+            DataBase db = new DataBase();
+            string sqlCmd = "SELECT Name,AllMastId FROM AllMast " + Settings.dbNoLockString +
+                           "  WHERE R=0 AND T=0 AND AllMastId='" + EscapeSql(allMastId) + "' ";
+            string result;
+            using (IDbConnection conn = db.GetConnection())
+            {
+                result = (string)db.ExecuteScalar(conn, CommandType.Text, sqlCmd);
+            }
+            return result;
+
+        }
+
+    }
+}

@@ -1,0 +1,114 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+using Common;
+
+namespace DataAccess
+{
+    public class LangDictDB
+    {
+        public bool post(LangDictDS langDictDS, EntryEnum entry)
+        {
+            DataBase dataBase = new DataBase();
+            IDbTransaction tran = null;
+
+            try
+            {
+                using (IDbConnection mycon = dataBase.GetConnection())
+                {
+                    tran = mycon.BeginTransaction(IsolationLevel.ReadCommitted);
+                    if (!validateEngWord(langDictDS.Tables["LangDict"].Rows[0], entry, tran, dataBase))
+                    {
+                        throw new Exception("DUPLICATE : THIS ENGLISH WORD ALREADY FOUND");
+                    }
+
+                    dataBase.prepareDsForUpdation(langDictDS, "LangDict", entry);
+                    dataBase.TrackUpdate(langDictDS, entry, tran, "LangDict", "LangDictId");
+                    dataBase.UpdateDataset(langDictDS, entry, tran, "LangDict", "LangDictId");
+                    tran.Commit();
+                    return true;
+                }
+
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            finally
+            {
+                tran.Dispose();
+            }
+        }
+
+        public void fillByID(LangDictDS langDictDS, string langDictId)
+        {
+            DataBase dataBase = new DataBase();
+            using (IDbConnection mycon = dataBase.GetConnection())
+            {
+                dataBase.FillDatasetByID(langDictDS, mycon, "LangDictId", langDictId);
+            }
+        }
+
+        public string getWordByEnglisth(string englishWord)
+        {
+            string qry = "SELECT LangWord FROM LangDict " + Settings.dbNoLockString
+                            + " WHERE R = 0 AND T = 0 AND EngWord ='" + escapeQuotes(englishWord) + "' AND Lang ='" + Settings.generalSetting.lang + "'";
+
+            object objVal=null;
+            DataBase dataBase1 = new DataBase();
+            IDbConnection mycon1 = dataBase1.GetConnection();
+            try
+            {
+                objVal = dataBase1.ExecuteScalar(mycon1, System.Data.CommandType.Text, qry);
+            }
+            finally
+            {
+                if (mycon1 != null)
+                {
+                    mycon1.Dispose();
+                }
+            }
+            if (objVal != null)
+                return objVal.ToString();
+            else
+                return string.Empty;
+        }
+
+        private bool validateEngWord(DataRow myLangDictRow, EntryEnum entry, IDbTransaction tran, DataBase dataBase)
+        {
+            bool isValid = true;
+
+            if (myLangDictRow["EngWord"].ToString() != string.Empty)
+            {
+                string langDictId = getLangDictIdByEngWord(Utility.CleanString(myLangDictRow["EngWord"].ToString()), tran, dataBase);
+                if (langDictId != null && langDictId != string.Empty)
+                {
+                    if (entry == EntryEnum.Save)// for save
+                    {
+                        isValid = false;
+                    }
+                    else // for edit
+                    {
+                        if (langDictId != myLangDictRow["LangDictId"].ToString())
+                        {
+                            isValid = false;
+                        }
+                    }
+                }
+            }
+            return isValid;
+        }
+
+        private string getLangDictIdByEngWord(string engWord, IDbTransaction tran, DataBase dataBase)
+        {
+            string qry = "SELECT LangDictId FROM LangDict " + Settings.dbNoLockString + " WHERE  EngWord ='" + escapeQuotes(engWord) + "'";
+            return (String)dataBase.ExecuteScalar(tran, System.Data.CommandType.Text, qry);
+        }
+
+        private static string escapeQuotes(string value)
+        {
+            return value == null ? null : value.Replace("'", "''");
+        }
+    }
+}

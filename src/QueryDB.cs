@@ -1,0 +1,112 @@
+using System;
+using System.Data;
+
+namespace DataAccess
+{
+	/// <summary>
+	/// Summary description for Grid Query.
+	/// </summary>
+	public class QueryDB
+	{
+		public QueryDB()
+		{
+		}
+		public DataSet getQryMastList(string reportType)
+		{
+			DataBase dataBase = new DataBase();
+			DataSet ds;
+			string ps="SELECT GQMastID,GQRptMastID,QueryFilename FROM GQMast where GQMast.R=0 and GQMast.T=0 and GQMast.GQRptMastID='"+escapeSql(reportType)+"'";
+			using(IDbConnection cn = dataBase.GetConnection())
+			{
+				ds=dataBase.ExecuteDataset(cn,CommandType.Text,ps);
+				return ds;
+			}
+		}
+
+		public string getQryStrByID(string mastID)
+		{
+			DataBase dataBase = new DataBase();
+			string strID;
+			
+			string ps="SELECT QQueryString,GQMastID FROM GQMast where GQMast.R=0 and GQMast.T=0 and GQMast.GQMastID='"+escapeSql(mastID)+"'";
+
+			using(IDbConnection cn = dataBase.GetConnection())
+			{
+				object obj = dataBase.ExecuteScalar(cn,CommandType.Text,ps);
+				if(obj==null || obj == System.DBNull.Value)
+					strID = string.Empty;
+				else
+					strID=(string)obj;
+				
+				return strID;
+			}
+
+		}
+		public string getCryQryStrByID(string mastID)
+		{
+			DataBase dataBase = new DataBase();
+			string strID;
+			
+			string ps="SELECT CrQueryString,GQMastID FROM GQMast where GQMast.R=0 and GQMast.T=0 and GQMast.GQMastID='"+escapeSql(mastID)+"'";
+
+			using(IDbConnection cn = dataBase.GetConnection())
+			{
+				object obj = dataBase.ExecuteScalar(cn,CommandType.Text,ps);
+				if(obj==null || obj == System.DBNull.Value)
+					strID = string.Empty;
+				else
+					strID=(string)obj;
+				
+				return strID;
+			}
+
+		}
+
+
+		public string getOrderStrByID(string mastID)
+		{
+			DataBase dataBase = new DataBase();
+			string strID;
+			
+			string ps="SELECT QOrderString,GQMastID FROM GQMast where GQMast.R=0 and GQMast.T=0 and GQMast.GQMastID='"+escapeSql(mastID)+"'";
+
+			using(IDbConnection cn = dataBase.GetConnection())
+			{
+				object obj = dataBase.ExecuteScalar(cn,CommandType.Text,ps);
+				if(obj==null || obj == System.DBNull.Value)
+					strID = string.Empty;
+				else
+					strID=(string)obj;
+				
+				return strID;
+			}
+
+		}
+		public string getCryOrderStrByID(string mastID)
+		{
+			DataBase dataBase = new DataBase();
+			string strID;
+			
+			string ps="SELECT CrOrderString,GQMastID FROM GQMast where GQMast.R=0 and GQMast.T=0 and GQMast.GQMastID='"+escapeSql(mastID)+"'";
+
+			using(IDbConnection cn = dataBase.GetConnection())
+			{
+				object obj = dataBase.ExecuteScalar(cn,CommandType.Text,ps);
+				if(obj==null || obj == System.DBNull.Value)
+					strID = string.Empty;
+				else
+					strID=(string)obj;
+				
+				return strID;
+			}
+
+		}
+
+		private static string escapeSql(string value)
+		{
+			return value == null ? null : value.Replace("'", "''");
+		}
+
+	}
+
+}
