@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Common;
-using Common.Utilities;
 using Common.Model;
 
 namespace DataAccess

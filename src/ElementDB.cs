@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using Common.Model;
-using Common.Utilities;
 using Common;
 
 namespace DataAccess

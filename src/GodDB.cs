@@ -1,7 +1,5 @@
 #region NameSpaces
 using System.Data;
-using Microsoft.Practices.EnterpriseLibrary.Data;
-using Ixvirex.Common;
 #endregion
 
 namespace DataAccess

@@ -1,9 +1,7 @@
 #region NameSpaces 
 using System;
 using System.Data;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 
-using Ixvirex.Common;
 #endregion
 
 namespace DataAccess

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using Common;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using SmUtils;
 using Common;
 using Common.Model;
 

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using Common;
 using System.Data.SqlClient;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using VPNConnectionService;

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Data.OleDb;
-using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace DataAccess.RDBMS
 {

@@ -1,0 +1,12 @@
+using System.Data;
+
+namespace Common
+{
+	public class AllListDS : DataSet
+	{
+		public AllListDS()
+		{
+			DataSetName = "AllListDS";
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using System.Data;
+
+namespace Common
+{
+	public class PinMastDS : DataSet
+	{
+		public PinMastDS()
+		{
+			DataSetName = "PinMastDS";
+			TableDef.Add(this, "PinMast", "PinMastId", "PinMastId Post EDT:t TNo R:i T:i");
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using System.Data;
+
+namespace Common
+{
+	public class RepAcLinkDS : DataSet
+	{
+		public RepAcLinkDS()
+		{
+			DataSetName = "RepAcLinkDS";
+			TableDef.Add(this, "RepAcLink", "RepAcLinkID", "RepAcLinkID AcMastID DispName PrintOrder:i EDT:t TNo R:i T:i");
+		}
+	}
+}
