@@ -1701,3 +1701,18 @@ CREATE TABLE zonal (
 	T int NOT NULL DEFAULT 0
 )
 GO
+CREATE TABLE TranCounter (
+	TranCounterId int NOT NULL PRIMARY KEY,
+	LastTNo bigint NOT NULL
+)
+GO
+INSERT INTO TranCounter (TranCounterId, LastTNo) VALUES (1, 0)
+GO
+CREATE TABLE NoSeries (
+	NoMastId varchar(50) NOT NULL,
+	LocId varchar(50) NOT NULL,
+	SecId varchar(50) NOT NULL,
+	LastNo int NOT NULL,
+	PRIMARY KEY (NoMastId, LocId, SecId)
+)
+GO
