@@ -10,6 +10,7 @@ export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 dotnet build stubs/SqlServer/SqlServer.csproj -c Release -v q -nologo -clp:ErrorsOnly
 if [ "$what" = example ]; then proj=example/Example.csproj; else proj=tests/DataAccess.Tests.csproj; fi
 dotnet build "$proj" -c Release -v q -nologo -clp:ErrorsOnly
+[ "$what" = example ] || dotnet build stubs/HeadOffice/HeadOffice.csproj -c Release -v q -nologo -clp:ErrorsOnly
 
 free_port() { python3 -c 'import socket; s=socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])'; }
 pgbin=$(dirname "$(ls /usr/lib/postgresql/*/bin/initdb | sort -V | tail -1)")
@@ -19,8 +20,10 @@ mkdir "$work/pg"
 chown postgres "$work/pg"
 pgport=$(free_port)
 standin=""
+headoffice=""
 cleanup() {
   [ -n "$standin" ] && kill "$standin" 2>/dev/null || true
+  [ -n "$headoffice" ] && kill "$headoffice" 2>/dev/null || true
   su postgres -c "$pgbin/pg_ctl -D $work/pg -m immediate stop" >/dev/null 2>&1 || true
   rm -rf "$work"
 }
@@ -44,10 +47,14 @@ else
   bin=tests/bin/Release/net48; exe=$bin/DataAccess.Tests.dll
 fi
 sed -i "s/127\.0\.0\.1,[0-9]*/127.0.0.1,$port/" "$exe.config"
-export HEADOFFICE_DIR="$work/ho"
 if [ "$what" = example ]; then
   LANG=en_GB.UTF-8 mono "$exe"
 else
+  # the head-office stand-in that DALHelper sends branch data to; the tests read its folder
+  export HEADOFFICE_URL="net.tcp://127.0.0.1:$(free_port)/ConnectionService" HEADOFFICE_DIR="$work/ho"
+  mono stubs/HeadOffice/bin/Release/net48/HeadOffice.exe "$HEADOFFICE_URL" "$HEADOFFICE_DIR" > "$work/headoffice.log" 2>&1 &
+  headoffice=$!
+  for _ in $(seq 1 100); do grep -q READY "$work/headoffice.log" && break; sleep 0.2; done
   set +e
   LANG=en_GB.UTF-8 mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe "$exe" -parallel none -xml "$work/results.xml" ${XUNIT_ARGS:-}
   status=$?
