@@ -19,13 +19,15 @@ namespace Example
 			{
 				UnitDS ds = new UnitDS();
 				string id = "#" + name.ToUpper();
-				ds.Tables["Unit"].Rows.Add(ds.Tables["Unit"].NewRow());
-				ds.Tables["Unit"].Rows[0]["UnitId"] = id;
-				ds.Tables["Unit"].Rows[0]["UnitName"] = name;
-				ds.Tables["Unit"].Rows[0]["UnitTypeId"] = "#S1";
-				ds.Tables["Unit"].Rows[0]["ConvQty"] = 1;
-				ds.Tables["LogMast"].Rows.Add(ds.Tables["LogMast"].NewRow());
-				ds.Tables["LogMast"].Rows[0]["LogMastId"] = id;
+				DataRow unit = ds.Tables["Unit"].NewRow();
+				unit["UnitId"] = id;
+				unit["UnitName"] = name;
+				unit["UnitTypeId"] = "#S1";
+				unit["ConvQty"] = 1;
+				ds.Tables["Unit"].Rows.Add(unit);
+				DataRow log = ds.Tables["LogMast"].NewRow();
+				log["LogMastId"] = id;
+				ds.Tables["LogMast"].Rows.Add(log);
 				unitDB.post(ds, EntryEnum.New);
 			}
 			foreach (DataRow row in unitDB.getUnitList().Tables[0].Rows)
