@@ -1,0 +1,188 @@
+using System.Data;
+using System.Linq;
+using Common;
+using Xunit;
+
+namespace DataAccess.Tests
+{
+	public class GridQueryTests : DbTest
+	{
+		private readonly TableReportDB tableDB = new TableReportDB();
+		private readonly DALHelper helper = new DALHelper();
+
+		private string postTable(string tableName, string alias)
+		{
+			TableReportDS ds = new TableReportDS();
+			string id = NewId("#GT");
+			AddRow(ds.Tables["GQTblMast"], "GQTblMastID", id, "TableName", tableName, "Alias", alias, "mid", "#M1");
+			Assert.True(tableDB.post(ds, EntryEnum.Insert));
+			return id;
+		}
+
+		private void sql(string text)
+		{
+			helper.excuteAnyNonQuerySqlCommandString(text);
+		}
+
+		private static string[] col(DataSet ds, string name)
+		{
+			return ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[name].ToString()).ToArray();
+		}
+
+		// a report over two tables: an id field and a name field that fill themselves, a date field that does not
+		private string makeReport(out string unitTbl)
+		{
+			string rpt = NewId("#RM");
+			unitTbl = postTable("Unit", NewId("u"));
+			string locTbl = postTable("LocSec", NewId("l"));
+			sql("INSERT INTO GQRptTbl (GQRptTblID, GQRptMastID, GQTblMastID) VALUES ('" + NewId("#RT") + "', '" + rpt + "', '" + unitTbl + "')");
+			sql("INSERT INTO GQRptTbl (GQRptTblID, GQRptMastID, GQTblMastID) VALUES ('" + NewId("#RT") + "', '" + rpt + "', '" + locTbl + "')");
+			string ins = "INSERT INTO GQField (GQFieldId, GQTblMastID, FieldName, DisplayName, Type, ControlType, IsIdField, IsAutoFill, GQOperatorID, QueryString) VALUES ('";
+			sql(ins + NewId("#GF") + "', '" + unitTbl + "', 'UnitId', 'Unit', 'S', 'cb', 1, 1, '#Opt1', 'SELECT UnitId, UnitName FROM Unit')");
+			sql(ins + NewId("#GF") + "', '" + locTbl + "', 'Name', 'Location', 'S', ' ', 0, 1, '#Opt7', NULL)");
+			sql(ins + NewId("#GF") + "', '" + locTbl + "', 'YearStartDt', 'Year start', 'D', 'dtp', 0, 0, '#Opt3', NULL)");
+			return rpt;
+		}
+
+		[Fact]
+		public void ReportTableIsSavedWithTranNoAndEditedWithoutANewOne()
+		{
+			string name = NewId("Tbl");
+			string id = postTable(name, "t1");
+			TableReportDS ds = new TableReportDS();
+			tableDB.fillByID(ds, id);
+			DataRow row = ds.Tables["GQTblMast"].Rows[0];
+			string tNo = row["TNo"].ToString();
+			Assert.NotEqual("", tNo);
+			Assert.Equal(id, tableDB.getByName(name.ToLower()));
+			Assert.Null(tableDB.getByName(NewId("none")));
+			Assert.Equal("#M1", tableDB.getentityproperty(id).Tables[0].Rows[0]["mid"]);
+			Assert.Contains(id, col(tableDB.getTblMastList(), "GQTblMastID"));
+			Assert.Contains(id, col(tableDB.getTblMastList(0), "GQTblMastID"));
+			Assert.DoesNotContain(id, col(tableDB.getTblMastList(1), "GQTblMastID"));
+
+			row["Alias"] = "t2";
+			Assert.True(tableDB.post(ds, EntryEnum.Update));
+			TableReportDS again = new TableReportDS();
+			tableDB.fillByID(again, id);
+			Assert.Equal("t2", again.Tables["GQTblMast"].Rows[0]["Alias"]);
+			Assert.Equal(tNo, again.Tables["GQTblMast"].Rows[0]["TNo"]);
+
+			TableReportDS dup = new TableReportDS();
+			AddRow(dup.Tables["GQTblMast"], "GQTblMastID", id, "TableName", "x");
+			Assert.Contains("[Updatefailure]", Assert.Throws<DALException>(() => tableDB.post(dup, EntryEnum.Insert)).Message);
+		}
+
+		[Fact]
+		public void ReportFieldsComeFromTheProcedureAndTheAutoFillList()
+		{
+			string unitTbl;
+			string rpt = makeReport(out unitTbl);
+			DataSet fields = new DACommand().DSField(rpt);
+			Assert.Equal(new[] { "Location", "Year start", "Unit" }, col(fields, "DisplayName"));
+			Assert.Equal(new[] { "LocSec", "LocSec", "Unit" }, col(fields, "TableName"));
+			Assert.Empty(new DACommand().DSField(NewId("#RM")).Tables[0].Rows);
+
+			DataSet auto = tableDB.getGqFieldDefautDataList(rpt);
+			Assert.Equal(new[] { "Name", "UnitId" }, col(auto, "FieldName").OrderBy(s => s));
+			DataRow unit = auto.Tables[0].Rows.Cast<DataRow>().Single(r => (string)r["FieldName"] == "UnitId");
+			Assert.Equal(unitTbl, unit["GQTblMastID"]);
+			Assert.Equal("SELECT UnitId, UnitName FROM Unit", unit["QueryString"]);
+		}
+
+		[Fact]
+		public void SavedQueryIsReadAndTheQueryBuiltFromItRuns()
+		{
+			string rpt = NewId("#RM"), mast = NewId("#GM"), file = NewId("units") + ".qry", scripts = NewId("S");
+			sql("INSERT INTO GQMast (GQMastID, GQRptMastID, Queryfilename, QQueryString, QOrderString) VALUES ('" + mast + "', '" + rpt + "', '" + file
+				+ "', 'ScriptName LIKE ''" + scripts + "%''', NULL)");
+			sql("INSERT INTO GQMast (GQMastID, GQRptMastID, Queryfilename, R) VALUES ('" + NewId("#GM") + "', '" + rpt + "', 'old.qry', 1)");
+			string det = "INSERT INTO GQDet (GQDetID, GQMastID, SlNo, QJoin, QOpenBracket, QFields, QOperator, Qvalue, QCloseBracket) VALUES ('";
+			sql(det + NewId("#GD") + "', '" + mast + "', 2, 'OR', '', 'ScriptName', '=', '" + scripts + "b', ')')");
+			sql(det + NewId("#GD") + "', '" + mast + "', 1, '', '(', 'ScriptName', '=', '" + scripts + "a', '')");
+			sql("INSERT INTO GQOrderDet (GQOrderDetID, GQMastID, GQFields, GQOrderBy) VALUES ('" + NewId("#GO") + "', '" + mast + "', 'ScriptName', 'DESC')");
+			foreach (string s in new[] { "a", "b", "c" })
+				sql("INSERT INTO OneTimeScript (OneTimeScriptId, ScriptName) VALUES ('" + NewId("#OS") + "', '" + scripts + s + "')");
+
+			QueryDB queries = new QueryDB();
+			Assert.Equal(new[] { mast }, col(queries.getQryMastList(rpt), "GQMastID"));
+			Assert.Equal("ScriptName LIKE '" + scripts + "%'", queries.getQryStrByID(mast));
+			Assert.Equal("", queries.getOrderStrByID(mast));
+			Assert.Equal("", queries.getCryQryStrByID(mast));
+			Assert.Equal("", queries.getCryOrderStrByID(NewId("#GM")));
+
+			DACommand command = new DACommand();
+			DataSet parts = command.DSQuery(file, rpt);
+			Assert.Equal(new[] { "(", "" }, col(parts, "QOpenBracket"));
+			string where = string.Concat(parts.Tables[0].Rows.Cast<DataRow>().Select(r =>
+				" " + r["QJoin"] + " " + r["QOpenBracket"] + r["QFields"] + " " + r["QOperator"] + " '" + r["Qvalue"] + "'" + r["QCloseBracket"]));
+			DataRow order = command.DSOrder(file, rpt).Tables[0].Rows[0];
+			string query = "SELECT ScriptName FROM OneTimeScript WHERE" + where + " ORDER BY " + order["GQFields"] + " " + order["GQOrderBy"];
+			Assert.Equal(new[] { scripts + "b", scripts + "a" }, col(command.DSReport(query), "ScriptName"));
+			Assert.Equal(3, command.DSType("SELECT ScriptName FROM OneTimeScript WHERE " + queries.getQryStrByID(mast)).Tables[0].Rows.Count);
+			Assert.Empty(command.DSQuery(file, NewId("#RM")).Tables[0].Rows);
+		}
+
+		[Fact]
+		public void OperatorsAndPickListsAreOffered()
+		{
+			DACommand command = new DACommand();
+			Assert.Equal(new[] { "#Opt1", "#Opt2" }, col(command.DSOperatorForId(), "GQOperatorId").OrderBy(s => s));
+			Assert.Contains("LIKE", col(command.DSOperator(), "OperatorSymbol"));
+			DataTable types = tableDB.getRptTypeList();
+			Assert.Equal("rptType", types.TableName);
+			Assert.Equal(new[] { "N", "S", "D" }, types.Rows.Cast<DataRow>().Select(r => (string)r["RptTypeID"]));
+			Assert.Equal(new[] { "cb", "dtp", "cal", " " }, tableDB.getRptCrltTypeList().Rows.Cast<DataRow>().Select(r => (string)r["RptCrtlTypeID"]));
+		}
+
+		[Fact]
+		public void AnyTableIsReadWithCallerCondition()
+		{
+			string name = NewId("Tbl");
+			string id = postTable(name, "a1");
+			postTable(name, "a2");
+			Assert.Null(tableDB.getRecordByTableName("", "1=1", null, null));
+			DataSet all = tableDB.getRecordByTableName("GQTblMast", "TableName = '" + name + "'", "Alias DESC", null);
+			Assert.Equal(new[] { "a2", "a1" }, col(all, "Alias"));
+			Assert.Equal(8, all.Tables[0].Columns.Count);
+			DataSet some = tableDB.getRecordByTableName("GQTblMast", null, "order by GQTblMastID", "GQTblMastID, Alias");
+			Assert.Equal(2, some.Tables[0].Columns.Count);
+			Assert.Contains(id, col(some, "GQTblMastID"));
+		}
+
+		[Fact]
+		public void ReportDefinitionIsSavedLoadedAndEdited()
+		{
+			ReportDetDB reports = new ReportDetDB();
+			ReportDetDS ds = new ReportDetDS();
+			string id1 = NewId("#RP"), id2 = NewId("#RP");
+			AddRow(ds.Tables["Report"], "ReportId", id1, "FormID", "#F1", "Remark", "Sales register");
+			AddRow(ds.Tables["Report"], "ReportId", id2, "Remark", "Stock ledger");
+			Assert.True(reports.post(ds, EntryEnum.New));
+
+			ReportDetDS loaded = new ReportDetDS();
+			reports.fillByID(loaded, id1);
+			DataRow row = loaded.Tables["Report"].Rows[0];
+			Assert.Equal("Sales register", row["Remark"]);
+			string tNo = row["TNo"].ToString();
+			Assert.NotEqual("", tNo);
+			Assert.Equal(new[] { id1, id2 }, col(reports.getByCondi("Report.ReportId IN ('" + id1 + "', '" + id2 + "') ORDER BY Remark"), "ReportName"));
+			Assert.Equal(id2, reports.getReportIDIsExist(id2));
+			Assert.Equal("", reports.getReportIDIsExist(NewId("#RP")));
+			Assert.Equal("#F1", reports.getFormID(id1));
+			Assert.Equal("", reports.getFormID(id2));
+
+			row["Remark"] = "Sales register (new)";
+			Assert.True(reports.post(loaded, EntryEnum.Update));
+			ReportDetDS edited = new ReportDetDS();
+			reports.fillByID(edited, id1);
+			Assert.Equal("Sales register (new)", edited.Tables["Report"].Rows[0]["Remark"]);
+			Assert.NotEqual(tNo, edited.Tables["Report"].Rows[0]["TNo"]);
+
+			ReportDetDS dup = new ReportDetDS();
+			AddRow(dup.Tables["Report"], "ReportId", id2, "Remark", "again");
+			Assert.Throws<DALException>(() => reports.post(dup, EntryEnum.New));
+			Assert.Equal("Stock ledger", reports.getByCondi("Report.ReportId = '" + id2 + "'").Tables[0].Rows[0]["Remark"]);
+		}
+	}
+}

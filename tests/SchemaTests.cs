@@ -1,0 +1,119 @@
+using System.Data;
+using System.Linq;
+using Common;
+using Xunit;
+
+namespace DataAccess.Tests
+{
+	public class SchemaTests : DbTest
+	{
+		private readonly CheckAliasNameDB alias = new CheckAliasNameDB();
+		private readonly VersionTestDB version = new VersionTestDB();
+
+		private static string[] col(DataSet ds, string name)
+		{
+			return ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[name].ToString()).ToArray();
+		}
+
+		[Fact]
+		public void ForeignKeyAliasesAreRegisteredChangedAndLookedUp()
+		{
+			Settings.companyInfo.hoLocID = "#HO1";
+			string fk = NewId("PartyId"), id1 = NewId("#FK"), id2 = NewId("#FK");
+			Assert.True(alias.insert(id1, "BillMast", fk, "AcMast", "AcMastId"));
+			Assert.Equal("AcMastId", alias.getOriginalFieldName(fk.ToUpper()));
+			Assert.True(alias.insert(id2, "OrderMast", fk, "AcSub", fk));
+			Assert.Throws<System.Data.SqlClient.SqlException>(() => alias.insert(id1, "BillMast", fk, "AcMast", "AcMastId"));
+
+			Assert.Equal("AcMastId", alias.CheckAliasField(fk));
+			Assert.Equal(new[] { "BillMast", "OrderMast" }, col(alias.getAliasNameDepencency(fk), "TblName"));
+			Assert.Equal(new[] { "AcMast", "AcSub" }, col(alias.getGrpByAliasNameDep(fk), "OriginalTbl").OrderBy(s => s));
+			Assert.Equal(new[] { id1 }, col(alias.getFromFrnKeyRef(fk, fk), "frnkeyRefId"));
+			Assert.Equal("#HO1", alias.GetForignKeyTbl("BillMast", fk, "AcMastId").Tables[0].Rows[0]["locid"]);
+			Assert.Empty(alias.GetForignKeyTbl("BillMast", fk, fk).Tables[0].Rows);
+
+			Assert.True(alias.update(id1, "AcMastID2"));
+			Assert.Equal("AcMastID2", alias.GetForignKey("billmast", fk).Tables[0].Rows[0]["Originalfield"]);
+			Assert.True(alias.update(id1, fk));
+			Assert.Equal("", alias.CheckAliasField(fk));
+			Assert.Equal(" ", alias.getOriginalFieldName(NewId("none")));
+		}
+
+		[Fact]
+		public void FieldCatalogueListsTheColumnsOfTheTables()
+		{
+			Assert.Equal(new[] { "frnkeyref" }, col(alias.getByFieldName("FRNKEYREFID"), "TBLNAME"));
+			Assert.Single(alias.GetFieldExist("GQTblMast", "alias").Tables[0].Rows);
+			Assert.Empty(alias.GetFieldExist("GQTblMast", "QueryString").Tables[0].Rows);
+			Assert.Single(alias.isforprimaryid("GQTblMast", "GQTblMastID").Tables[0].Rows.Cast<DataRow>().Where(r => (string)r["TBLNAME"] == "GQTblMast"));
+			Assert.Empty(alias.isforprimaryid("GQTblMast", "Alias").Tables[0].Rows);
+			DataTable dep = alias.getSelfNameDep("GQTblMastID").Tables[0];
+			Assert.Equal(new[] { "GQField", "GQRptTbl", "GQTblMast" }, dep.Rows.Cast<DataRow>().Select(r => (string)r["tblname"]).OrderBy(s => s));
+			Assert.All(dep.Rows.Cast<DataRow>(), r => Assert.Equal("U", r["tbltype"]));
+		}
+
+		[Fact]
+		public void SchemaInspectionFindsTablesKeysAndBranchTables()
+		{
+			Assert.Contains("GQTblMast", col(version.getDBTableList(), "NAME"));
+			Assert.DoesNotContain("GQOperator", col(version.getDBTableList(), "NAME"));
+			Assert.Contains("GQOperator", col(version.getTableList(), "TBLNAME"));
+			Assert.Contains("GQTblMast", col(version.getInvalidEDTDescTableList(), "tblname"));
+			Assert.Equal("gqtblmast_pkey", version.getPrimaryKeyCONSTRAINT_NAME("GQTblMast").ToLower());
+			Assert.Equal("", version.getPrimaryKeyCONSTRAINT_NAME("fieldlist"));
+
+			string branch = NewId("Stock") + "ForBranch";
+			DALHelper helper = new DALHelper();
+			helper.excuteAnyNonQuerySqlCommandString("CREATE TABLE " + branch + " (" + branch + "Id varchar(50) NOT NULL PRIMARY KEY, Qty decimal(18,3), EDT datetime)");
+			try
+			{
+				Assert.Contains(branch, col(version.getForBranchTableList(), "TBLNAME"));
+				DataTable empty = version.getForBranchTable(branch).Tables[0];
+				Assert.Empty(empty.Rows);
+				Assert.Equal(new[] { branch + "Id", "Qty", "EDT" }, empty.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+				Assert.Equal(typeof(decimal), version.getForBranchSourceTable(branch).Tables[0].Columns["Qty"].DataType);
+			}
+			finally
+			{
+				helper.excuteAnyNonQuerySqlCommandString("DROP TABLE " + branch);
+			}
+			Assert.DoesNotContain(branch, col(version.getForBranchTableList(), "TBLNAME"));
+		}
+
+		[Fact]
+		public void InsertDryRunKeepsNothingAndReportsAFailure()
+		{
+			TableReportDS ds = new TableReportDS();
+			string name = NewId("Dry");
+			AddRow(ds.Tables["GQTblMast"], "GQTblMastID", NewId("#GT"), "TableName", name);
+			AddRow(ds.Tables["GQTblMast"], "GQTblMastID", NewId("#GT"), "TableName", name + "2");
+			Assert.True(version.insertAndTestDataSet(ds));
+			Assert.Null(new TableReportDB().getByName(name));
+
+			TableReportDS saved = new TableReportDS();
+			string id = NewId("#GT");
+			AddRow(saved.Tables["GQTblMast"], "GQTblMastID", id, "TableName", name + "3");
+			Assert.True(new TableReportDB().post(saved, EntryEnum.Insert));
+			AddRow(ds.Tables["GQTblMast"], "GQTblMastID", id, "TableName", name + "3");
+			Assert.Throws<DALException>(() => version.insertAndTestDataSet(ds));
+		}
+
+		[Fact]
+		public void DataSetModulesAreThoseOfThisSoftwareOrOfAll()
+		{
+			Settings.softwareInfo.softwareId = NewId("#SW");
+			string mine = NewId("#SM"), all = NewId("#SM"), other = NewId("#SM"), gone = NewId("#SM");
+			string ins = "INSERT INTO SOFTWAREMODULE (SOFTWAREMODULEID, RefDsClassName, SoftwareId, R) VALUES ('";
+			DALHelper helper = new DALHelper();
+			helper.excuteAnyNonQuerySqlCommandString(ins + mine + "', 'Common.UnitDS', '" + Settings.softwareInfo.softwareId + "', 0)");
+			helper.excuteAnyNonQuerySqlCommandString(ins + all + "', 'Common.LocDS', NULL, 0)");
+			helper.excuteAnyNonQuerySqlCommandString(ins + other + "', 'Common.PODS', '#SWother', 0)");
+			helper.excuteAnyNonQuerySqlCommandString(ins + gone + "', 'Common.DODS', '" + Settings.softwareInfo.softwareId + "', 1)");
+			string[] ids = col(version.getSoftDsModulesAsPerSoftwareID(), "SOFTWAREMODULEID");
+			Assert.Contains(mine, ids);
+			Assert.Contains(all, ids);
+			Assert.DoesNotContain(other, ids);
+			Assert.DoesNotContain(gone, ids);
+		}
+	}
+}
