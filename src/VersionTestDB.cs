@@ -79,7 +79,7 @@ namespace DataAccess
         {
             string strSql = "SELECT CONSTRAINT_NAME FROM INFORMATION_SCHEMA.TABLE_CONSTRAINTS " +
                 " WHERE CONSTRAINT_TYPE = 'PRIMARY KEY' AND TABLE_NAME = '" + (tablename ?? string.Empty).Replace("'", "''") + "' " +
-                " AND TABLE_SCHEMA ='" + Settings.dbFuncPfix + "'";
+                " AND TABLE_SCHEMA ='" + Settings.dbFuncPfix.TrimEnd('.') + "'";
 
             DataBase dataBase = new DataBase();
 
