@@ -100,7 +100,7 @@ namespace DataAccess
         public DataSet getSelfNameDep(string strFieldName)
         {
             DataBase objData = new DataBase();
-            string sqlCmd = "select tblname ,name tbltype from fieldlist where tbltype<>'S' and name = '" + EscapeSql(strFieldName) + "' order by name";
+            string sqlCmd = "select tblname ,name ,tbltype from fieldlist where tbltype<>'S' and name = '" + EscapeSql(strFieldName) + "' order by name";
             DataSet ds;
             using (IDbConnection conn = objData.GetConnection())
             {
