@@ -15,6 +15,12 @@ namespace DataAccess.Tests
 			return ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[name].ToString()).ToArray();
 		}
 
+		// catalogue names, compared ignoring case as the server does
+		private static string[] names(DataSet ds, string name)
+		{
+			return col(ds, name).Select(s => s.ToLower()).ToArray();
+		}
+
 		[Fact]
 		public void ForeignKeyAliasesAreRegisteredChangedAndLookedUp()
 		{
@@ -42,23 +48,23 @@ namespace DataAccess.Tests
 		[Fact]
 		public void FieldCatalogueListsTheColumnsOfTheTables()
 		{
-			Assert.Equal(new[] { "frnkeyref" }, col(alias.getByFieldName("FRNKEYREFID"), "TBLNAME"));
+			Assert.Equal(new[] { "frnkeyref" }, names(alias.getByFieldName("FRNKEYREFID"), "TBLNAME"));
 			Assert.Single(alias.GetFieldExist("GQTblMast", "alias").Tables[0].Rows);
 			Assert.Empty(alias.GetFieldExist("GQTblMast", "QueryString").Tables[0].Rows);
-			Assert.Single(alias.isforprimaryid("GQTblMast", "GQTblMastID").Tables[0].Rows.Cast<DataRow>().Where(r => (string)r["TBLNAME"] == "GQTblMast"));
+			Assert.Single(alias.isforprimaryid("GQTblMast", "GQTblMastID").Tables[0].Rows.Cast<DataRow>().Where(r => r["TBLNAME"].ToString().ToLower() == "gqtblmast"));
 			Assert.Empty(alias.isforprimaryid("GQTblMast", "Alias").Tables[0].Rows);
 			DataTable dep = alias.getSelfNameDep("GQTblMastID").Tables[0];
-			Assert.Equal(new[] { "GQField", "GQRptTbl", "GQTblMast" }, dep.Rows.Cast<DataRow>().Select(r => (string)r["tblname"]).OrderBy(s => s));
+			Assert.Equal(new[] { "gqfield", "gqrpttbl", "gqtblmast" }, dep.Rows.Cast<DataRow>().Select(r => r["tblname"].ToString().ToLower()).OrderBy(s => s));
 			Assert.All(dep.Rows.Cast<DataRow>(), r => Assert.Equal("U", r["tbltype"]));
 		}
 
 		[Fact]
 		public void SchemaInspectionFindsTablesKeysAndBranchTables()
 		{
-			Assert.Contains("GQTblMast", col(version.getDBTableList(), "NAME"));
-			Assert.DoesNotContain("GQOperator", col(version.getDBTableList(), "NAME"));
-			Assert.Contains("GQOperator", col(version.getTableList(), "TBLNAME"));
-			Assert.Contains("GQTblMast", col(version.getInvalidEDTDescTableList(), "tblname"));
+			Assert.Contains("gqtblmast", names(version.getDBTableList(), "NAME"));
+			Assert.DoesNotContain("gqoperator", names(version.getDBTableList(), "NAME"));
+			Assert.Contains("gqoperator", names(version.getTableList(), "TBLNAME"));
+			Assert.Contains("gqtblmast", names(version.getInvalidEDTDescTableList(), "tblname"));
 			Assert.Equal("gqtblmast_pkey", version.getPrimaryKeyCONSTRAINT_NAME("GQTblMast").ToLower());
 			Assert.Equal("", version.getPrimaryKeyCONSTRAINT_NAME("fieldlist"));
 
@@ -67,17 +73,17 @@ namespace DataAccess.Tests
 			helper.excuteAnyNonQuerySqlCommandString("CREATE TABLE " + branch + " (" + branch + "Id varchar(50) NOT NULL PRIMARY KEY, Qty decimal(18,3), EDT datetime)");
 			try
 			{
-				Assert.Contains(branch, col(version.getForBranchTableList(), "TBLNAME"));
+				Assert.Contains(branch.ToLower(), names(version.getForBranchTableList(), "TBLNAME"));
 				DataTable empty = version.getForBranchTable(branch).Tables[0];
 				Assert.Empty(empty.Rows);
-				Assert.Equal(new[] { branch + "Id", "Qty", "EDT" }, empty.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+				Assert.Equal(new[] { branch.ToLower() + "id", "qty", "edt" }, empty.Columns.Cast<DataColumn>().Select(c => c.ColumnName.ToLower()));
 				Assert.Equal(typeof(decimal), version.getForBranchSourceTable(branch).Tables[0].Columns["Qty"].DataType);
 			}
 			finally
 			{
 				helper.excuteAnyNonQuerySqlCommandString("DROP TABLE " + branch);
 			}
-			Assert.DoesNotContain(branch, col(version.getForBranchTableList(), "TBLNAME"));
+			Assert.DoesNotContain(branch.ToLower(), names(version.getForBranchTableList(), "TBLNAME"));
 		}
 
 		[Fact]
