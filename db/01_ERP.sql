@@ -91,6 +91,8 @@ CREATE TABLE addresstemple (
 	AddressTempleId varchar(50) NOT NULL PRIMARY KEY,
 	PartyMastId varchar(50),
 	PlaceMastId varchar(50),
+	EDT datetime,
+	TNo varchar(50),
 	R int NOT NULL DEFAULT 0,
 	T int NOT NULL DEFAULT 0
 )
@@ -341,6 +343,7 @@ CREATE TABLE DataForHo (
 GO
 CREATE TABLE DocTrType (
 	DocTrTypeID varchar(50) NOT NULL PRIMARY KEY,
+	DocEntityId varchar(50),
 	Name varchar(100),
 	NomastId varchar(50),
 	Pfix varchar(50),
@@ -1019,6 +1022,7 @@ GO
 CREATE TABLE nomaskDet (
 	NoMaskDetId varchar(50) NOT NULL PRIMARY KEY,
 	NomaskID varchar(50),
+	NoMastId varchar(50),
 	EDT datetime,
 	TNo varchar(50),
 	R int NOT NULL DEFAULT 0,
@@ -1128,7 +1132,10 @@ CREATE TABLE PartyMastTemple (
 GO
 CREATE TABLE PinMast (
 	PinMastId varchar(50) NOT NULL PRIMARY KEY,
+	PinCode varchar(10),
 	Post varchar(100),
+	PostK nvarchar(200),
+	DistrictId varchar(50),
 	EDT datetime,
 	TNo varchar(50),
 	R int NOT NULL DEFAULT 0,

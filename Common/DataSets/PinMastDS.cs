@@ -7,7 +7,7 @@ namespace Common
 		public PinMastDS()
 		{
 			DataSetName = "PinMastDS";
-			TableDef.Add(this, "PinMast", "PinMastId", "PinMastId Post EDT:t TNo R:i T:i");
+			TableDef.Add(this, "PinMast", "PinMastId", "PinMastId PinCode Post PostK DistrictId EDT:t TNo R:i T:i");
 		}
 	}
 }

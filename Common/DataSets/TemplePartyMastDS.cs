@@ -10,6 +10,8 @@ namespace Common
 		{
 			DataSetName = "TemplePartyMastDS";
 			TableDef.Add(this, new PartyMastTempleDataTable(), "PartyMastTempleId", "PartyMastTempleId Name PartyNo TranNo EDT:t TNo R:i T:i");
+			TableDef.Add(this, "addresstemple", "AddressTempleId", "AddressTempleId PartyMastId PlaceMastId EDT:t TNo R:i T:i");
+			Relations.Add(new DataRelation("PartyMastTemple_addresstemple", PartyMastTemple.PartyMastTempleIdColumn, Tables["addresstemple"].Columns["PartyMastId"], false));
 		}
 
 		public class PartyMastTempleDataTable : DataTable
