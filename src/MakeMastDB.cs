@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.Common;
 using Common;
 
 namespace DataAccess
@@ -95,11 +96,14 @@ namespace DataAccess
         {
             DataBase dbObj = new DataBase();
             string qry = "SELECT MakeMast.MakeMastId,MakeMast.Name FROM MakeMast"
-                            + " WHERE  (MakeMast.R = 0) AND (MakeMast.T = 0) AND MakeMast.type = 2 " ;                           
+                            + " WHERE  (MakeMast.R = 0) AND (MakeMast.T = 0) AND MakeMast.type = 2 AND MakeMast.ParentId = @ParentId";
                          
             using (IDbConnection dbCon = dbObj.GetConnection())
             {
-                return dbObj.ExecuteDataset(dbCon, CommandType.Text, qry);
+                DbCommand cmd = (DbCommand)dbCon.CreateCommand();
+                cmd.CommandText = qry;
+                dbObj.addInParameter(cmd, "@ParentId", DbType.String, parentId);
+                return dbObj.ExecuteDataset(dbCon, cmd);
             }
         }
 

@@ -78,7 +78,7 @@ namespace DataAccess
             DataBase dataBase = new DataBase();
 
             string strSql = "SELECT PartyMastTempleId,PartyNo,Name FROM dbo.PartyMastTemple"
-                            + " WHERE R = 0";
+                            + " WHERE R = 0 AND " + condi;
 
             using (IDbConnection dbConnection = dataBase.GetConnection())
             {
