@@ -11,6 +11,15 @@ namespace DataAccess.Tests
 	{
 		private readonly DALHelper helper = new DALHelper();
 
+		// Mono's WCF client opens a TransactionScope with each channel factory and never disposes it, which leaves an ambient
+		// transaction on the thread (.NET Framework does not); clear it, as a caller under Mono must, so later connections don't enlist.
+		private bool send()
+		{
+			bool sent = helper.sendDataForHO();
+			System.Transactions.Transaction.Current = null;
+			return sent;
+		}
+
 		private void sql(string text)
 		{
 			helper.excuteAnyNonQuerySqlCommandString(text);
@@ -85,10 +94,10 @@ namespace DataAccess.Tests
 				tran.Commit();
 			}
 
-			Assert.True(helper.sendDataForHO());
+			Assert.True(send());
 			string first = Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "a.xml").Single();
 			Assert.Equal(id1, helper.excuteAnySqlCommandString("SELECT DataForHoId FROM DataForHo WHERE IsSync = 1 AND TNo LIKE '" + tNo + "%' AND CDT < '01/01/2002'").Tables[0].Rows.Cast<DataRow>().Single()[0]);
-			while (helper.sendDataForHO()) { }
+			while (send()) { }
 			Assert.Single(Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "b.xml"));
 			Assert.Empty(Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "c.xml"));
 			DataSet arrived = new DataSet();
