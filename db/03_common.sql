@@ -45,3 +45,8 @@ GO
 CREATE VIEW VoucherBillTypeGrp AS
 SELECT AllMastId AS VoucherBillTypeId, AllGrpCode AS Allgrpcode, Name, Pname AS Pfix, R, T FROM Allmast WHERE type = 1
 GO
+CREATE VIEW ItAll AS
+SELECT ItMast.ItMastID, ItMast.CitCode, ItMast.ItName, ItMast.ItParentId, ItMast.ItVatGrpId, ItMast.UnitId, Unit.UnitName,
+	CAST(NULL AS decimal(18,3)) AS pipekg, ItMast.pipemtr, CAST(NULL AS decimal(18,3)) AS pipeton, CAST(NULL AS varchar(10)) AS StockCount, ItMast.R, ItMast.T
+FROM ItMast LEFT OUTER JOIN Unit ON ItMast.UnitId = Unit.UnitId
+GO
