@@ -56,7 +56,7 @@ namespace DataAccess
             {
                 string vcTypeId = myL["NoMastId"].ToString();
                 string locId = myL["LocId"].ToString();
-                string secId = myL["LocId"].ToString();
+                string secId = myL["SecId"].ToString();
                 DateTime dt = DateTime.Parse(myL["dt"].ToString());
                 NomastDB nDb = new NomastDB();
                 Number newNo = nDb.newBillNo(vcTypeId, locId, secId, locPfix, secPfix, dt, tran, dataBase);
