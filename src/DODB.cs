@@ -88,7 +88,7 @@ namespace DataAccess
             {
                 String noMastId = drLogmast["NoMastId"].ToString();
                 String voTypeId = drLogmast["LocId"].ToString();
-                String voTypeSubID = drLogmast["LocId"].ToString();
+                String voTypeSubID = drLogmast["SecId"].ToString();
                 DateTime logDt = DateTime.Parse(drLogmast["dt"].ToString());
 
                 NomastDB numDB = new NomastDB();
