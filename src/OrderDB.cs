@@ -75,7 +75,7 @@ namespace DataAccess
             string locBrPfix = locDB.getBrPfix(dr["LOCID"].ToString());
             string secBrPfix = locDB.getBrPfix(dr["SECID"].ToString());
 
-            if (dr["PrdTypeId"].ToString() == "0")
+            if (dr["NoEntryType"].ToString() == "0")
             {
 
                 string nomasID = dr["NoMastId"].ToString();
