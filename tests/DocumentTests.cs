@@ -17,7 +17,7 @@ namespace DataAccess.Tests
 			Sql("INSERT INTO LocSec (LocSecId, BrPfix) VALUES ('{0}', '{3}'), ('{1}', '/A'), ('{2}', '/B')", loc, sec, sec2, pfx);
 			Sql("INSERT INTO ItMast (ItMastID, ItName, CitCode, Type, UnitId) VALUES ('{0}', 'Nut {0}', 'C{0}', 2, '{1}')", item, unit);
 			Sql("INSERT INTO Unit (UnitId, UnitName) VALUES ('{0}', 'Box'); INSERT INTO ItSub (ItSubId, BatchNo, ItMastID) VALUES ('{1}', 'B-{1}', '{2}')", unit, batch, item);
-			Sql("INSERT INTO AcMast (AcMastId, Account, Name, Type, BillToBill, pfix, vcno) VALUES ('{0}', 'P{0}', 'Party {0}', 2, 1, 'SB', 12)", party);
+			Sql("INSERT INTO AcMast (AcMastId, Account, Name, Type, BillToBill, pfix, pzero, vcno, sfix) VALUES ('{0}', 'P{0}', 'Party {0}', 2, 1, 'SB', '0', 12, '')", party);
 		}
 
 		protected static void Sql(string sql, params object[] args)
