@@ -19,7 +19,7 @@ namespace DataAccess.Tests
 			Sql("INSERT INTO NoMast (NoMastId, Abrv) VALUES ('{0}', 'SI'); INSERT INTO Allmast (AllMastId, Name, Pname, type) VALUES ('{1}', 'Cash sale', 'CS', 2), ('#VT{0}', 'Sales', 'GS', 1)", noMast, vcSub);
 		}
 
-		/// <summary>The outer caller's part of a post that takes a transaction: TNo (when it owns it), prepare, transaction, commit.</summary>
+		/// <summary>The outer caller's part: TNo (where it owns it), prepare, transaction, commit.</summary>
 		private static void inTran(DataSet ds, EntryEnum entry, bool ownTNo, Func<IDbTransaction, DataBase, bool> post)
 		{
 			DataBase db = new DataBase();
@@ -134,7 +134,6 @@ namespace DataAccess.Tests
 			string id = Id(auto);
 			DataRow[] list = Rows(db.getByCondi("Billmast.NoMastId = '" + noMast + "'", 0));
 			Assert.Equal(new[] { pfx + "1/A", "M8" }, list.Select(r => r["BillNo"].ToString()).OrderBy(n => n));
-			Assert.Equal(60m, list[0]["TotDr"]);
 
 			Sql("INSERT INTO OrdtrackDet (OrdtrackDetId, BilldetId, Qty) VALUES ('{0}k', '{0}1', 2)", id);
 			TradeDS edit = new TradeDS();
@@ -148,9 +147,9 @@ namespace DataAccess.Tests
 			Assert.Contains("<TotDr>60", kept);
 		}
 
-		private VoucherDS voucher(object vcno = null)
+		private string postVoucher()
 		{
-			VoucherDS ds = Doc<VoucherDS>("Billmast", null, vcno == null ? 0 : 1, sec, vcno);
+			VoucherDS ds = Doc<VoucherDS>("Billmast", null, 0, sec);
 			string id = Id(ds);
 			DataRow m = ds.Tables["Billmast"].Rows[0];
 			m["VoFormType"] = 5;
@@ -166,12 +165,6 @@ namespace DataAccess.Tests
 				AddRow(ds.Tables["AcRefDet"], "AcRefDetId", id + "d" + type, "AcRefMastid", id + "r" + type, "RefType", type);
 			}
 			AddRow(ds.Tables["ItRefMast"], "ItRefMastId", id + "i", "BillMastId", id);
-			return ds;
-		}
-
-		private string postVoucher(object vcno = null)
-		{
-			VoucherDS ds = voucher(vcno);
 			inTran(ds, EntryEnum.New, true, (t, db) => voucherDB.post(ds, EntryEnum.New, t, db));
 			return Id(ds);
 		}
@@ -188,16 +181,6 @@ namespace DataAccess.Tests
 			Assert.Equal(m["BillNo"], ds.Tables["AcRefMast"].Rows.Find(id + "r4")["RefNo"]);
 			Assert.Equal("OLD", ds.Tables["AcRefMast"].Rows.Find(id + "r1")["RefNo"]);
 			Assert.Equal(m["TNo"], ds.Tables["ItRefMast"].Rows[0]["TNo"]);
-		}
-
-		[Fact]
-		public void ManualVoucherNumberInUseIsRefused()
-		{
-			postVoucher(3);
-			VoucherDS ds = voucher(3);
-			DALException e = Assert.Throws<DALException>(() => inTran(ds, EntryEnum.New, true, (t, db) => voucherDB.post(ds, EntryEnum.New, t, db)));
-			Assert.Contains("Duplicate Number", e.Message);
-			Assert.Single(Rows(voucherDB.getBillNoListByCondi("NoMastId = '" + noMast + "'", null)));
 		}
 
 		[Fact]

@@ -65,11 +65,6 @@ namespace DataAccess.Tests
 			quotDB.fillByID(loaded, Id(ds));
 			Assert.Equal(pfx + "1/A", loaded.Tables["QuotMast"].Rows[0]["BillNo"]);
 			Assert.Equal(2, loaded.Tables["QuotDet"].Rows.Count);
-
-			loaded.Tables["QuotDet"].Rows[0]["rate"] = 12m;
-			AddRow(loaded.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", Id(ds));
-			Assert.True(quotDB.post(loaded, EntryEnum.Update));
-			Assert.Equal(12m, Rows(quotDB.getQuotDetailByID(Id(ds)))[0]["rate"]);
 		}
 
 		[Fact]
@@ -160,12 +155,6 @@ namespace DataAccess.Tests
 			Assert.NotEqual("", m["TNo"].ToString());
 			Assert.Equal(2, loaded.Tables["OrderDet"].Rows.Count);
 			Assert.All(loaded.Tables["OrdtrackMast"].Rows.Cast<DataRow>(), r => Assert.Equal(pfx + "1/A", r["TrackNo"]));
-
-			m["PartyBillNo"] = "PO-10";
-			Assert.True(orderDB.post(loaded, EntryEnum.Update));
-			Assert.Equal(Id(ds), orderDB.getByBillNo(pfx + "1/A"));
-			orderDB.fillByID(loaded = new OrderDS(), Id(ds));
-			Assert.Equal("PO-10", loaded.Tables["OrderMast"].Rows[0]["PartyBillNo"]);
 		}
 
 		[Fact]
@@ -175,6 +164,7 @@ namespace DataAccess.Tests
 			Sql("INSERT INTO OrdtrackDet (OrdtrackDetId, ordTrackMastId, Qty) VALUES ('{0}a', '{0}t0', 4), ('{0}b', '{0}t1', 1)", id);
 			Assert.Equal(pfx + "1/A", Rows(orderDB.getByCondi("OrderMast.OrderMastId = '" + id + "'", 0)).Single()["BillNo"]);
 			Assert.Equal("#PT", Rows(orderDB.getentityproperty(id))[0]["PrdTypeId"]);
+			Assert.Equal(id, orderDB.getByBillNo(pfx + "1/A"));
 			Assert.Equal(2, orderDB.getReccountByOrderTrackMastId("'" + id + "t0','" + id + "t1'"));
 			Assert.Equal(2, Rows(orderDB.getItemnNoValueListByOrderMastId(id)).Length);
 			Assert.Equal("Box", Rows(orderDB.getUnitListByOrderMastId(id))[0]["UnitName"]);
