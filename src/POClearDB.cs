@@ -369,10 +369,10 @@ namespace DataAccess
             DataSet ds;
             DataBase dataBase = new DataBase();
 
-			string sqlCommText = "SELECT POOrder.OrderMastId, POMast.BillNo"
+			string sqlCommText = "SELECT POOrder.OrderMastId, OrderMast.BillNo"
                 + ", POAdd.PartyBillNo"
-                + " FROM POOrder INNER JOIN POMast"
-                + " ON POOrder.OrderMastId = POMast.POMastId"
+                + " FROM POOrder INNER JOIN OrderMast"
+                + " ON POOrder.OrderMastId = OrderMast.OrderMastId"
                 + " LEFT OUTER JOIN POAdd ON POOrder.POMastId = "
                 + " POAdd.POMastId"
                 + " WHERE POOrder.R = 0 AND POOrder.poMastId"
