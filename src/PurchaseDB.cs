@@ -66,6 +66,21 @@ namespace DataAccess
         #region Replance Values
         void replanceNewNo(TradeDS ds, IDbTransaction tran, DataBase dataBase)
         {
+            DataRow row = ds.Tables["Billmast"].Rows[0];
+            if (row["NoEntryType"].ToString() == "0")
+            {
+                LocDB locDB = new LocDB();
+                Common.Model.Number number = new NomastDB().newBillNo(row["NoMastId"].ToString(), row["LocId"].ToString(), row["SecId"].ToString(),
+                    locDB.getBrPfix(row["LocId"].ToString()), locDB.getBrPfix(row["SecId"].ToString()), DateTime.Parse(row["Dt"].ToString()), tran, dataBase);
+                row["BillNo"] = number.no;
+                row["Pfix"] = number.pPfix;
+                row["Vcno"] = number.vcNo;
+                row["Sfix"] = number.sPfix;
+            }
+            else
+            {
+                row["BillNo"] = row["Pfix"].ToString().Trim() + row["Vcno"].ToString().Trim() + row["Sfix"].ToString().Trim();
+            }
         }
         //***for getting new transaction number from central number pool
         private void replanceTranNo(TradeDS ds)
