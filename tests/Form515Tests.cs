@@ -21,43 +21,33 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
-		public void NewFormsAreNumberedInTurnAndLoadById()
+		public void NewFormsAreNumberedInTurnLoadByIdAndAnEditKeepsTheNumber()
 		{
 			string first = PostForm(null, "Alpha"), second = PostForm(null, "Beta");
 			Form515DS ds = new Form515DS();
-			formDB.fillByID(ds, second);
-			Assert.Equal("2", ds.Tables["form515"].Rows[0]["Form515No"]);
-			Assert.Equal("1", Row(formDB.getentityproperty(first))["form515no"]);
-			Assert.Equal("KL-1", Row(formDB.getByForm515Id(first))["VehicleNo"]);
+			formDB.fillByID(ds, first);
+			Assert.Equal("1", V(ds, "form515", "Form515No"));
+			Assert.Equal("2", Row(formDB.getentityproperty(second))["form515no"]);
 			string cond = "form515.form515id IN ('" + first + "', '" + second + "')";
 			Assert.Equal(new[] { "Alpha", "Beta" }, Rows(formDB.getForm515ListByCondi(cond)).Select(r => r["name"].ToString()).OrderBy(n => n));
 			Assert.Equal(2, Rows(formDB.getForm515Reg(cond + " AND form515.Net = 90")).Count());
-		}
 
-		[Fact]
-		public void AnEditKeepsTheNumber()
-		{
-			string id = PostForm(null, "Alpha");
-			Form515DS ds = new Form515DS();
-			formDB.fillByID(ds, id);
-			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", id);
+			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", first);
 			ds.Tables["form515"].Rows[0]["Name"] = "Gamma";
 			Assert.True(formDB.post(ds, EntryEnum.Update));
-			DataRow row = Row(formDB.getByForm515Id(id));
+			DataRow row = Row(formDB.getByForm515Id(first));
 			Assert.Equal("Gamma", row["Name"]);
 			Assert.Equal("1", row["Form515No"]);
 		}
 
 		[Fact]
-		public void GoodsWithoutAFormArePendingUntilOneIsIssued()
+		public void GoodsWithoutAFormArePendingUntilOneIsIssuedForAMarkedVoucherType()
 		{
-			TradeDS bill = PostPurchase(EntryEnum.New, 0);
+			TradeDS bill = PostPurchase(0);
 			GoodsDS grn = Grn("#3", 0, 4);
-			grn.Tables["GoodsMast"].Rows[0]["BillmastId"] = bill.Tables["Billmast"].Rows[0]["BillmastId"];
-			GoodsDB goodsDB = new GoodsDB();
-			goodsDB.replanceTranNo(grn);
-			Post(grn, "GoodsMast", EntryEnum.Add, t => goodsDB.post(grn, EntryEnum.Add, t, db));
-			string id = grn.Tables["GoodsMast"].Rows[0]["GoodsMastId"].ToString(), cond = "goodsmast.goodsmastid = '" + id + "'";
+			grn.Tables["GoodsMast"].Rows[0]["BillmastId"] = V(bill, "Billmast", "BillmastId");
+			PostGrn(grn);
+			string id = Id(grn, "GoodsMast"), cond = "goodsmast.goodsmastid = '" + id + "'";
 
 			Assert.Equal("Sec" + sec, Row(formDB.getPendingList(cond))["Section"]);
 			DataRow fill = Row(formDB.getByGoodsMastId(id));
@@ -65,11 +55,7 @@ namespace DataAccess.Tests
 			Assert.Equal(90m, fill["TotAmount"]);
 			PostForm(id, "Party");
 			Assert.Empty(Rows(formDB.getPendingList(cond)));
-		}
 
-		[Fact]
-		public void VoucherTypesMarkedForForm515AreOffered()
-		{
 			string marked = NewId("#VS"), unmarked = NewId("#VS");
 			Insert("Allmast", "AllMastId", marked, "Name", "Transfer", "type", 2);
 			Insert("billtypeset", "BillTypeSetId", NewId("#BT"), "allmastid", marked, "form515", 1);

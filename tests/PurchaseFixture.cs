@@ -7,10 +7,7 @@ using Xunit;
 
 namespace DataAccess.Tests
 {
-	/// <summary>
-	/// The masters a purchase document refers to (own ids per test), the documents built as their forms build them,
-	/// and the outer caller's post: prepare, connection, transaction, post, commit.
-	/// </summary>
+	/// <summary>The masters of purchase documents (own ids per test), the documents as their forms build them, the outer caller's post.</summary>
 	public abstract class PurchaseFixture : DbTest
 	{
 		protected readonly DataBase db = new DataBase();
@@ -18,6 +15,7 @@ namespace DataAccess.Tests
 			vcSub = NewId("#VS"), noMast = NewId("#NM"), unit = NewId("#UN"), vat = NewId("#VG"), batch = NewId("#IS"), pfix;
 		protected readonly string[] items = { NewId("#IT"), NewId("#IT") };
 		protected static readonly DateTime day = new DateTime(2026, 3, 10);
+		protected readonly GoodsDB goodsDB = new GoodsDB();
 
 		protected PurchaseFixture()
 		{
@@ -37,24 +35,22 @@ namespace DataAccess.Tests
 			Insert("ItSub", "ItSubId", batch, "ItMastID", items[0], "BatchNo", "B-1");
 		}
 
-		/// <summary>Seeds a row of a table that no job of these classes writes.</summary>
-		protected static void Insert(string table, params object[] namesAndValues)
+		/// <summary>Seeds a row of a table that these jobs only read.</summary>
+		protected static void Insert(string table, params object[] nv)
 		{
-			DataBase dataBase = new DataBase();
-			using (IDbConnection conn = dataBase.GetConnection())
+			using (IDbConnection conn = new DataBase().GetConnection())
 			using (IDbCommand cmd = conn.CreateCommand())
 			{
-				List<string> names = new List<string>(), values = new List<string>();
-				for (int i = 0; i < namesAndValues.Length; i += 2)
+				List<string> names = new List<string>();
+				for (int i = 0; i < nv.Length; i += 2)
 				{
-					names.Add((string)namesAndValues[i]);
-					values.Add("@p" + i);
+					names.Add((string)nv[i]);
 					IDbDataParameter p = cmd.CreateParameter();
 					p.ParameterName = "@p" + i;
-					p.Value = namesAndValues[i + 1] ?? DBNull.Value;
+					p.Value = nv[i + 1] ?? DBNull.Value;
 					cmd.Parameters.Add(p);
 				}
-				cmd.CommandText = "INSERT INTO " + table + " (" + string.Join(", ", names) + ") VALUES (" + string.Join(", ", values) + ")";
+				cmd.CommandText = "INSERT INTO " + table + " (" + string.Join(", ", names) + ") VALUES (" + string.Join(", ", cmd.Parameters.Cast<IDbDataParameter>().Select(p => p.ParameterName)) + ")";
 				cmd.ExecuteNonQuery();
 			}
 		}
@@ -71,58 +67,59 @@ namespace DataAccess.Tests
 		}
 
 		protected static DataRow Row(DataSet ds) { return ds.Tables[0].Rows[0]; }
-
 		protected static IEnumerable<DataRow> Rows(DataSet ds) { return ds.Tables[0].Rows.Cast<DataRow>(); }
+		protected static object V(DataSet ds, string table, string column, int row = 0) { return ds.Tables[table].Rows[row][column]; }
+		protected static string Id(DataSet ds, string table, int row = 0) { return V(ds, table, table + "Id", row).ToString(); }
 
-		/// <summary>A goods receipt of the quantities given, one line and stock reference per item, numbered automatically unless vcNo is given.</summary>
+		/// <summary>A receipt, a line and a reference per qty; numbered by the series unless vcNo is given.</summary>
 		protected GoodsDS Grn(string vc, int vcNo, params decimal[] qty)
 		{
 			GoodsDS ds = new GoodsDS();
 			string id = NewId("#GM");
 			AddRow(ds.Tables["GoodsMast"], "GoodsMastId", id, "AcmastId", ctl, "AcSubId", party, "Dt", day, "LocId", loc, "SecId", sec, "mid", "#MI1",
-				"NoEntryType", vcNo == 0 ? 0 : 1, "NoMastId", noMast, "Pfix", pfix, "Vcno", vcNo, "VcTypeId", vc ?? vcType, "VcTypeSubId", vcSub, "Totamt", 80m, "Remark", "grn");
+				"NoEntryType", vcNo == 0 ? 0 : 1, "NoMastId", noMast, "Pfix", pfix, "Vcno", vcNo, "VcTypeId", vc ?? vcType, "VcTypeSubId", vcSub, "Remark", "grn");
 			AddRow(ds.Tables["GoodsAdd"], "GoodsAddId", NewId("#GA"), "GoodsMastId", id, "Name", "Party", "PartyBillNo", "PB7", "StockAge", 0);
 			for (int i = 0; i < qty.Length; i++)
 			{
 				string det = NewId("#GD"), rf = NewId("#IR");
 				AddRow(ds.Tables["GoodsDet"], "GoodsDetId", det, "GoodsmastId", id, "ItmastId", items[i], "ItSubId", i == 0 ? batch : null, "UnitId", unit,
-					"Qty", qty[i], "Rate", 10m, "Amount", qty[i] * 10, "Discount", i + 1m, "slno", i + 1);
+					"Qty", qty[i], "Rate", 10m, "Discount", i + 1m, "slno", i + 1);
 				AddRow(ds.Tables["ItRefMast"], "ItRefMastId", rf, "GoodsMastId", id, "ItmastId", items[i], "AcmastId", ctl, "Acsubid", party, "Dt", day,
 					"LocId", loc, "RefType", 0, "VcTypeId", vc ?? vcType, "PartyBillNo", "PB7", "UnitId", unit, "ItBatchMastId", i == 0 ? batch : null);
 				AddRow(ds.Tables["ItRefDet"], "itRefDetId", NewId("#RD"), "ItRefMastId", rf, "ItRefBaseId", rf, "EntryRefId", rf, "GoodsMastId", id,
-					"GoodsDetId", det, "ItmastId", items[i], "Qty", qty[i], "Rate", 10m, "Slno", i + 1, "LocID", loc, "SecId", sec, "Dt", day);
+					"GoodsDetId", det, "ItmastId", items[i], "Qty", qty[i], "Rate", 10m, "Slno", i + 1);
 			}
 			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", id);
 			return ds;
 		}
 
-		protected GoodsDS PostGrn(params decimal[] qty)
+		protected GoodsDS PostGrn(params decimal[] qty) { return PostGrn(Grn(null, 0, qty)); }
+
+		protected GoodsDS PostGrn(GoodsDS ds)
 		{
-			GoodsDS ds = Grn(null, 0, qty);
-			GoodsDB goodsDB = new GoodsDB();
 			goodsDB.replanceTranNo(ds);
 			Post(ds, "GoodsMast", EntryEnum.Add, t => goodsDB.post(ds, EntryEnum.Add, t, db));
 			return ds;
 		}
 
-		/// <summary>A purchase bill; with a goods receipt's reference it bills qty of that receipt's first line.</summary>
-		protected TradeDS PostPurchase(EntryEnum entry, int vcNo, string grnRef = null, decimal qty = 0)
+		/// <summary>A purchase; with grnRef it bills qty of that receipt line.</summary>
+		protected TradeDS PostPurchase(int vcNo, string grnRef = null, decimal qty = 0)
 		{
 			TradeDS ds = new TradeDS();
 			string id = NewId("#BM");
 			AddRow(ds.Tables["Billmast"], "BillmastId", id, "AcmastId", ctl, "AcSubId", party, "Dt", day, "LocId", loc, "SecId", sec, "NoEntryType", vcNo == 0 ? 0 : 1,
-				"NoMastId", noMast, "Pfix", pfix, "Vcno", vcNo, "VcTypeId", vcType, "VcTypeSubId", vcSub, "TotCr", 90m, "TotDr", 0m);
-			AddRow(ds.Tables["BillAdd"], "BillAddId", NewId("#BA"), "BillMastId", id, "Name", "Party", "Add1", "Street 1", "TinNo", "T1", "totNetAmt", 90m, "TotQty", 9m);
+				"NoMastId", noMast, "Pfix", pfix, "Vcno", vcNo, "VcTypeId", vcType, "VcTypeSubId", vcSub, "TotCr", 90m);
+			AddRow(ds.Tables["BillAdd"], "BillAddId", NewId("#BA"), "BillMastId", id, "Name", "Party", "Add1", "Street 1", "totNetAmt", 90m);
 			for (int i = 0; i < 2; i++)
-				AddRow(ds.Tables["BillDet"], "BillDetId", NewId("#BD"), "BillMastId", id, "ItmastId", items[i], "Qty", 4m + i, "Rate", 10m, "Amount", 40m + 10 * i, "Slno", i + 1);
+				AddRow(ds.Tables["BillDet"], "BillDetId", NewId("#BD"), "BillMastId", id, "ItmastId", items[i], "Qty", 4m, "Slno", i + 1);
 			if (grnRef != null)
 			{
 				string rf = NewId("#IR");
-				AddRow(ds.Tables["ItRefMast"], "ItRefMastId", rf, "BillMastId", id, "ItmastId", items[0], "RefType", 1, "LocId", loc);
+				AddRow(ds.Tables["ItRefMast"], "ItRefMastId", rf, "BillMastId", id, "ItmastId", items[0], "RefType", 1);
 				AddRow(ds.Tables["ItRefDet"], "itRefDetId", NewId("#RD"), "ItRefMastId", rf, "EntryRefId", grnRef, "ItRefBaseId", grnRef, "BillMastId", id,
 					"ItmastId", items[0], "Qty", qty);
 			}
-			Post(ds, "Billmast", entry, t => new PurchaseDB().post(ds, entry, t, db));
+			Post(ds, "Billmast", EntryEnum.New, t => new PurchaseDB().post(ds, EntryEnum.New, t, db));
 			return ds;
 		}
 	}

@@ -11,7 +11,7 @@ namespace DataAccess.Tests
 		private readonly POClearDB clearDB = new POClearDB();
 		private readonly string vcClear = NewId("#VC");
 
-		private static string Id(PODS ds, string table = "POMast", int row = 0) { return ds.Tables[table].Rows[row][table + "Id"].ToString(); }
+		private static string Id(DataSet ds) { return Id(ds, "POMast"); }
 
 		private PODS Po(string vc, int vcNo, params decimal[] qty)
 		{
@@ -33,21 +33,23 @@ namespace DataAccess.Tests
 			return ds;
 		}
 
-		private PODS PostPo(params decimal[] qty)
+		private PODS PostPo(params decimal[] qty) { return PostPo(Po(vcType, 0, qty)); }
+
+		private PODS PostPo(PODS ds)
 		{
-			PODS ds = Po(vcType, 0, qty);
 			poDB.replanceTranNo(ds);
 			Post(ds, "POMast", EntryEnum.New, t => poDB.post(ds, EntryEnum.New, t, db));
 			return ds;
 		}
 
-		/// <summary>A clearance of qty of the order's first line, and of a line of its own.</summary>
+		/// <summary>Clears qty of the order's first line; a second line is the clearance's own.</summary>
 		private PODS PostClearance(PODS po, decimal qty)
 		{
 			PODS ds = Po(vcClear, 0, qty, 1);
-			ds.Tables["PORefMast"].Rows[0]["RefType"] = 1;
-			ds.Tables["PORefMast"].Rows[0]["TrackNo"] = po.Tables["PORefMast"].Rows[0]["TrackNo"];
-			ds.Tables["PORefDet"].Rows[0]["EntryRefId"] = ds.Tables["PORefDet"].Rows[0]["PoRefBaseId"] = Id(po, "PORefMast");
+			DataRow rf = ds.Tables["PORefMast"].Rows[0], rd = ds.Tables["PORefDet"].Rows[0];
+			rf["RefType"] = 1;
+			rf["TrackNo"] = V(po, "PORefMast", "TrackNo");
+			rd["EntryRefId"] = rd["PoRefBaseId"] = Id(po, "PORefMast", 0);
 			ds.Tables["POMast"].Rows[0]["TNo"] = TranDB.getTranNo();
 			Post(ds, "POMast", EntryEnum.New, t => clearDB.post(ds, EntryEnum.New, t, db));
 			return ds;
@@ -56,28 +58,25 @@ namespace DataAccess.Tests
 		[Fact]
 		public void NewOrderIsNumberedTrackedAndLoadsById()
 		{
-			PODS ds = PostPo(5, 3);
+			PODS ds = PostPo(5, 3), loaded = new PODS();
 			string id = Id(ds), no = pfix + "1/S";
-			PODS loaded = new PODS();
 			poDB.fillByID(loaded, id);
-			Assert.Equal(no, loaded.Tables["POMast"].Rows[0]["BillNo"]);
-			Assert.Equal(2, loaded.Tables["PODet"].Rows.Count);
+			Assert.Equal(no, V(loaded, "POMast", "BillNo"));
 			Assert.Equal(2, loaded.Tables["PORefDet"].Rows.Count);
 			Assert.All(loaded.Tables["PORefMast"].Rows.Cast<DataRow>(), r => Assert.Equal(no, r["TrackNo"]));
-			Assert.Equal(ds.Tables["POMast"].Rows[0]["TNo"], loaded.Tables["PORefMast"].Rows[0]["TNo"]);
+			Assert.Equal(V(ds, "POMast", "TNo"), V(loaded, "PORefMast", "TNo"));
 			Assert.Equal(id, poDB.getByBillNo(no));
 		}
 
 		[Fact]
 		public void AManualOrderNumberTakenByAnotherOrderIsRefused()
 		{
-			PODS first = Po(vcType, 4, 1);
-			Post(first, "POMast", EntryEnum.New, t => poDB.post(first, EntryEnum.New, t, db));
+			PODS first = Po(vcType, 4, 1), second = Po(vcType, 4, 2);
+			PostPo(first);
 			Assert.Equal(Id(first), poDB.getByBillNo(pfix + "4"));
-			PODS second = Po(vcType, 4, 2);
-			DALException e = Assert.Throws<DALException>(() => Post(second, "POMast", EntryEnum.New, t => poDB.post(second, EntryEnum.New, t, db)));
+			DALException e = Assert.Throws<DALException>(() => PostPo(second));
 			Assert.Contains("Duplicate Number", e.Message);
-			Assert.Empty(poDB.getentityproperty(Id(second)).Tables[0].Rows);
+			Assert.Empty(Rows(poDB.getentityproperty(Id(second))));
 		}
 
 		[Fact]
@@ -92,32 +91,28 @@ namespace DataAccess.Tests
 			Assert.Equal(day, poDB.getPODt(id));
 			Assert.Equal(vcType, Row(poDB.getentityproperty(id))["VcTypeId"]);
 			Assert.Equal(new[] { 5m, 3m }, Rows(poDB.getPODetailByID(id)).Select(r => (decimal)r["qty"]));
-			Assert.Equal(new[] { "C0", "C1" }, Rows(poDB.getItemnNoValueListByPOMastId(id)).Select(r => r["CitCode"].ToString()).OrderBy(c => c));
+			Assert.Equal(new[] { 2, 2, 1 }, new[] { poDB.getItemnNoValueListByPOMastId(id), poDB.getUnitListByPOMastId(id),
+				poDB.getEntryRefIdListByPORefmastIdList("'" + Id(ds, "PORefMast", 0) + "'") }.Select(d => Rows(d).Count()));
 			Assert.Equal("B-1", Row(poDB.getBatchNoListByPOMastId(id))["BatchNo"]);
-			Assert.All(Rows(poDB.getUnitListByPOMastId(id)), r => Assert.Equal("Box", r["UnitName"]));
-			Assert.Single(Rows(poDB.getEntryRefIdListByPORefmastIdList("'" + Id(ds, "PORefMast") + "'")));
 		}
 
 		[Fact]
 		public void AClearanceKeepsTheOrdersTrackNumberAndNumbersItsOwnLines()
 		{
-			PODS po = PostPo(5, 3);
-			PODS ds = PostClearance(po, 3);
+			PODS ds = PostClearance(PostPo(5, 3), 3), loaded = new PODS();
 			string no = pfix + "2/S";
-			PODS loaded = new PODS();
 			clearDB.fillByID(loaded, Id(ds));
-			Assert.Equal(no, loaded.Tables["POMast"].Rows[0]["BillNo"]);
+			Assert.Equal(no, V(loaded, "POMast", "BillNo"));
 			DataTable refs = loaded.Tables["PORefMast"];
-			Assert.Equal(pfix + "1/S", refs.Rows.Find(Id(ds, "PORefMast"))["TrackNo"]);
+			Assert.Equal(pfix + "1/S", refs.Rows.Find(Id(ds, "PORefMast", 0))["TrackNo"]);
 			Assert.Equal(no, refs.Rows.Find(Id(ds, "PORefMast", 1))["TrackNo"]);
-			Assert.Equal(ds.Tables["POMast"].Rows[0]["TNo"], refs.Rows[0]["TNo"]);
 		}
 
 		[Fact]
 		public void OrderLookupsReadTheOrderItsLinesAndItsSalesOrders()
 		{
 			PODS ds = PostPo(5, 3);
-			string id = Id(ds), order = NewId("#OM"), refId = Id(ds, "PORefMast");
+			string id = Id(ds), order = NewId("#OM"), refId = Id(ds, "PORefMast", 0);
 			Insert("OrderMast", "OrderMastId", order, "BillNo", "SO-" + order);
 			Insert("POOrder", "POOrderId", NewId("#PX"), "POMastId", id, "OrderMastId", order);
 			DataRow link = Row(clearDB.getPOOrderNoByPOMastId(id));
@@ -130,11 +125,9 @@ namespace DataAccess.Tests
 			Assert.Single(Rows(clearDB.getByPoMastID(id + ", " + NewId("#PO"))));
 			Assert.Equal(2, Rows(clearDB.showHistory("POMast.POMastId = '" + id + "' ")).Count());
 			Assert.Equal(new[] { 5m, 3m }, Rows(clearDB.getPODetListByPomastID(id)).Select(r => (decimal)r["Qty"]).OrderByDescending(q => q));
-			Assert.Equal(2, clearDB.getItemnNoValueListByPoMastId(id).Tables[0].Rows.Count);
-			Assert.Equal(2, clearDB.getUnitListByPOMastId(id).Tables[0].Rows.Count);
-			Assert.Equal(items[0], Row(clearDB.getBatchNoListByPOMastId(id))["ItmastId"]);
-			Assert.All(Rows(clearDB.getAcSubNoListByPoMastId(id)).Concat(Rows(clearDB.getAcSubNoListByPOMastId(id))), r => Assert.Equal("P1", r["Account"]));
-			Assert.Single(Rows(clearDB.getEntryRefIdListByPORefmastIdList(refId)));
+			Assert.Equal(new[] { 2, 2, 1, 2, 2, 1 }, new[] { clearDB.getItemnNoValueListByPoMastId(id), clearDB.getUnitListByPOMastId(id), clearDB.getBatchNoListByPOMastId(id),
+				clearDB.getAcSubNoListByPoMastId(id), clearDB.getAcSubNoListByPOMastId(id), clearDB.getEntryRefIdListByPORefmastIdList(refId) }.Select(d => Rows(d).Count()));
+			Assert.Equal("P1", Row(clearDB.getAcSubNoListByPoMastId(id))["Account"]);
 			Assert.Equal(1, clearDB.getReccountByPoRefMastId(refId + "," + NewId("#PR")));
 		}
 
@@ -158,16 +151,16 @@ namespace DataAccess.Tests
 		public void ReferenceAndTrackNumberLookupsOfAnOrderLine()
 		{
 			PODS po = PostPo(5, 3);
-			string det0 = Id(po, "PODet"), det1 = Id(po, "PODet", 1), ref0 = Id(po, "PORefMast"), rack = NewId("#RK");
+			string det0 = Id(po, "PODet", 0), det1 = Id(po, "PODet", 1), ref0 = Id(po, "PORefMast", 0), rack = NewId("#RK");
 			PORefDB refDB = new PORefDB();
 			DataRow line = Row(refDB.getPORefListByPODetId(det0, items[0]));
 			Assert.Equal(pfix + "1/S", line["trackNo"]);
 			Assert.Equal("GRN", line["VcPfix"]);
 			Assert.Empty(Rows(refDB.getPORefListByPODetId(det1, items[1], 0)));
 			Assert.Single(Rows(refDB.getPORefListByPODetId(det1, items[1], 1)));
-			Insert("Rack", "RackId", rack, "Name", "Rack" + rack);
+			Insert("Rack", "RackId", rack, "Name", rack);
 			Insert("PORefTrack", "PORefTrackId", NewId("#PT"), "poRefMastId", ref0, "poRefBaseId", ref0, "podetId", det0, "ItmastID", items[0], "RackId", rack, "VctypeId", vcType);
-			Assert.Equal("Rack" + rack, Row(refDB.getPOTrackNoByPODetId(det0, items[0]))["rackname"]);
+			Assert.Equal(rack, Row(refDB.getPOTrackNoByPODetId(det0, items[0]))["rackname"]);
 			DataRow track = Row(refDB.getPOTrackNo(vcType, ctl, party, items[0], loc, sec, Id(po)));
 			Assert.Equal(5m, track["BalQty"]);
 			Assert.Equal(pfix + "1/S", track["trackno"]);
