@@ -1472,8 +1472,11 @@ CREATE TABLE RepAcLink (
 GO
 CREATE TABLE RepAcLinkDet (
 	RepAcLinkDetID varchar(50) NOT NULL PRIMARY KEY,
+	RepAcLinkID varchar(50),
 	AcHeadID varchar(50),
 	AcMastID varchar(50),
+	EDT datetime,
+	TNo varchar(50),
 	R int NOT NULL DEFAULT 0,
 	T int NOT NULL DEFAULT 0
 )
