@@ -248,6 +248,9 @@ namespace DataAccess
 				string mid = formId;
 				if (mid == null && storedMaster.Columns.Contains("mid"))
 					mid = storedMaster.Rows[0]["mid"].ToString();
+				DataTable log = ds.Tables["LogMast"];
+				if (mid == null && log != null && log.Rows.Count > 0 && log.Columns.Contains("MID"))
+					mid = log.Rows[0]["MID"].ToString();
 				string locId = storedMaster.Columns.Contains("LocId") ? storedMaster.Rows[0]["LocId"].ToString() : locationId;
 				string photoDb = tran.Connection.Database + "_P." + Settings.dbFuncPfix;
 				ExecuteScalar(null, tran, "INSERT INTO " + photoDb + "BackLog (BackLogId, FactId, mid, uid, LocId, LogDesc, xmlDs, EDT, CDt, R, T)"
