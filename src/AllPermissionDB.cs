@@ -25,7 +25,7 @@ namespace DataAccess
             {
                 selectCondi = "1=1";
             }
-            else
+            else if (recorSourceFor.ToLower() == "allact")
             {
                 selectCondi =  selectCondi.ToLower().Replace("entityid", "AllMast.EntityId");
                 selectCondi =  selectCondi.ToLower().Replace("name", "Entity.Name");

@@ -21,10 +21,10 @@ namespace DataAccess {
 				}
 				using(System.Data.IDbConnection dbConnection=dtb.GetConnection())
 				{
-					dtb.prepareDsForUpdation(ds, "AllMast", entry);
+					dtb.prepareDsForUpdation(ds, "ConfigCategory", entry);
 					dbTransaction = dbConnection.BeginTransaction(System.Data.IsolationLevel.ReadCommitted);
-					dtb.TrackUpdate(ds, entry,dbTransaction,"AllMast","AllMastId");
-					dtb.UpdateDataset(ds, entry, dbTransaction, "AllMast" , "AllMastId");
+					dtb.TrackUpdate(ds, entry,dbTransaction,"ConfigCategory","ConfigCategoryId");
+					dtb.UpdateDataset(ds, entry, dbTransaction, "ConfigCategory", "ConfigCategoryId");
 					dbTransaction.Commit();
 				}
 				return true;
