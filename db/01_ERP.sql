@@ -699,6 +699,7 @@ CREATE TABLE ItMast (
 	pAcmastid varchar(50),
 	pipeDimId varchar(50),
 	pipegaugeid varchar(50),
+	pipekg decimal(18,3),
 	pipemtr decimal(18,3),
 	pipeProductId varchar(50),
 	pipesizeid varchar(50),
