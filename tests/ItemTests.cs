@@ -32,7 +32,12 @@ namespace DataAccess.Tests
 
 		private static string ids(DataSet ds, string column)
 		{
-			return string.Join(",", ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[column].ToString()).OrderBy(s => s));
+			return set(ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[column].ToString()).ToArray());
+		}
+
+		private static string set(params string[] values)
+		{
+			return string.Join(",", values.OrderBy(v => v, StringComparer.Ordinal));
 		}
 
 		[Fact]
@@ -79,9 +84,9 @@ namespace DataAccess.Tests
 			Seed("ItRefMast", "ItRefMastId", lot, "ItmastId", a, "TrackNo", "L-7");
 
 			string kind;
-			Assert.Equal(a + "," + b, ids(itmastDB.getListByCodeOrItName(name, out kind), "ItMastId"));
+			Assert.Equal(set(a, b), ids(itmastDB.getListByCodeOrItName(name, out kind), "ItMastId"));
 			Assert.Equal("ITNAME", kind);
-			Assert.Equal(a + "," + b, ids(itmastDB.getListByCodeOrItName(code, out kind), "ItMastId"));
+			Assert.Equal(set(a, b), ids(itmastDB.getListByCodeOrItName(code, out kind), "ItMastId"));
 			Assert.Equal("CITCODE", kind);
 			Assert.Single(Col(itmastDB.getListByCodeOrItName(NewId("none"), out kind), "ItMastId", "ItName", a));
 			Assert.Equal("", kind);
@@ -93,7 +98,7 @@ namespace DataAccess.Tests
 			Assert.Single(Col(itmastDB.getItemNameList(), "ItMastId", "ItName", b));
 			Assert.Equal(new[] { gName }, Col(itmastDB.getItemListWithGroupName(), "ItMastID", "ItParentName", a));
 			Assert.Equal(new[] { gName }, Col(itmastDB.getItemGroup(), "ItMastId", "ItName", grp, a));
-			Assert.Equal(a + "," + b, ids(itmastDB.getByCondi("ItMast.ItParentId = '" + grp + "'"), "ItMastID"));
+			Assert.Equal(set(a, b), ids(itmastDB.getByCondi("ItMast.ItParentId = '" + grp + "'"), "ItMastID"));
 			Assert.Equal("Nos,Nos", ids(itmastDB.getItAllListByCondi("ItAll.ItParentId = '" + grp + "'"), "UnitName"));
 			Assert.Equal("L-7", itmastDB.GetAllByCondi("ItAll.ItMastID = '" + a + "'").Tables[0].Rows[0]["TrackNo"]);
 		}
@@ -169,9 +174,9 @@ namespace DataAccess.Tests
 			Seed("ConsItem", "ConsItemID", k2, "CitCode", code + "2", "ItName", name + " motor set", "Type", 2);
 
 			string kind;
-			Assert.Equal(k1 + "," + k2, ids(itmastDB.getCNItemListByCodeOrItName(name, out kind), "ConsItemID"));
+			Assert.Equal(set(k1, k2), ids(itmastDB.getCNItemListByCodeOrItName(name, out kind), "ConsItemID"));
 			Assert.Equal("ITNAME", kind);
-			Assert.Equal(k1 + "," + k2, ids(itmastDB.getCNItemListByCodeOrItName(code, out kind), "ConsItemID"));
+			Assert.Equal(set(k1, k2), ids(itmastDB.getCNItemListByCodeOrItName(code, out kind), "ConsItemID"));
 			Assert.Equal("CITCODE", kind);
 			Assert.Single(Col(itmastDB.getCNItemListByCodeOrItName(NewId("none"), out kind), "ConsItemID", "ItName", k2));
 			Assert.Equal("", kind);
