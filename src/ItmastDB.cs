@@ -78,7 +78,7 @@ namespace DataAccess
             {
                 string itmastID = getItCodeByCitCode(Utility.CleanString(ds.Tables["Itmast"].Rows[0]["CitCode"].ToString()));
                 if (itmastID != null && itmastID != string.Empty 
-                    && ds.Tables["Itmast"].Rows[0]["ItMastId"].Equals(itmastID))
+                    && !ds.Tables["Itmast"].Rows[0]["ItMastId"].Equals(itmastID))
                 {
                     valid = false;
                 }
