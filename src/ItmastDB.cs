@@ -551,7 +551,7 @@ namespace DataAccess
                        + " ON ItMast.ItMastID = ItUnit.ItMastId INNER JOIN "
                        + " Unit "
                        + Settings.dbNoLockString + " "
-                       + " ON ItMast.UnitId = Unit.UnitId "
+                       + " ON ItUnit.UnitId = Unit.UnitId "
                        + " WHERE ItMast.R = 0 AND ItMast.T = 0 AND ItUnit.R = 0 "
                        + " AND ItUnit.T = 0 AND Unit.R = 0 AND Unit.T = 0 AND ItMast.ItMastID = '" + SqlText(itMastID) + "'";
                 return db.ExecuteDataset(conn, CommandType.Text, strSQL);
