@@ -45,3 +45,11 @@ GO
 CREATE VIEW VoucherBillTypeGrp AS
 SELECT AllMastId AS VoucherBillTypeId, AllGrpCode AS Allgrpcode, Name, Pname AS Pfix, R, T FROM Allmast WHERE type = 1
 GO
+-- Items with their unit's name and the stock count ('M' metres, 'T' tons) of their pipe product
+CREATE VIEW ItAll AS
+SELECT ItMast.ItMastID, ItMast.CitCode, ItMast.ItName, ItMast.ItParentId, ItMast.ItVatGrpId, ItMast.Type,
+	ItMast.UnitId, Unit.UnitName, ItMast.pipemtr, ItMast.pipekg, CAST(ItMast.pipekg / 1000 AS decimal(18,3)) AS pipeton,
+	PipeProduct.StockCount, ItMast.R, ItMast.T
+FROM ItMast LEFT JOIN Unit ON ItMast.UnitId = Unit.UnitId
+	LEFT JOIN PipeProduct ON ItMast.pipeProductId = PipeProduct.PipeProductId
+GO

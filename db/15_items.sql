@@ -13,14 +13,6 @@ CREATE TABLE ConsItem (
 	T int NOT NULL DEFAULT 0
 )
 GO
--- Items with their unit's name and the stock count ('M' metres, 'T' tons) of their pipe product
-CREATE VIEW ItAll AS
-SELECT ItMast.ItMastID, ItMast.CitCode, ItMast.ItName, ItMast.ItParentId, ItMast.ItVatGrpId, ItMast.Type,
-	ItMast.UnitId, Unit.UnitName, ItMast.pipemtr, ItMast.pipekg, CAST(ItMast.pipekg / 1000 AS decimal(18,3)) AS pipeton,
-	PipeProduct.StockCount, ItMast.R, ItMast.T
-FROM ItMast LEFT JOIN Unit ON ItMast.UnitId = Unit.UnitId
-	LEFT JOIN PipeProduct ON ItMast.pipeProductId = PipeProduct.PipeProductId
-GO
 -- Item groups: the ItMast rows of Type 1
 CREATE VIEW ItemGrp AS
 SELECT ItMastID, CitCode, ItName, ItParentId, R, T FROM ItMast WHERE Type = 1
