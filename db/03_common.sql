@@ -45,3 +45,8 @@ GO
 CREATE VIEW VoucherBillTypeGrp AS
 SELECT AllMastId AS VoucherBillTypeId, AllGrpCode AS Allgrpcode, Name, Pname AS Pfix, R, T FROM Allmast WHERE type = 1
 GO
+CREATE VIEW ItAll AS
+SELECT i.ItMastID, i.CitCode, i.ItName, i.ItParentId, i.ItVatGrpId, i.UnitId, u.UnitName, p.StockCount, i.pipemtr,
+	CAST(NULL AS decimal(18,3)) AS pipekg, CAST(NULL AS decimal(18,3)) AS pipeton, i.R, i.T
+FROM ItMast i LEFT OUTER JOIN Unit u ON i.UnitId = u.UnitId LEFT OUTER JOIN PipeProduct p ON i.pipeProductId = p.PipeProductId
+GO

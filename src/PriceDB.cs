@@ -278,7 +278,7 @@ namespace DataAccess
         {
 
             DataBase db = new DataBase();
-            string strSql = "SELECT ItMastUnit.ItMastID,ItMastUnit.ItName, ItMastUnit.CitCode,ItMastUnit.ItParentId,ItMast.Unit.ItGrpName, ItMastUnit.UnitId,ItMastUnit.UnitName,"
+            string strSql = "SELECT ItMastUnit.ItMastID,ItMastUnit.ItName, ItMastUnit.CitCode,ItMastUnit.ItParentId,ItMastUnit.ItGrpName, ItMastUnit.UnitId,ItMastUnit.UnitName,"
 
             + " ItMastUnit.pipeProductId,ItMastUnit.pipeDimId,ItMastUnit.pipeSizeId,ItMastUnit.pipeGaugeId,ItMastUnit.MakeMastId,itsub.ItSubid,itsub.batchno, "
 

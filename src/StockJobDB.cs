@@ -33,7 +33,7 @@ namespace DataAccess
                 }
                 else if (acSubID == null)
                 {
-                    stackCond += " AND ItRefJobSum.AcsubId IS NULL";
+                    stackCond += " AND ItRefJobSum.AcsubId IS NULL ";
                 }
             }
 
