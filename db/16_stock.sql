@@ -1,16 +1,18 @@
 USE ERP
 GO
--- Stock references: ItRefDet holds the movements of each lot (ItRefMast); Qty, MQty, Tqty are signed (in > 0, out < 0).
+-- Stock references: ItRefDet holds the movements of each lot (ItRefMast), in (Purch) and out (Sales) in three measures.
 CREATE VIEW ItRefSum AS
 SELECT d.ItRefMastId, d.ItRefBaseId, d.ItmastId, d.LocID AS LocId, d.WorkId, d.RackId, k.Name AS RackName, m.Dt AS dt,
-	SUM(d.Qty) AS Balqty, SUM(d.MQty) AS BalMqty, SUM(d.Tqty) AS BalTqty
+	SUM(ISNULL(d.PurchQty, 0) - ISNULL(d.SalesQty, 0)) AS Balqty, SUM(ISNULL(d.MPurchQty, 0) - ISNULL(d.MSalesQty, 0)) AS BalMqty,
+	SUM(ISNULL(d.TpurchQty, 0) - ISNULL(d.TsalesQty, 0)) AS BalTqty
 FROM ItRefDet d INNER JOIN ItRefMast m ON d.ItRefMastId = m.ItRefMastId LEFT OUTER JOIN Rack k ON d.RackId = k.RackId
 WHERE d.R = 0 AND d.T = 0
 GROUP BY d.ItRefMastId, d.ItRefBaseId, d.ItmastId, d.LocID, d.WorkId, d.RackId, k.Name, m.Dt
 GO
 CREATE VIEW ItRefAgainstCurSum AS
 SELECT d.ItRefMastId, d.ItRefBaseId, d.ItmastId, d.LocID AS LocId, m.stockbookid, d.RackId, k.Name AS RackName,
-	SUM(d.Qty) AS Balqty, SUM(d.MQty) AS BalMqty, SUM(d.Tqty) AS BalTqty
+	SUM(ISNULL(d.PurchQty, 0) - ISNULL(d.SalesQty, 0)) AS Balqty, SUM(ISNULL(d.MPurchQty, 0) - ISNULL(d.MSalesQty, 0)) AS BalMqty,
+	SUM(ISNULL(d.TpurchQty, 0) - ISNULL(d.TsalesQty, 0)) AS BalTqty
 FROM ItRefDet d INNER JOIN ItRefMast m ON d.ItRefMastId = m.ItRefMastId LEFT OUTER JOIN Rack k ON d.RackId = k.RackId
 WHERE d.R = 0 AND d.T = 0
 GROUP BY d.ItRefMastId, d.ItRefBaseId, d.ItmastId, d.LocID, m.stockbookid, d.RackId, k.Name
@@ -19,7 +21,8 @@ GO
 CREATE VIEW ItRefJobSum AS
 SELECT d.ItRefMastId, d.ItRefBaseId, d.ItmastId, d.LocID AS LocId, d.WorkId, d.AcMastId, d.Acsubid AS AcsubId, d.Dt,
 	m.TrackNo AS trackNo, m.PartyBillNo, m.stockbookid AS StockBookId, m.MandiMastId, d.RackId, k.Name AS RackName,
-	SUM(d.Qty) AS Balqty, SUM(d.MQty) AS BalMqty, SUM(d.Tqty) AS BalTqty
+	SUM(ISNULL(d.PurchQty, 0) - ISNULL(d.SalesQty, 0)) AS Balqty, SUM(ISNULL(d.MPurchQty, 0) - ISNULL(d.MSalesQty, 0)) AS BalMqty,
+	SUM(ISNULL(d.TpurchQty, 0) - ISNULL(d.TsalesQty, 0)) AS BalTqty
 FROM ItRefDet d INNER JOIN ItRefMast m ON d.ItRefMastId = m.ItRefMastId LEFT OUTER JOIN Rack k ON d.RackId = k.RackId
 WHERE d.R = 0 AND d.T = 0 AND d.WorkId IS NOT NULL
 GROUP BY d.ItRefMastId, d.ItRefBaseId, d.ItmastId, d.LocID, d.WorkId, d.AcMastId, d.Acsubid, d.Dt,
@@ -33,7 +36,8 @@ WHERE m.R = 0
 GO
 -- Lots received through a mandi (market-yard) receipt and their balance.
 CREATE VIEW MandiTrackCurSum AS
-SELECT d.ItRefMastId AS itRefMastId, SUM(d.Qty) AS BalQty, SUM(d.MQty) AS BalMQty, SUM(d.Tqty) AS BalTqty
+SELECT d.ItRefMastId AS itRefMastId, SUM(ISNULL(d.PurchQty, 0) - ISNULL(d.SalesQty, 0)) AS BalQty, SUM(ISNULL(d.MPurchQty, 0) - ISNULL(d.MSalesQty, 0)) AS BalMQty,
+	SUM(ISNULL(d.TpurchQty, 0) - ISNULL(d.TsalesQty, 0)) AS BalTqty
 FROM ItRefDet d INNER JOIN ItRefMast m ON d.ItRefMastId = m.ItRefMastId
 WHERE d.R = 0 AND d.T = 0 AND m.MandiMastId IS NOT NULL
 GROUP BY d.ItRefMastId
