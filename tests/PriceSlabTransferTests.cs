@@ -105,7 +105,7 @@ namespace DataAccess.Tests
 			Assert.Equal(340m, price.getItemRate(item, list, bag, batch, Day2).Tables["Rate"].Rows[0]["Rate"]);
 			Assert.Equal(370m, price.getItemRate(item, list, bag, DBNull.Value, DBNull.Value).Tables["Rate"].Rows[0]["Rate"]);
 			Assert.Empty(price.getItemRate(item, list, DBNull.Value, DBNull.Value, Day2).Tables["Rate"].Rows);
-			Assert.Equal(0, price.getItemRate(item, DBNull.Value, bag, DBNull.Value, Day2).Tables.Count);
+			Assert.Empty(price.getItemRate(item, DBNull.Value, bag, DBNull.Value, Day2).Tables);
 
 			Assert.Equal(2.5, price.getItemDiscountRate(item, list, bag, DBNull.Value, "05/04/2026", null));
 			Assert.Equal(4.0, price.getItemDiscountRate(item, list, bag, batch, Day2, null));
