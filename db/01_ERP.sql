@@ -879,6 +879,8 @@ CREATE TABLE LocSec (
 	VillageId varchar(50),
 	YearEndDt datetime,
 	YearStartDt datetime,
+	ZonalId varchar(50),
+	RegionId varchar(50),
 	EDT datetime,
 	R int NOT NULL DEFAULT 0,
 	T int NOT NULL DEFAULT 0
@@ -1644,6 +1646,16 @@ CREATE TABLE UserConfig (
 GO
 CREATE TABLE UserLS (
 	UserLSId varchar(50) NOT NULL PRIMARY KEY,
+	AppUserID varchar(50),
+	LocSecID varchar(50),
+	EDT datetime,
+	TNo varchar(50),
+	R int NOT NULL DEFAULT 0,
+	T int NOT NULL DEFAULT 0
+)
+GO
+CREATE TABLE UserLSView (
+	UserLSViewId varchar(50) NOT NULL PRIMARY KEY,
 	AppUserID varchar(50),
 	LocSecID varchar(50),
 	EDT datetime,
