@@ -1,0 +1,178 @@
+using System;
+using System.Data;
+using System.Linq;
+using Common;
+using Xunit;
+
+namespace DataAccess.Tests
+{
+	internal static class Sql
+	{
+		internal static void Exec(string sql)
+		{
+			DataBase db = new DataBase();
+			using (IDbConnection c = db.GetConnection()) db.ExecuteNonQuery(c, CommandType.Text, sql);
+		}
+
+		internal static DataTable Query(string sql)
+		{
+			DataBase db = new DataBase();
+			using (IDbConnection c = db.GetConnection()) return db.ExecuteDataset(c, CommandType.Text, sql).Tables[0];
+		}
+
+		internal static bool Has(DataSet ds, string column, object value)
+		{
+			return ds.Tables[0].Rows.Cast<DataRow>().Any(r => r[column].Equals(value));
+		}
+	}
+
+	public class LocTests : DbTest
+	{
+		private readonly LocDB locDB = new LocDB();
+
+		/// <summary>Posts a location or section as the location form does (year 2040-41); more = LocSec column, value pairs.</summary>
+		internal static string PostLoc(string acActId, int isLoc, params object[] more)
+		{
+			LocDS ds = new LocDS();
+			string id = NewId("#LS");
+			DataRow r = AddRow(ds.Tables["LocSec"], "LocSecId", id, "Name", "N" + id, "BrPfix", id.Substring(3, 6), "AcActId", acActId,
+				"IsLoc", isLoc, "IsSec", 1 - isLoc, "YearStartDt", new DateTime(2040, 4, 1), "YearEndDt", new DateTime(2041, 3, 31));
+			for (int i = 0; i < more.Length; i += 2) r[(string)more[i]] = more[i + 1];
+			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", id);
+			Assert.True(new LocDB().post(ds, EntryEnum.New));
+			return id;
+		}
+
+		[Fact]
+		public void LocationIsSavedWithItsLanguageNamesAndRightsThenEdited()
+		{
+			string village = NewId("#VI");
+			Sql.Exec("INSERT INTO Village (villageId, PlaceName, DistrictName) VALUES ('" + village + "', 'Aluva', 'Ernakulam')");
+			string sec = PostLoc("#BRDIV", 0);
+			LocDS ds = new LocDS();
+			string id = NewId("#LS");
+			AddRow(ds.Tables["LocSec"], "LocSecId", id, "Name", "Aluva", "BrPfix", "AL", "IsLoc", 1, "IsSec", 0, "VillageId", village,
+				"YearStartDt", new DateTime(2040, 4, 1), "YearEndDt", new DateTime(2041, 3, 31));
+			AddRow(ds.Tables["locsecK"], "LocSecKId", NewId("#LK"), "LocSecID", id, "Lang", "MAL", "Namek", "ആലുവ");
+			AddRow(ds.Tables["LocRight"], "LocRightId", NewId("#LR"), "LocSecID", id, "SecId", id);
+			AddRow(ds.Tables["LocRight"], "LocRightId", NewId("#LR"), "LocSecID", id, "SecId", sec);
+			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", id);
+			Assert.True(locDB.post(ds, EntryEnum.New));
+
+			LocDS loaded = new LocDS();
+			locDB.fillByID(loaded, id);
+			Assert.Equal(2, loaded.Tables["LocRight"].Rows.Count);
+			Assert.Equal("ആലുവ", loaded.Tables["locsecK"].Rows[0]["Namek"]);
+			DataRow byId = locDB.getByID(id).Tables[0].Rows[0];
+			Assert.Equal("Ernakulam", byId["DistrictName"]);
+			Assert.Equal("ആലുവ", byId["Namek"]);
+			Assert.Equal("AL-Aluva", locDB.getLocSecByID(id).Tables[0].Rows[0]["Name"]);
+			Assert.Single(locDB.getentityproperty(id).Tables[0].Rows);
+			Assert.Single(Sql.Query("SELECT * FROM FinPeriod WHERE FinPeriodId = '#F4041'").Rows);
+
+			AddRow(loaded.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", id);
+			loaded.Tables["LocSec"].Rows[0]["Name"] = "Aluva Town";
+			Assert.True(locDB.post(loaded, EntryEnum.Update));
+			DataSet form = new DataSet();
+			locDB.fillDSByID(id, form, "LocSec");
+			Assert.Equal("Aluva Town", form.Tables["LocSec"].Rows[0]["Name"]);
+			Assert.Equal("AL", locDB.getLocSecListByCondi("LocSecId = '" + id + "'").Tables[0].Rows[0]["BrPfix"]);
+			Assert.Single(Sql.Query("SELECT * FROM ERP_P.dbo.BackLog WHERE FactId = '" + id + "'").Rows);
+		}
+
+		[Fact]
+		public void ASecondLocationOfTheSameYearAddsNoPeriodAndADuplicateIdIsRefused()
+		{
+			string id = PostLoc("#BRDIV", 1);
+			Assert.Single(Sql.Query("SELECT * FROM FinPeriod WHERE FinPeriodId LIKE '#F40%'").Rows);
+			LocDS ds = new LocDS();
+			AddRow(ds.Tables["LocSec"], "LocSecId", id, "Name", "again", "YearStartDt", new DateTime(2040, 4, 1), "YearEndDt", new DateTime(2041, 3, 31));
+			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"));
+			Assert.Contains("[Updatefailure]", Assert.Throws<DALException>(() => locDB.post(ds, EntryEnum.New)).Message);
+			Assert.Equal("N" + id, locDB.getNameByID(id));
+		}
+
+		[Fact]
+		public void LocationAttributesAndDatesAreRead()
+		{
+			string ho = PostLoc("#HOAC", 1, "MailName", "Head Office", "BookBeginDT", new DateTime(2020, 4, 1), "DayBeginDt", new DateTime(2040, 5, 2));
+			string br = PostLoc("#BRDIV", 1);
+			Sql.Exec("INSERT INTO LocAcBegin (LocAcBeginId, AcMastID, Dt, LocSecID) VALUES ('" + NewId("#AB") + "', '#AC1', '15/06/2040', '" + br + "')");
+
+			Assert.Equal(ho.Substring(3, 6), locDB.getBrPfix(ho));
+			Assert.Equal(ho.Substring(3, 6), locDB.getByPfix(ho.Substring(3, 6)));
+			Assert.Equal("", locDB.getBrPfix(NewId("#none")));
+			Assert.Equal("Head Office", locDB.getMailNameByID(ho));
+			Assert.True(locDB.isHeadOffice(ho));
+			Assert.False(locDB.isHeadOffice(br));
+			Assert.Equal(new DateTime(2020, 4, 1).ToString(), locDB.getBookBeginingDateByLocID(ho));
+			Assert.Equal(new DateTime(2040, 4, 1).ToString(), locDB.getYearStartDate(br));
+			Assert.Equal(new DateTime(2041, 3, 31).ToString(), locDB.getYearEndDate(br));
+			Assert.Equal(new DateTime(2040, 5, 2).ToString(), locDB.getDayBeginDate(ho));
+			Assert.Equal("", locDB.getDayEndDt(ho));
+			Assert.Equal(new DateTime(2040, 6, 15).ToString(), locDB.getLocAcBeginDtByAcMastIdandLocId("#AC1", br));
+			Assert.Equal("", locDB.getLocAcBeginDtByAcMastIdandLocId("#AC1", ho));
+		}
+
+		[Fact]
+		public void PickListsSortLocationsSectionsAndTheirAreas()
+		{
+			string zone = NewId("#ZO"), region = NewId("#RE"), kind = NewId("#KI");
+			Sql.Exec("INSERT INTO zonal (zonalId, name, type) VALUES ('" + zone + "', 'North', 2)");
+			Sql.Exec("INSERT INTO region (regionId, name, type) VALUES ('" + region + "', 'Kerala', 2)");
+			Sql.Exec("INSERT INTO locKind (locKindId, Name, type) VALUES ('" + kind + "', 'Depot', 2)");
+			string ho = PostLoc("#HOAC", 1);
+			string sec = PostLoc("#BRDIV", 0, "LocKindid", kind, "ZonalId", zone, "RegionId", region);
+			LocDS ds = new LocDS();
+			string br = NewId("#LS");
+			AddRow(ds.Tables["LocSec"], "LocSecId", br, "Name", "Branch", "BrPfix", br.Substring(3, 6), "AcActId", "#BRDIV", "IsLoc", 1, "IsSec", 0,
+				"YearStartDt", new DateTime(2040, 4, 1), "YearEndDt", new DateTime(2041, 3, 31));
+			AddRow(ds.Tables["locsecK"], "LocSecKId", NewId("#LK"), "LocSecID", br, "Lang", "ENG", "Namek", "Branch K");
+			AddRow(ds.Tables["LocRight"], "LocRightId", NewId("#LR"), "LocSecID", br, "SecId", sec);
+			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"));
+			locDB.post(ds, EntryEnum.New);
+
+			string brName = br.Substring(3, 6) + "-Branch";
+			Assert.True(Sql.Has(locDB.getLocations(), "LocSecId", br) && !Sql.Has(locDB.getLocations(), "LocSecId", sec));
+			Assert.True(Sql.Has(locDB.getSections(), "LocSecId", sec) && !Sql.Has(locDB.getSections(), "LocSecId", br));
+			Assert.True(Sql.Has(locDB.getLocationAndSections(), "Name", brName) && Sql.Has(locDB.getLocationAndSections(), "LocSecId", sec));
+			Assert.True(Sql.Has(locDB.getHoLocations(), "LocSecId", ho) && !Sql.Has(locDB.getHoLocations(), "LocSecId", br));
+			Assert.True(Sql.Has(locDB.getBranchLocations(), "Name", brName) && !Sql.Has(locDB.getBranchLocations(), "LocSecId", ho));
+			Assert.True(Sql.Has(locDB.getLocationsList(), "NameK", "Branch K") && !Sql.Has(locDB.getLocationsList(), "LocSecId", ho));
+			Assert.Equal(sec, locDB.getSecListbyKindId(kind).Tables[0].Rows[0]["ID"]);
+			Assert.True(Sql.Has(locDB.getLocPfixList(), "Name", brName) && Sql.Has(locDB.getSecPfixList(), "BrPfix", sec.Substring(3, 6)));
+			DataRow area = locDB.getArea(br).Tables[0].Rows[0], state = locDB.getState(br).Tables[0].Rows[0];
+			Assert.Equal(new object[] { zone, "North", region, "Kerala" }, new[] { area["AreaId"], area["Name"], state["StateId"], state["Name"] });
+			Assert.True(Sql.Has(locDB.getArea(ho), "AreaId", zone));
+			Assert.True(Sql.Has(locDB.getZone(), "zonalId", zone) && Sql.Has(locDB.getRegion(), "name", "Kerala") && Sql.Has(locDB.getKind(), "lockindId", kind));
+		}
+
+		[Fact]
+		public void AUsersLocationRightsComeFromTheUserOrFromTheHomeLocation()
+		{
+			string ho = PostLoc("#HOAC", 1), sec = PostLoc("#BRDIV", 0), sec2 = PostLoc("#BRDIV", 0);
+			LocDS ds = new LocDS();
+			locDB.fillByID(ds, ho);
+			AddRow(ds.Tables["LocRight"], "LocRightId", NewId("#LR"), "LocSecID", ho, "SecId", sec);
+			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"));
+			locDB.post(ds, EntryEnum.Update);
+			string chosen = UserTests.PostUser(NewId("u"), 1, 1, new[] { ho, sec2 }, new[] { sec2 });
+			string plain = UserTests.PostUser(NewId("u"), 0, 0, new string[0], new string[0]);
+			Settings.userInfo.homeLocId = ho;
+			Settings.locationInfo.locationID = ho;
+
+			Assert.True(Sql.Has(locDB.getLocSecRight("LocSecID = '" + ho + "'"), "SecId", sec));
+			Assert.False(Sql.Has(locDB.getLocSecRight("LocSecID = '" + ho + "'"), "SecId", sec2));
+			Assert.True(Sql.Has(locDB.getLocSecView("LocSecID = '" + ho + "'"), "SecId", sec2));
+			Assert.Equal(new[] { sec }, locDB.getEntrySectionsByUserID(plain).Tables[0].Rows.Cast<DataRow>().Select(r => r[0]));
+			Assert.Empty(locDB.getEntryLocationsByUserID(plain).Tables[0].Rows);
+			Assert.True(Sql.Has(locDB.getViewSectionsByUserID(plain), "ViewSecID", sec2) && Sql.Has(locDB.getViewLocationsByUserID(plain), "ViewLocID", ho));
+			Assert.Equal(new[] { ho }, locDB.getEntryLocationsByUserID(chosen).Tables[0].Rows.Cast<DataRow>().Select(r => r[0]));
+			Assert.Equal(new[] { sec2 }, locDB.getEntrySectionsByUserID(chosen).Tables[0].Rows.Cast<DataRow>().Select(r => r[0]));
+			Assert.Equal(new[] { sec2 }, locDB.getViewSectionsByUserID(chosen).Tables[0].Rows.Cast<DataRow>().Select(r => r[0]));
+			Assert.Empty(locDB.getViewLocationsByUserID(chosen).Tables[0].Rows);
+			Assert.Equal(new[] { 1, 0, 1, 0 }, new[] { locDB.isEntryLocSecRight(chosen, sec2), locDB.isEntryLocSecRight(chosen, sec),
+				locDB.isEntryLocSecRight(plain, sec), locDB.isEntryLocSecRight(plain, sec2) });
+		}
+	}
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Data;
+using System.Linq;
+using Common;
+using Xunit;
+
+namespace DataAccess.Tests
+{
+	public class UserConfigTests : DbTest
+	{
+		private readonly UserConfigDB configDB = new UserConfigDB();
+
+		private static void addOption(DataSet ds, string id, string parent, int no, string softwareIds)
+		{
+			AddRow(ds.Tables["ConfigMast"], "ConfigMastId", id, "ParentId", parent, "ConfigNo", no, "SoftwareIdList", softwareIds, "TYPE", 2, "CDT", new DateTime(2026, 1, no), "R", 0, "T", 0);
+		}
+
+		private static string[] ids(DataSet ds, string table)
+		{
+			return ds.Tables[table].Rows.Cast<DataRow>().Select(r => r[table + "Id"].ToString()).ToArray();
+		}
+
+		[Fact]
+		public void OptionsAndUserValuesAreSavedThenEditedWithTheirBackLog()
+		{
+			Settings.softwareInfo.softwareId = "#SWA";
+			string parent = NewId("#CP"), a = NewId("#CM"), b = NewId("#CM");
+			DataSet ds = new DataSet();
+			configDB.fillConfigMast(ds, parent);
+			configDB.fillUserConfigByID(ds, a);
+			addOption(ds, b, parent, 2, null);
+			addOption(ds, a, parent, 1, "#SWA,#SWB,");
+			AddRow(ds.Tables["UserConfig"], "UserConfigId", NewId("#UC"), "ConfigMastID", a, "NumValue", 12.5m, "CharValue", "Yes", "DtValue", new DateTime(2026, 4, 1), "R", 0, "T", 0);
+			AddRow(ds.Tables["UserConfig"], "UserConfigId", NewId("#UC"), "ConfigMastID", a, "AcMastID", "#AC1", "CharValue", "No", "R", 0, "T", 0);
+			Assert.True(configDB.post(ds, EntryEnum.New));
+
+			DataSet loaded = new DataSet();
+			configDB.fillConfigMast(loaded, parent);
+			Assert.Equal(new[] { a, b }, ids(loaded, "ConfigMast"));
+			DataTable values = configDB.getUserConfigByConfigMastID(a).Tables[0];
+			Assert.Equal(12.5m, values.Select("CharValue = 'Yes'")[0]["NumValue"]);
+			Assert.Equal(2, values.Rows.Count);
+
+			configDB.fillUserConfigByID(loaded, a);
+			loaded.Tables["UserConfig"].Select("CharValue = 'No'")[0]["CharValue"] = "Maybe";
+			Assert.True(configDB.post(loaded, EntryEnum.Update));
+			Assert.True(Sql.Has(configDB.getUserConfigByConfigMastID(a), "CharValue", "Maybe"));
+			DataRow log = Sql.Query("SELECT mid, uid, LocId FROM ERP_P.dbo.BackLog WHERE FactId = '" + a + "'").Rows[0];
+			Assert.Equal(new object[] { "#B39", "#U1", "#L1" }, log.ItemArray);
+		}
+
+		[Fact]
+		public void OptionsAreThoseOfThisSoftwareOrOfAll()
+		{
+			string parent = NewId("#CP"), mine = NewId("#CM"), shared = NewId("#CM"), foreign = NewId("#CM");
+			Settings.softwareInfo.softwareId = "#SWA";
+			DataSet ds = new DataSet();
+			configDB.fillConfigMast(ds, parent);
+			addOption(ds, mine, parent, 1, "#SWC,#SWA,");
+			addOption(ds, shared, parent, 2, null);
+			addOption(ds, foreign, parent, 3, "#SWB,");
+			Assert.True(configDB.post(ds, EntryEnum.New));
+
+			DataSet byParent = new DataSet(), byCondi = new DataSet(), all = new DataSet(), other = new DataSet();
+			configDB.fillConfigMast(byParent, parent);
+			configDB.fillConfigMastALL(byCondi, "ParentId = '" + parent + "'");
+			configDB.fillConfigMast(all);
+			Assert.Equal(new[] { mine, shared }, ids(byParent, "ConfigMast"));
+			Assert.Equal(new[] { mine, shared }, ids(byCondi, "ConfigMast"));
+			Assert.True(ids(all, "ConfigMast").Contains(shared) && !ids(all, "ConfigMast").Contains(foreign));
+			Settings.softwareInfo.softwareId = "#SWB";
+			configDB.fillConfigMast(other, parent);
+			Assert.Equal(new[] { shared, foreign }, ids(other, "ConfigMast"));
+		}
+
+		[Fact]
+		public void SubOptionsAreSavedInPrintOrderAndADuplicateIsRefused()
+		{
+			string cm = NewId("#CM"), first = NewId("#CS");
+			DataSet ds = new DataSet();
+			configDB.fillConfigSub(ds, cm);
+			AddRow(ds.Tables["ConfigSub"], "ConfigSubId", NewId("#CS"), "ConfigMastId", cm, "AnyValue", "Weekly", "PRINTORDER", 2, "R", 0, "T", 0);
+			AddRow(ds.Tables["ConfigSub"], "ConfigSubId", first, "ConfigMastId", cm, "AnyValue", "Daily", "PRINTORDER", 1, "R", 0, "T", 0);
+			Assert.True(configDB.postConfigSub(ds, EntryEnum.New));
+
+			DataSet loaded = new DataSet();
+			configDB.fillConfigSub(loaded, cm);
+			loaded.Tables["ConfigSub"].Rows[1]["AnyValue"] = "Monthly";
+			Assert.True(configDB.postConfigSub(loaded, EntryEnum.Update));
+			DataSet again = new DataSet();
+			configDB.fillConfigSub(again, cm);
+			Assert.Equal(new[] { "Daily", "Monthly" }, again.Tables["ConfigSub"].Rows.Cast<DataRow>().Select(r => (string)r["AnyValue"]));
+
+			DataSet dup = new DataSet();
+			configDB.fillConfigSub(dup, NewId("#CM"));
+			AddRow(dup.Tables["ConfigSub"], "ConfigSubId", first, "ConfigMastId", cm, "AnyValue", "Hourly", "PRINTORDER", 3, "R", 0, "T", 0);
+			Assert.ThrowsAny<Exception>(() => configDB.postConfigSub(dup, EntryEnum.New));
+		}
+
+		[Fact]
+		public void SmsProgressIsStampedOnTheLiveRowsTheConditionPicks()
+		{
+			string a = NewId("#SM"), b = NewId("#SM"), gone = NewId("#SM");
+			Sql.Exec("INSERT INTO SMSMast (SMSMastId, R) VALUES ('" + a + "', 0), ('" + b + "', 0), ('" + gone + "', 1)");
+			configDB.setSMSMailLastEdtTNo("T00'19", "SMSMastId IN ('" + a + "', '" + gone + "')");
+			var rows = Sql.Query("SELECT SMSMastId, InnerLTNo, InnerLEDt FROM SMSMast WHERE SMSMastId IN ('" + a + "', '" + b + "', '" + gone + "')")
+				.Rows.Cast<DataRow>().ToDictionary(r => (string)r[0]);
+			Assert.Equal("T00'19", rows[a]["InnerLTNo"]);
+			Assert.IsType<DateTime>(rows[a]["InnerLEDt"]);
+			Assert.Equal(DBNull.Value, rows[b]["InnerLTNo"]);
+			Assert.Equal(DBNull.Value, rows[gone]["InnerLTNo"]);
+			Assert.Throws<DALException>(() => configDB.setSMSMailLastEdtTNo("T1", "NoSuchColumn = 1"));
+		}
+	}
+}
