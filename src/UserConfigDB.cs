@@ -151,7 +151,7 @@ namespace DataAccess
             }
             finally
             {
-                objTram.Dispose();
+                if (objTram != null) objTram.Dispose();
             }
         }
         public void setSMSMailLastEdtTNo(string strNewTNo, string strCondi)
