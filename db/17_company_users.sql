@@ -16,7 +16,7 @@ GO
 -- A user's rights on each menu item: the item's own rights where it is for every user (AppUserID NULL) or for this user;
 -- an administrator ('#admin', or role '#ADMINROLE' as UserDB.hasAdminRole) has every right on every item.
 CREATE VIEW UserMenuPermission AS
-SELECT AppUser.AppUserId, MenuItem.MenuItemID, MenuItem.MenuName, MenuItem.ParentID, MenuItem.MenuHeadId, MenuItem.FormID,
+SELECT U.AppUserId, MenuItem.MenuItemID, MenuItem.MenuName, MenuItem.ParentID, MenuItem.MenuHeadId, MenuItem.FormID,
 	MenuItem.RightsFor, MenuItem.PrintOrder,
 	CASE WHEN Adm.AppUserID IS NULL THEN ISNULL(MenuItem.MISelect, 0) ELSE 1 END AS MISelect,
 	CASE WHEN Adm.AppUserID IS NULL THEN ISNULL(MenuItem.MIInsert, 0) ELSE 1 END AS MIInsert,
@@ -24,11 +24,11 @@ SELECT AppUser.AppUserId, MenuItem.MenuItemID, MenuItem.MenuName, MenuItem.Paren
 	CASE WHEN Adm.AppUserID IS NULL THEN ISNULL(MenuItem.MIDelete, 0) ELSE 1 END AS MIDelete,
 	CASE WHEN Adm.AppUserID IS NULL THEN ISNULL(MenuItem.MIPrint, 0) ELSE 1 END AS MIPrint,
 	CASE WHEN Adm.AppUserID IS NULL THEN ISNULL(MenuItem.MIViewAdv, 0) ELSE 1 END AS MIViewAdv
-FROM AppUser CROSS JOIN MenuItem
+FROM (SELECT AppUserId FROM AppUser WHERE R = 0 AND T = 0 UNION SELECT '#admin') U CROSS JOIN MenuItem
 	LEFT OUTER JOIN (SELECT AppUserID FROM UserRole WHERE RolemastID = '#ADMINROLE' AND R = 0 AND T = 0
-		UNION SELECT '#admin') Adm ON Adm.AppUserID = AppUser.AppUserId
-WHERE AppUser.R = 0 AND AppUser.T = 0 AND MenuItem.R = 0 AND MenuItem.T = 0
-	AND (MenuItem.AppUserID IS NULL OR MenuItem.AppUserID = AppUser.AppUserId OR Adm.AppUserID IS NOT NULL)
+		UNION SELECT '#admin') Adm ON Adm.AppUserID = U.AppUserId
+WHERE MenuItem.R = 0 AND MenuItem.T = 0
+	AND (MenuItem.AppUserID IS NULL OR MenuItem.AppUserID = U.AppUserId OR Adm.AppUserID IS NOT NULL)
 GO
 CREATE PROCEDURE GetPermissionByAppUserID @appUserID varchar(50) = NULL, @rightsfor varchar(50) = NULL, @menuItemId varchar(50) = NULL AS
 SELECT MenuItemID, MenuName, ParentID, MenuHeadId, FormID, RightsFor, MISelect, MIInsert, MIModify, MIDelete, MIPrint, MIViewAdv
