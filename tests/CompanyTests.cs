@@ -76,7 +76,7 @@ namespace DataAccess.Tests
 		[Fact]
 		public void OpeningTheYearSetsTheLocationsDatesAndAddsItsPeriodOnce()
 		{
-			string loc = LocTests.PostLoc("#BRDIV", 1);
+			string loc = LocTests.PostLoc("#BRDIV", 1, null);
 			Settings.locationInfo.locationID = loc;
 			Settings.locationInfo.yearStartDt = "01/04/2031";
 			Settings.locationInfo.yearEndDt = "31/03/2032";

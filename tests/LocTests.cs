@@ -20,6 +20,11 @@ namespace DataAccess.Tests
 			using (IDbConnection c = db.GetConnection()) return db.ExecuteDataset(c, CommandType.Text, sql).Tables[0];
 		}
 
+		internal static string[] Col(DataSet ds, string column)
+		{
+			return ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[column].ToString()).ToArray();
+		}
+
 		internal static bool Has(DataSet ds, string column, object value)
 		{
 			return ds.Tables[0].Rows.Cast<DataRow>().Any(r => r[column].Equals(value));
@@ -31,16 +36,27 @@ namespace DataAccess.Tests
 		private readonly LocDB locDB = new LocDB();
 
 		/// <summary>Posts a location or section as the location form does (year 2040-41); more = LocSec column, value pairs.</summary>
-		internal static string PostLoc(string acActId, int isLoc, params object[] more)
+		internal static string PostLoc(string acActId, int isLoc, Action<LocDS, string> extra, params object[] more)
 		{
 			LocDS ds = new LocDS();
 			string id = NewId("#LS");
 			DataRow r = AddRow(ds.Tables["LocSec"], "LocSecId", id, "Name", "N" + id, "BrPfix", id.Substring(3, 6), "AcActId", acActId,
 				"IsLoc", isLoc, "IsSec", 1 - isLoc, "YearStartDt", new DateTime(2040, 4, 1), "YearEndDt", new DateTime(2041, 3, 31));
 			for (int i = 0; i < more.Length; i += 2) r[(string)more[i]] = more[i + 1];
+			if (extra != null) extra(ds, id);
 			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", id);
 			Assert.True(new LocDB().post(ds, EntryEnum.New));
 			return id;
+		}
+
+		private static void addK(LocDS ds, string id, string lang, string name)
+		{
+			AddRow(ds.Tables["locsecK"], "LocSecKId", NewId("#LK"), "LocSecID", id, "Lang", lang, "Namek", name);
+		}
+
+		private static void addRight(LocDS ds, string id, string sec)
+		{
+			AddRow(ds.Tables["LocRight"], "LocRightId", NewId("#LR"), "LocSecID", id, "SecId", sec);
 		}
 
 		[Fact]
@@ -48,16 +64,9 @@ namespace DataAccess.Tests
 		{
 			string village = NewId("#VI");
 			Sql.Exec("INSERT INTO Village (villageId, PlaceName, DistrictName) VALUES ('" + village + "', 'Aluva', 'Ernakulam')");
-			string sec = PostLoc("#BRDIV", 0);
-			LocDS ds = new LocDS();
-			string id = NewId("#LS");
-			AddRow(ds.Tables["LocSec"], "LocSecId", id, "Name", "Aluva", "BrPfix", "AL", "IsLoc", 1, "IsSec", 0, "VillageId", village,
-				"YearStartDt", new DateTime(2040, 4, 1), "YearEndDt", new DateTime(2041, 3, 31));
-			AddRow(ds.Tables["locsecK"], "LocSecKId", NewId("#LK"), "LocSecID", id, "Lang", "MAL", "Namek", "ആലുവ");
-			AddRow(ds.Tables["LocRight"], "LocRightId", NewId("#LR"), "LocSecID", id, "SecId", id);
-			AddRow(ds.Tables["LocRight"], "LocRightId", NewId("#LR"), "LocSecID", id, "SecId", sec);
-			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", id);
-			Assert.True(locDB.post(ds, EntryEnum.New));
+			string sec = PostLoc("#BRDIV", 0, null);
+			string id = PostLoc("#BRDIV", 1, (ds, me) => { addK(ds, me, "MAL", "ആലുവ"); addRight(ds, me, me); addRight(ds, me, sec); },
+				"Name", "Aluva", "BrPfix", "AL", "VillageId", village);
 
 			LocDS loaded = new LocDS();
 			locDB.fillByID(loaded, id);
@@ -83,7 +92,7 @@ namespace DataAccess.Tests
 		[Fact]
 		public void ASecondLocationOfTheSameYearAddsNoPeriodAndADuplicateIdIsRefused()
 		{
-			string id = PostLoc("#BRDIV", 1);
+			string id = PostLoc("#BRDIV", 1, null);
 			Assert.Single(Sql.Query("SELECT * FROM FinPeriod WHERE FinPeriodId LIKE '#F40%'").Rows);
 			LocDS ds = new LocDS();
 			AddRow(ds.Tables["LocSec"], "LocSecId", id, "Name", "again", "YearStartDt", new DateTime(2040, 4, 1), "YearEndDt", new DateTime(2041, 3, 31));
@@ -95,8 +104,8 @@ namespace DataAccess.Tests
 		[Fact]
 		public void LocationAttributesAndDatesAreRead()
 		{
-			string ho = PostLoc("#HOAC", 1, "MailName", "Head Office", "BookBeginDT", new DateTime(2020, 4, 1), "DayBeginDt", new DateTime(2040, 5, 2));
-			string br = PostLoc("#BRDIV", 1);
+			string ho = PostLoc("#HOAC", 1, null, "MailName", "Head Office", "BookBeginDT", new DateTime(2020, 4, 1), "DayBeginDt", new DateTime(2040, 5, 2));
+			string br = PostLoc("#BRDIV", 1, null);
 			Sql.Exec("INSERT INTO LocAcBegin (LocAcBeginId, AcMastID, Dt, LocSecID) VALUES ('" + NewId("#AB") + "', '#AC1', '15/06/2040', '" + br + "')");
 
 			Assert.Equal(ho.Substring(3, 6), locDB.getBrPfix(ho));
@@ -121,17 +130,9 @@ namespace DataAccess.Tests
 			Sql.Exec("INSERT INTO zonal (zonalId, name, type) VALUES ('" + zone + "', 'North', 2)");
 			Sql.Exec("INSERT INTO region (regionId, name, type) VALUES ('" + region + "', 'Kerala', 2)");
 			Sql.Exec("INSERT INTO locKind (locKindId, Name, type) VALUES ('" + kind + "', 'Depot', 2)");
-			string ho = PostLoc("#HOAC", 1);
-			string sec = PostLoc("#BRDIV", 0, "LocKindid", kind, "ZonalId", zone, "RegionId", region);
-			LocDS ds = new LocDS();
-			string br = NewId("#LS");
-			AddRow(ds.Tables["LocSec"], "LocSecId", br, "Name", "Branch", "BrPfix", br.Substring(3, 6), "AcActId", "#BRDIV", "IsLoc", 1, "IsSec", 0,
-				"YearStartDt", new DateTime(2040, 4, 1), "YearEndDt", new DateTime(2041, 3, 31));
-			AddRow(ds.Tables["locsecK"], "LocSecKId", NewId("#LK"), "LocSecID", br, "Lang", "ENG", "Namek", "Branch K");
-			AddRow(ds.Tables["LocRight"], "LocRightId", NewId("#LR"), "LocSecID", br, "SecId", sec);
-			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"));
-			locDB.post(ds, EntryEnum.New);
-
+			string ho = PostLoc("#HOAC", 1, null);
+			string sec = PostLoc("#BRDIV", 0, null, "LocKindid", kind, "ZonalId", zone, "RegionId", region);
+			string br = PostLoc("#BRDIV", 1, (ds, me) => { addK(ds, me, "ENG", "Branch K"); addRight(ds, me, sec); }, "Name", "Branch");
 			string brName = br.Substring(3, 6) + "-Branch";
 			Assert.True(Sql.Has(locDB.getLocations(), "LocSecId", br) && !Sql.Has(locDB.getLocations(), "LocSecId", sec));
 			Assert.True(Sql.Has(locDB.getSections(), "LocSecId", sec) && !Sql.Has(locDB.getSections(), "LocSecId", br));
@@ -150,12 +151,12 @@ namespace DataAccess.Tests
 		[Fact]
 		public void AUsersLocationRightsComeFromTheUserOrFromTheHomeLocation()
 		{
-			string ho = PostLoc("#HOAC", 1), sec = PostLoc("#BRDIV", 0), sec2 = PostLoc("#BRDIV", 0);
+			string ho = PostLoc("#HOAC", 1, null), sec = PostLoc("#BRDIV", 0, null), sec2 = PostLoc("#BRDIV", 0, null);
 			LocDS ds = new LocDS();
 			locDB.fillByID(ds, ho);
-			AddRow(ds.Tables["LocRight"], "LocRightId", NewId("#LR"), "LocSecID", ho, "SecId", sec);
+			addRight(ds, ho, sec);
 			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"));
-			locDB.post(ds, EntryEnum.Update);
+			Assert.True(locDB.post(ds, EntryEnum.Update));
 			string chosen = UserTests.PostUser(NewId("u"), 1, 1, new[] { ho, sec2 }, new[] { sec2 });
 			string plain = UserTests.PostUser(NewId("u"), 0, 0, new string[0], new string[0]);
 			Settings.userInfo.homeLocId = ho;
@@ -164,12 +165,12 @@ namespace DataAccess.Tests
 			Assert.True(Sql.Has(locDB.getLocSecRight("LocSecID = '" + ho + "'"), "SecId", sec));
 			Assert.False(Sql.Has(locDB.getLocSecRight("LocSecID = '" + ho + "'"), "SecId", sec2));
 			Assert.True(Sql.Has(locDB.getLocSecView("LocSecID = '" + ho + "'"), "SecId", sec2));
-			Assert.Equal(new[] { sec }, locDB.getEntrySectionsByUserID(plain).Tables[0].Rows.Cast<DataRow>().Select(r => r[0]));
+			Assert.Equal(new[] { sec }, Sql.Col(locDB.getEntrySectionsByUserID(plain), "EntrySecID"));
 			Assert.Empty(locDB.getEntryLocationsByUserID(plain).Tables[0].Rows);
 			Assert.True(Sql.Has(locDB.getViewSectionsByUserID(plain), "ViewSecID", sec2) && Sql.Has(locDB.getViewLocationsByUserID(plain), "ViewLocID", ho));
-			Assert.Equal(new[] { ho }, locDB.getEntryLocationsByUserID(chosen).Tables[0].Rows.Cast<DataRow>().Select(r => r[0]));
-			Assert.Equal(new[] { sec2 }, locDB.getEntrySectionsByUserID(chosen).Tables[0].Rows.Cast<DataRow>().Select(r => r[0]));
-			Assert.Equal(new[] { sec2 }, locDB.getViewSectionsByUserID(chosen).Tables[0].Rows.Cast<DataRow>().Select(r => r[0]));
+			Assert.Equal(new[] { ho }, Sql.Col(locDB.getEntryLocationsByUserID(chosen), "EntryLocID"));
+			Assert.Equal(new[] { sec2 }, Sql.Col(locDB.getEntrySectionsByUserID(chosen), "EntrySecID"));
+			Assert.Equal(new[] { sec2 }, Sql.Col(locDB.getViewSectionsByUserID(chosen), "ViewSecID"));
 			Assert.Empty(locDB.getViewLocationsByUserID(chosen).Tables[0].Rows);
 			Assert.Equal(new[] { 1, 0, 1, 0 }, new[] { locDB.isEntryLocSecRight(chosen, sec2), locDB.isEntryLocSecRight(chosen, sec),
 				locDB.isEntryLocSecRight(plain, sec), locDB.isEntryLocSecRight(plain, sec2) });

@@ -15,11 +15,6 @@ namespace DataAccess.Tests
 			AddRow(ds.Tables["ConfigMast"], "ConfigMastId", id, "ParentId", parent, "ConfigNo", no, "SoftwareIdList", softwareIds, "TYPE", 2, "CDT", new DateTime(2026, 1, no), "R", 0, "T", 0);
 		}
 
-		private static string[] ids(DataSet ds, string table)
-		{
-			return ds.Tables[table].Rows.Cast<DataRow>().Select(r => r[table + "Id"].ToString()).ToArray();
-		}
-
 		[Fact]
 		public void OptionsAndUserValuesAreSavedThenEditedWithTheirBackLog()
 		{
@@ -36,7 +31,7 @@ namespace DataAccess.Tests
 
 			DataSet loaded = new DataSet();
 			configDB.fillConfigMast(loaded, parent);
-			Assert.Equal(new[] { a, b }, ids(loaded, "ConfigMast"));
+			Assert.Equal(new[] { a, b }, Sql.Col(loaded, "ConfigMastId"));
 			DataTable values = configDB.getUserConfigByConfigMastID(a).Tables[0];
 			Assert.Equal(12.5m, values.Select("CharValue = 'Yes'")[0]["NumValue"]);
 			Assert.Equal(2, values.Rows.Count);
@@ -65,12 +60,12 @@ namespace DataAccess.Tests
 			configDB.fillConfigMast(byParent, parent);
 			configDB.fillConfigMastALL(byCondi, "ParentId = '" + parent + "'");
 			configDB.fillConfigMast(all);
-			Assert.Equal(new[] { mine, shared }, ids(byParent, "ConfigMast"));
-			Assert.Equal(new[] { mine, shared }, ids(byCondi, "ConfigMast"));
-			Assert.True(ids(all, "ConfigMast").Contains(shared) && !ids(all, "ConfigMast").Contains(foreign));
+			Assert.Equal(new[] { mine, shared }, Sql.Col(byParent, "ConfigMastId"));
+			Assert.Equal(new[] { mine, shared }, Sql.Col(byCondi, "ConfigMastId"));
+			Assert.True(Sql.Has(all, "ConfigMastId", shared) && !Sql.Has(all, "ConfigMastId", foreign));
 			Settings.softwareInfo.softwareId = "#SWB";
 			configDB.fillConfigMast(other, parent);
-			Assert.Equal(new[] { shared, foreign }, ids(other, "ConfigMast"));
+			Assert.Equal(new[] { shared, foreign }, Sql.Col(other, "ConfigMastId"));
 		}
 
 		[Fact]
@@ -89,7 +84,7 @@ namespace DataAccess.Tests
 			Assert.True(configDB.postConfigSub(loaded, EntryEnum.Update));
 			DataSet again = new DataSet();
 			configDB.fillConfigSub(again, cm);
-			Assert.Equal(new[] { "Daily", "Monthly" }, again.Tables["ConfigSub"].Rows.Cast<DataRow>().Select(r => (string)r["AnyValue"]));
+			Assert.Equal(new[] { "Daily", "Monthly" }, Sql.Col(again, "AnyValue"));
 
 			DataSet dup = new DataSet();
 			configDB.fillConfigSub(dup, NewId("#CM"));

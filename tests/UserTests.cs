@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Linq;
 using Common;
 using Xunit;
 
@@ -125,12 +124,14 @@ namespace DataAccess.Tests
 			Assert.Equal("Retail", userDB.getPermission(menu, ac, all).Tables[0].Rows[0]["Name"]);
 			Assert.Empty(userDB.getPermission(menu + "b", ac).Tables[0].Rows);
 			Assert.Null(userDB.getPermission(menu, "", null));
-			Assert.Equal(new[] { menu + "a", menu + "b" }, userDB.getSubPermission(menu).Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["MenuItemID"]));
-			Assert.Equal(new[] { menu, menu + "a", menu + "b" }, userDB.getSubPremissionByMenuHeadId(head).Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["MenuItemID"]));
+			Assert.Equal(new[] { menu + "a", menu + "b" }, Sql.Col(userDB.getSubPermission(menu), "MenuItemID"));
+			Assert.Equal(new[] { menu, menu + "a", menu + "b" }, Sql.Col(userDB.getSubPremissionByMenuHeadId(head), "MenuItemID"));
 
 			Settings.userInfo.userId = admin;
 			Assert.Equal(1, userDB.getPermission(menu).Tables[0].Rows[0]["MIInsert"]);
 			Assert.Single(userDB.getPermission(menu + "b").Tables[0].Rows);
+			Settings.userInfo.userId = "#admin";
+			Assert.Equal(1, userDB.getPermission(menu + "b").Tables[0].Rows[0]["MIDelete"]);
 		}
 
 		[Fact]
