@@ -91,6 +91,8 @@ CREATE TABLE addresstemple (
 	AddressTempleId varchar(50) NOT NULL PRIMARY KEY,
 	PartyMastId varchar(50),
 	PlaceMastId varchar(50),
+	EDT datetime,
+	TNo varchar(50),
 	R int NOT NULL DEFAULT 0,
 	T int NOT NULL DEFAULT 0
 )
@@ -341,6 +343,7 @@ CREATE TABLE DataForHo (
 GO
 CREATE TABLE DocTrType (
 	DocTrTypeID varchar(50) NOT NULL PRIMARY KEY,
+	DocEntityId varchar(50),
 	Name varchar(100),
 	NomastId varchar(50),
 	Pfix varchar(50),
@@ -699,6 +702,7 @@ CREATE TABLE ItMast (
 	pAcmastid varchar(50),
 	pipeDimId varchar(50),
 	pipegaugeid varchar(50),
+	pipekg decimal(18,3),
 	pipemtr decimal(18,3),
 	pipeProductId varchar(50),
 	pipesizeid varchar(50),
@@ -1021,6 +1025,7 @@ GO
 CREATE TABLE nomaskDet (
 	NoMaskDetId varchar(50) NOT NULL PRIMARY KEY,
 	NomaskID varchar(50),
+	NoMastId varchar(50),
 	EDT datetime,
 	TNo varchar(50),
 	R int NOT NULL DEFAULT 0,
@@ -1130,7 +1135,10 @@ CREATE TABLE PartyMastTemple (
 GO
 CREATE TABLE PinMast (
 	PinMastId varchar(50) NOT NULL PRIMARY KEY,
+	PinCode varchar(10),
 	Post varchar(100),
+	PostK nvarchar(200),
+	DistrictId varchar(50),
 	EDT datetime,
 	TNo varchar(50),
 	R int NOT NULL DEFAULT 0,
@@ -1337,6 +1345,11 @@ CREATE TABLE PrdSlabTrDet (
 	Name varchar(100),
 	PrdSlabTrId varchar(50),
 	PrintOrder int,
+	PrdSlSubType varchar(50),
+	FDt datetime,
+	TDt datetime,
+	FLimit decimal(18,3),
+	TLimit decimal(18,3),
 	EDT datetime,
 	TNo varchar(50),
 	R int NOT NULL DEFAULT 0,
@@ -1474,8 +1487,11 @@ CREATE TABLE RepAcLink (
 GO
 CREATE TABLE RepAcLinkDet (
 	RepAcLinkDetID varchar(50) NOT NULL PRIMARY KEY,
+	RepAcLinkID varchar(50),
 	AcHeadID varchar(50),
 	AcMastID varchar(50),
+	EDT datetime,
+	TNo varchar(50),
 	R int NOT NULL DEFAULT 0,
 	T int NOT NULL DEFAULT 0
 )
