@@ -702,6 +702,7 @@ CREATE TABLE ItMast (
 	pAcmastid varchar(50),
 	pipeDimId varchar(50),
 	pipegaugeid varchar(50),
+	pipekg decimal(18,3),
 	pipemtr decimal(18,3),
 	pipeProductId varchar(50),
 	pipesizeid varchar(50),
@@ -882,6 +883,8 @@ CREATE TABLE LocSec (
 	VillageId varchar(50),
 	YearEndDt datetime,
 	YearStartDt datetime,
+	ZonalId varchar(50),
+	RegionId varchar(50),
 	EDT datetime,
 	R int NOT NULL DEFAULT 0,
 	T int NOT NULL DEFAULT 0
@@ -1100,7 +1103,9 @@ CREATE TABLE OrdtrackMast (
 	acmastid varchar(50),
 	AcSubId varchar(50),
 	ItBatchMastId varchar(50),
+	ItmastId varchar(50),
 	PartyBillNo varchar(50),
+	Qty decimal(18,3),
 	TrackNo varchar(50),
 	UnitId varchar(50),
 	OrderMastId varchar(50),
@@ -1342,6 +1347,11 @@ CREATE TABLE PrdSlabTrDet (
 	Name varchar(100),
 	PrdSlabTrId varchar(50),
 	PrintOrder int,
+	PrdSlSubType varchar(50),
+	FDt datetime,
+	TDt datetime,
+	FLimit decimal(18,3),
+	TLimit decimal(18,3),
 	EDT datetime,
 	TNo varchar(50),
 	R int NOT NULL DEFAULT 0,
@@ -1479,8 +1489,11 @@ CREATE TABLE RepAcLink (
 GO
 CREATE TABLE RepAcLinkDet (
 	RepAcLinkDetID varchar(50) NOT NULL PRIMARY KEY,
+	RepAcLinkID varchar(50),
 	AcHeadID varchar(50),
 	AcMastID varchar(50),
+	EDT datetime,
+	TNo varchar(50),
 	R int NOT NULL DEFAULT 0,
 	T int NOT NULL DEFAULT 0
 )
@@ -1651,6 +1664,16 @@ CREATE TABLE UserConfig (
 GO
 CREATE TABLE UserLS (
 	UserLSId varchar(50) NOT NULL PRIMARY KEY,
+	AppUserID varchar(50),
+	LocSecID varchar(50),
+	EDT datetime,
+	TNo varchar(50),
+	R int NOT NULL DEFAULT 0,
+	T int NOT NULL DEFAULT 0
+)
+GO
+CREATE TABLE UserLSView (
+	UserLSViewId varchar(50) NOT NULL PRIMARY KEY,
 	AppUserID varchar(50),
 	LocSecID varchar(50),
 	EDT datetime,
