@@ -14,9 +14,9 @@ namespace DataAccess.Tests
 
 		public BillTests()
 		{
-			Sql("INSERT INTO Account (AcMastId, Account, Accountk, Pfix, linksub) VALUES ('{0}', 'Sales {0}', 'Sales', 'SL', 1)", acc);
-			Sql("INSERT INTO AcMast (AcMastId, Account, Name, Type, pfix) VALUES ('{0}', 'S{0}', 'Sales', 1, 'SL')", acc);
-			Sql("INSERT INTO NoMast (NoMastId, Abrv) VALUES ('{0}', 'SI'); INSERT INTO Allmast (AllMastId, Name, Pname, type) VALUES ('{1}', 'Cash sale', 'CS', 2), ('#VT{0}', 'Sales', 'GS', 1)", noMast, vcSub);
+			Exec("INSERT INTO Account (AcMastId, Account, Accountk, Pfix, linksub) VALUES ('{0}', 'Sales {0}', 'Sales', 'SL', 1)", acc);
+			Exec("INSERT INTO AcMast (AcMastId, Account, Name, Type, pfix) VALUES ('{0}', 'S{0}', 'Sales', 1, 'SL')", acc);
+			Exec("INSERT INTO NoMast (NoMastId, Abrv) VALUES ('{0}', 'SI'); INSERT INTO Allmast (AllMastId, Name, Pname, type) VALUES ('{1}', 'Cash sale', 'CS', 2), ('#VT{0}', 'Sales', 'GS', 1)", noMast, vcSub);
 		}
 
 		/// <summary>The outer caller's part: TNo (where it owns it), prepare, transaction, commit.</summary>
@@ -98,9 +98,9 @@ namespace DataAccess.Tests
 		public void TradeBillLinksToOrdersGoodsAndReferences()
 		{
 			string id = postBill(), order = NewId("#OM");
-			Sql("INSERT INTO OrderMast (OrderMastId, BillNo, PartyBillNo) VALUES ('{0}', 'O-1', 'PO-1'); INSERT INTO BillOrder (BillOrderId, BillmastId, OrderMastId) VALUES ('{0}', '{1}', '{0}')", order, id);
-			Sql("INSERT INTO BillGoods (BillGoodsId, BillmastId, GoodsMastId) VALUES ('{0}', '{0}', '{0}g'); INSERT INTO GoodsAdd (GoodsAddId, GoodsMastId, PartyBillNo) VALUES ('{0}', '{0}g', 'DN-4')", id);
-			Sql("INSERT INTO ItRefDet (itRefDetId, ItRefMastId, EntryRefId) VALUES ('{0}x', '{0}i', '{0}i'), ('{0}y', '{0}i', '{0}i')", id);
+			Exec("INSERT INTO OrderMast (OrderMastId, BillNo, PartyBillNo) VALUES ('{0}', 'O-1', 'PO-1'); INSERT INTO BillOrder (BillOrderId, BillmastId, OrderMastId) VALUES ('{0}', '{1}', '{0}')", order, id);
+			Exec("INSERT INTO BillGoods (BillGoodsId, BillmastId, GoodsMastId) VALUES ('{0}', '{0}', '{0}g'); INSERT INTO GoodsAdd (GoodsAddId, GoodsMastId, PartyBillNo) VALUES ('{0}', '{0}g', 'DN-4')", id);
+			Exec("INSERT INTO ItRefDet (itRefDetId, ItRefMastId, EntryRefId) VALUES ('{0}x', '{0}i', '{0}i'), ('{0}y', '{0}i', '{0}i')", id);
 			Assert.Equal("PO-1", Rows(tradeDB.getBillOrderNoByBillmastID(id)).Single()["PartyBillNo"]);
 			DataRow goods = Rows(tradeDB.getBillGRNDNNoByBillmastID(id)).Single();
 			Assert.Equal(new object[] { pfx + "1/A", "DN-4" }, new[] { goods["BillNo"], goods["PartyBillNo"] });
@@ -135,7 +135,7 @@ namespace DataAccess.Tests
 			DataRow[] list = Rows(db.getByCondi("Billmast.NoMastId = '" + noMast + "'", 0));
 			Assert.Equal(new[] { pfx + "1/A", "M8" }, list.Select(r => r["BillNo"].ToString()).OrderBy(n => n));
 
-			Sql("INSERT INTO OrdtrackDet (OrdtrackDetId, BilldetId, Qty) VALUES ('{0}k', '{0}1', 2)", id);
+			Exec("INSERT INTO OrdtrackDet (OrdtrackDetId, BilldetId, Qty) VALUES ('{0}k', '{0}1', 2)", id);
 			TradeDS edit = new TradeDS();
 			tradeDB.fillByID(edit, id);
 			edit.Tables["Billmast"].Rows[0]["TotDr"] = 70m;
@@ -187,7 +187,7 @@ namespace DataAccess.Tests
 		public void VoucherListsShowItsEntries()
 		{
 			string id = postVoucher(), no = pfx + "1/A";
-			Sql("INSERT INTO NoticeTrMast (NoticeTrMastId, BillmastId, NoticeActId) VALUES ('{0}', '{0}', '#NA1')", id);
+			Exec("INSERT INTO NoticeTrMast (NoticeTrMastId, BillmastId, NoticeActId) VALUES ('{0}', '{0}', '#NA1')", id);
 			DataRow row = Rows(voucherDB.getByCondi("Billmast.BillmastId = '" + id + "'")).Single();
 			Assert.Equal(new object[] { no, DateTime.Today }, new[] { row["BillNo"], row["DayBeginDt"] });
 			Assert.Equal(5, Rows(voucherDB.getentityproperty(id))[0]["VoFormType"]);
@@ -217,7 +217,7 @@ namespace DataAccess.Tests
 		public void VoucherStatisticsAndPrintData()
 		{
 			string id = postVoucher(), cond = "Billmast.BillmastId = '" + id + "'";
-			Sql("INSERT INTO AcSub (AcMastId, Account, Name) VALUES ('{0}', 'P{0}', 'Party'); INSERT INTO AcSubK (AcSubKId, AcmastId, Lang, NameK) VALUES ('{0}', '{0}', 'ENG', 'Partie')", party);
+			Exec("INSERT INTO AcSub (AcMastId, Account, Name) VALUES ('{0}', 'P{0}', 'Party'); INSERT INTO AcSubK (AcSubKId, AcmastId, Lang, NameK) VALUES ('{0}', '{0}', 'ENG', 'Partie')", party);
 			Assert.Equal(1, voucherDB.getTotExceptionalTrans(cond, "Billmast.Dt <= GETDATE()"));
 			Assert.Equal(2, voucherDB.getNumberOfAcTransactions("BillMastId = '" + id + "'"));
 			Assert.Equal(DateTime.Today, DateTime.Parse(voucherDB.getLastVoucherTranDt()).Date);

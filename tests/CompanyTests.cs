@@ -25,14 +25,14 @@ namespace DataAccess.Tests
 			CompanyDS ds = new CompanyDS();
 			AddRow(ds.Tables["Company"], "CompanyId", id, "CompanyName", "Branch Co", "ActivePhid", "#L1", "EditLockDt", new DateTime(2026, 3, 31));
 			Assert.True(companyDB.post(ds, EntryEnum.New));
-			Assert.Contains(companyDB.getCompanyInfo().Tables[0].Rows.Cast<DataRow>(), r => (string)r["CompanyId"] == id);
+			Assert.Contains(Rows(companyDB.getCompanyInfo()), r => (string)r["CompanyId"] == id);
 			Assert.Equal(new DateTime(2026, 3, 31), companyDB.getCompanyListByCondi(cond).Tables[0].Rows[0]["EditLockDt"]);
 
 			CompanyDS loaded = load(id);
 			loaded.Tables["Company"].Rows[0]["CompanyName"] = "Branch Company";
 			Assert.True(companyDB.post(loaded, EntryEnum.Update));
 			Assert.Equal("Branch Company", load(id).Tables["Company"].Rows[0]["CompanyName"]);
-			Assert.Single(Sql.Query("SELECT * FROM ERP_P.dbo.BackLog WHERE FactId = '" + id + "'").Rows);
+			Assert.Single(Query("SELECT * FROM ERP_P.dbo.BackLog WHERE FactId = '" + id + "'").Rows);
 
 			loaded = load(id);
 			loaded.Tables["Company"].Rows[0]["R"] = 1;
@@ -85,7 +85,7 @@ namespace DataAccess.Tests
 			LocDB locDB = new LocDB();
 			Assert.Equal(new DateTime(2031, 4, 1).ToString(), locDB.getYearStartDate(loc));
 			Assert.Equal(new DateTime(2032, 3, 31).ToString(), locDB.getYearEndDate(loc));
-			DataTable period = Sql.Query("SELECT LocId, YearStartDt FROM FinPeriod WHERE FinPeriodId = '#F3132'");
+			DataTable period = Query("SELECT LocId, YearStartDt FROM FinPeriod WHERE FinPeriodId = '#F3132'");
 			Assert.Equal(new object[] { loc, new DateTime(2031, 4, 1) }, period.Rows.Cast<DataRow>().Single().ItemArray);
 		}
 
@@ -94,7 +94,7 @@ namespace DataAccess.Tests
 		{
 			string sw = NewId("#S'W");
 			companyDB.updateSoftwareID(sw);
-			Assert.All(companyDB.getCompanyInfo().Tables[0].Rows.Cast<DataRow>(), r => Assert.Equal(sw, r["softwareid"]));
+			Assert.All(Rows(companyDB.getCompanyInfo()), r => Assert.Equal(sw, r["softwareid"]));
 		}
 	}
 }

@@ -14,20 +14,10 @@ namespace DataAccess.Tests
 
 		protected DocTest()
 		{
-			Sql("INSERT INTO LocSec (LocSecId, BrPfix) VALUES ('{0}', '{3}'), ('{1}', '/A'), ('{2}', '/B')", loc, sec, sec2, pfx);
-			Sql("INSERT INTO ItMast (ItMastID, ItName, CitCode, Type, UnitId) VALUES ('{0}', 'Nut {0}', 'C{0}', 2, '{1}')", item, unit);
-			Sql("INSERT INTO Unit (UnitId, UnitName) VALUES ('{0}', 'Box'); INSERT INTO ItSub (ItSubId, BatchNo, ItMastID) VALUES ('{1}', 'B-{1}', '{2}')", unit, batch, item);
-			Sql("INSERT INTO AcMast (AcMastId, Account, Name, Type, BillToBill, pfix, pzero, vcno, sfix) VALUES ('{0}', 'P{0}', 'Party {0}', 2, 1, 'SB', '0', 12, '')", party);
-		}
-
-		protected static void Sql(string sql, params object[] args)
-		{
-			new DALHelper().excuteAnyNonQuerySqlCommandString(string.Format(sql, args));
-		}
-
-		protected static DataRow[] Rows(DataSet ds)
-		{
-			return ds.Tables[0].Rows.Cast<DataRow>().ToArray();
+			Exec("INSERT INTO LocSec (LocSecId, BrPfix) VALUES ('{0}', '{3}'), ('{1}', '/A'), ('{2}', '/B')", loc, sec, sec2, pfx);
+			Exec("INSERT INTO ItMast (ItMastID, ItName, CitCode, Type, UnitId) VALUES ('{0}', 'Nut {0}', 'C{0}', 2, '{1}')", item, unit);
+			Exec("INSERT INTO Unit (UnitId, UnitName) VALUES ('{0}', 'Box'); INSERT INTO ItSub (ItSubId, BatchNo, ItMastID) VALUES ('{1}', 'B-{1}', '{2}')", unit, batch, item);
+			Exec("INSERT INTO AcMast (AcMastId, Account, Name, Type, BillToBill, pfix, pzero, vcno, sfix) VALUES ('{0}', 'P{0}', 'Party {0}', 2, 1, 'SB', '0', 12, '')", party);
 		}
 
 		/// <summary>A document as its form fills it: master, two lines (when det is given) and the LogMast row.</summary>
@@ -161,7 +151,7 @@ namespace DataAccess.Tests
 		public void OrderListsAndTrackCounts()
 		{
 			string id = Id(postOrder("", 10m, 5m));
-			Sql("INSERT INTO OrdtrackDet (OrdtrackDetId, ordTrackMastId, Qty) VALUES ('{0}a', '{0}t0', 4), ('{0}b', '{0}t1', 1)", id);
+			Exec("INSERT INTO OrdtrackDet (OrdtrackDetId, ordTrackMastId, Qty) VALUES ('{0}a', '{0}t0', 4), ('{0}b', '{0}t1', 1)", id);
 			Assert.Equal(pfx + "1/A", Rows(orderDB.getByCondi("OrderMast.OrderMastId = '" + id + "'", 0)).Single()["BillNo"]);
 			Assert.Equal("#PT", Rows(orderDB.getentityproperty(id))[0]["PrdTypeId"]);
 			Assert.Equal(id, orderDB.getByBillNo(pfx + "1/A"));
@@ -175,7 +165,7 @@ namespace DataAccess.Tests
 		public void PendingOrdersLeaveOutWhatIsBilledAndFollowSubAccounts()
 		{
 			string sub = NewId("#SA"), id = Id(postOrder(sub, 10m, 5m)), vc = "#VT" + noMast;
-			Sql("INSERT INTO OrdtrackDet (OrdtrackDetId, ordTrackMastId, Qty, R) VALUES ('{0}a', '{0}t0', 10, 0), ('{0}b', '{0}t1', 2, 0), ('{0}c', '{0}t1', 3, 1)", id);
+			Exec("INSERT INTO OrdtrackDet (OrdtrackDetId, ordTrackMastId, Qty, R) VALUES ('{0}a', '{0}t0', 10, 0), ('{0}b', '{0}t1', 2, 0), ('{0}c', '{0}t1', 3, 1)", id);
 			OrderTrackDB db = new OrderTrackDB();
 			Assert.Equal(id, Rows(db.getOrdNoPendingList(vc, party, "")).Single()["OrderMastId"]);
 			DataRow line = Rows(db.getOrdPendingList(vc, id, party, "", item)).Single();
@@ -185,7 +175,7 @@ namespace DataAccess.Tests
 			Assert.Equal(pfx + "1/A", Rows(db.getOrdTrackNo(vc, party, "", item, id)).Single()["trackno"]);
 			Assert.Equal(2, Rows(db.getByCondi("PendingOrdListView.OrderMastId = '" + id + "'")).Length);
 
-			Sql("INSERT INTO AcSub (AcMastId, AcParentId, Name) VALUES ('{0}', '{1}', 'Branch')", sub, party);
+			Exec("INSERT INTO AcSub (AcMastId, AcParentId, Name) VALUES ('{0}', '{1}', 'Branch')", sub, party);
 			Assert.Empty(Rows(db.getOrdNoPendingList(vc, party, "")));
 			Assert.Single(Rows(db.getOrdNoPendingList(vc, party, sub)));
 		}
@@ -194,7 +184,7 @@ namespace DataAccess.Tests
 		public void OrderTrackLookupsByBillLine()
 		{
 			string id = Id(postOrder("", 8m)), bill = NewId("#BM");
-			Sql("INSERT INTO OrdtrackDet (OrdtrackDetId, ordTrackMastId, BilldetId, BillMastId, Qty) VALUES ('{0}a', '{0}t0', '{1}d', '{1}', 6)", id, bill);
+			Exec("INSERT INTO OrdtrackDet (OrdtrackDetId, ordTrackMastId, BilldetId, BillMastId, Qty) VALUES ('{0}a', '{0}t0', '{1}d', '{1}', 6)", id, bill);
 			OrderTrackDB db = new OrderTrackDB();
 			Assert.Equal(pfx + "1/A", Rows(db.getOrdTrackNoByBillDetId(bill + "d")).Single()["TrackNo"]);
 			Assert.Equal(6m, Rows(db.getByBillMastID(bill)).Single()["Qty"]);

@@ -6,32 +6,13 @@ using Xunit;
 
 namespace DataAccess.Tests
 {
-	/// <summary>A DbTest that also enters reference rows, as their own masters' forms would.</summary>
+	/// <summary>A DbTest that also reads a column by key ids.</summary>
 	public abstract class ItemsDbTest : DbTest
 	{
-		/// <summary>Saves one row of a table through the project's save pipeline.</summary>
-		protected static void Seed(string table, params object[] namesAndValues)
-		{
-			DataBase db = new DataBase();
-			DataSet ds = new DataSet();
-			using (IDbConnection conn = db.GetConnection())
-			{
-				db.FillDataset(conn, CommandType.Text, "SELECT * FROM " + table + " WHERE 1 = 0", ds, table);
-				foreach (DataColumn c in ds.Tables[0].Columns)
-					if (string.Equals(c.ColumnName, "R", StringComparison.OrdinalIgnoreCase) || string.Equals(c.ColumnName, "T", StringComparison.OrdinalIgnoreCase))
-						c.DefaultValue = 0;
-				AddRow(ds.Tables[0], namesAndValues);
-				db.prepareDsForUpdationWithoutEDT(ds);
-				IDbTransaction tran = conn.BeginTransaction();
-				db.UpdateDataset(ds, EntryEnum.New, tran);
-				tran.Commit();
-			}
-		}
-
 		/// <summary>The values of a column in the rows whose key column holds one of the ids, in row order.</summary>
 		protected static string[] Col(DataSet ds, string keyColumn, string column, params string[] ids)
 		{
-			return ds.Tables[0].Rows.Cast<DataRow>().Where(r => ids.Contains(r[keyColumn].ToString())).Select(r => r[column].ToString()).ToArray();
+			return Rows(ds).Where(r => ids.Contains(r[keyColumn].ToString())).Select(r => r[column].ToString()).ToArray();
 		}
 	}
 
@@ -42,7 +23,7 @@ namespace DataAccess.Tests
 		private string element(string name, int ord, string type)
 		{
 			string id = NewId("#EL");
-			Seed("Element", "ElementID", id, "ElementName", name, "ElementOrd", ord, "ElementType", type);
+			Insert("Element", "ElementID", id, "ElementName", name, "ElementOrd", ord, "ElementType", type);
 			return id;
 		}
 
@@ -76,10 +57,10 @@ namespace DataAccess.Tests
 		{
 			string low = element(NewId("Packing"), 3, "+"), high = element(NewId("Octroi"), 7, "-");
 			string ac = NewId("#AC"), vo = NewId("#VO");
-			Seed("ElementAc", "elementAcId", NewId("#EA"), "ElementID", low, "AcMastID", ac, "VoAcmastID", vo);
+			Insert("ElementAc", "elementAcId", NewId("#EA"), "ElementID", low, "AcMastID", ac, "VoAcmastID", vo);
 			string inList = "ElementID IN ('" + low + "', '" + high + "')";
 
-			Assert.Equal(new[] { high, low }, elementDB.getElementList(inList).Tables[0].Rows.Cast<DataRow>().Select(r => r["ElementID"].ToString()));
+			Assert.Equal(new[] { high, low }, Col(elementDB.getElementList(inList), "ElementID"));
 			DataTable acList = elementDB.getAcElementList(ac, null, inList).Tables[0];
 			Assert.Equal(new[] { 1, 0 }, acList.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["IsExclude"])));
 			Assert.Single(elementDB.getAcElementList(ac, low, inList).Tables[0].Rows);
@@ -96,12 +77,12 @@ namespace DataAccess.Tests
 			string el = element(NewId("Cartage"), 1, "+");
 			string act = NewId("#AA"), super = NewId("#SU");
 			string own = NewId("#AC"), byAct = NewId("#AC"), bySuper = NewId("#AC");
-			Seed("AcSub", "AcMastId", own, "AcActID", act, "AcSuperID", super, "Name", "Own");
-			Seed("AcSub", "AcMastId", byAct, "AcActID", act, "AcSuperID", super, "Name", "Act");
-			Seed("AcSub", "AcMastId", bySuper, "AcActID", NewId("#AA"), "AcSuperID", super, "Name", "Super");
-			Seed("ElementAc", "elementAcId", NewId("#EA"), "ElementID", el, "AcMastID", own, "VoAcmastID", "#VOOWN");
-			Seed("ElementAc", "elementAcId", NewId("#EA"), "ElementID", el, "AcActId", act, "VoAcmastID", "#VOACT");
-			Seed("ElementAc", "elementAcId", NewId("#EA"), "ElementID", el, "AcSuperID", super, "VoAcmastID", "#VOSUP");
+			Insert("AcSub", "AcMastId", own, "AcActID", act, "AcSuperID", super, "Name", "Own");
+			Insert("AcSub", "AcMastId", byAct, "AcActID", act, "AcSuperID", super, "Name", "Act");
+			Insert("AcSub", "AcMastId", bySuper, "AcActID", NewId("#AA"), "AcSuperID", super, "Name", "Super");
+			Insert("ElementAc", "elementAcId", NewId("#EA"), "ElementID", el, "AcMastID", own, "VoAcmastID", "#VOOWN");
+			Insert("ElementAc", "elementAcId", NewId("#EA"), "ElementID", el, "AcActId", act, "VoAcmastID", "#VOACT");
+			Insert("ElementAc", "elementAcId", NewId("#EA"), "ElementID", el, "AcSuperID", super, "VoAcmastID", "#VOSUP");
 
 			Assert.Equal("#VOOWN", elementDB.getElementAccount(own, el));
 			Assert.Equal("#VOACT", elementDB.getElementAccount(byAct, el));

@@ -29,7 +29,7 @@ namespace DataAccess.Tests
 			Assert.Equal("1", V(ds, "form515", "Form515No"));
 			Assert.Equal("2", Row(formDB.getentityproperty(second))["form515no"]);
 			string cond = "form515.form515id IN ('" + first + "', '" + second + "')";
-			Assert.Equal(new[] { "Alpha", "Beta" }, Rows(formDB.getForm515ListByCondi(cond)).Select(r => r["name"].ToString()).OrderBy(n => n));
+			Assert.Equal(new[] { "Alpha", "Beta" }, Col(formDB.getForm515ListByCondi(cond), "name").OrderBy(n => n));
 			Assert.Equal(2, Rows(formDB.getForm515Reg(cond + " AND form515.Net = 90")).Count());
 
 			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", first);
@@ -61,7 +61,7 @@ namespace DataAccess.Tests
 			Insert("billtypeset", "BillTypeSetId", NewId("#BT"), "allmastid", marked, "form515", 1);
 			Insert("Allmast", "AllMastId", unmarked, "Name", "Sale", "type", 2);
 			Insert("billtypeset", "BillTypeSetId", NewId("#BT"), "allmastid", unmarked, "form515", 0);
-			var ids = Rows(formDB.getF515Vctype()).Select(r => r["AllMastId"].ToString()).ToList();
+			string[] ids = Col(formDB.getF515Vctype(), "AllMastId");
 			Assert.Contains(marked, ids);
 			Assert.DoesNotContain(unmarked, ids);
 		}

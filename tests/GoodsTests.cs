@@ -65,7 +65,7 @@ namespace DataAccess.Tests
 			Assert.Equal(day, goodsDB.getGrnDnDt(id));
 			Assert.Equal("#MI1", goodsDB.getMid(id));
 			Assert.Equal(vcSub, Row(goodsDB.getentityproperty(id))["VcTypeSubId"]);
-			Assert.Equal(new[] { "C0", "C1" }, Rows(goodsDB.getGoodsDetailByID(id)).Select(r => r["citcode"].ToString()));
+			Assert.Equal(new[] { "C0", "C1" }, Col(goodsDB.getGoodsDetailByID(id), "citcode"));
 			Assert.Equal(new[] { 2, 2, 2 }, new[] { goodsDB.getItemnNoValueListByGoodsMastId(id), goodsDB.getUnitListByGoodsMastId(id),
 				goodsDB.getEntryRefIdListByItRefmastIdList(refs) }.Select(d => Rows(d).Count()));
 			Assert.Equal("B-1", Row(goodsDB.getBatchNoListByGoodsMastId(id))["BatchNo"]);
@@ -84,9 +84,9 @@ namespace DataAccess.Tests
 			Assert.Equal("GN", daily["Abrv"]);
 			Assert.Equal("Sec" + sec, daily["SecName"]);
 			Assert.Empty(Rows(goodsDB.getVchWiseDailyTransaction("11/03/2026", "31/03/2026", "#ALL", "#ALL", cond, "billmast.Dt")));
-			DataTable lines = goodsDB.getGoodsTranList("01/03/2026", "10/03/2026", loc, sec, cond, "").Tables[0];
-			Assert.Equal(new[] { "Item0", "Item1" }, lines.Rows.Cast<DataRow>().Select(r => r["ItName"].ToString()));
-			Assert.Equal("GL", lines.Rows[0]["VcSubTypePfix"]);
+			DataSet lines = goodsDB.getGoodsTranList("01/03/2026", "10/03/2026", loc, sec, cond, "");
+			Assert.Equal(new[] { "Item0", "Item1" }, Col(lines, "ItName"));
+			Assert.Equal("GL", lines.Tables[0].Rows[0]["VcSubTypePfix"]);
 			Assert.Empty(Rows(goodsDB.getGoodsTranList("01/03/2026", "31/03/2026", sec, "#ALL", cond, "")));
 		}
 

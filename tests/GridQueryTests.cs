@@ -8,7 +8,6 @@ namespace DataAccess.Tests
 	public class GridQueryTests : DbTest
 	{
 		private readonly TableReportDB tableDB = new TableReportDB();
-		private readonly DALHelper helper = new DALHelper();
 
 		private string postTable(string tableName, string alias)
 		{
@@ -19,28 +18,18 @@ namespace DataAccess.Tests
 			return id;
 		}
 
-		private void sql(string text)
-		{
-			helper.excuteAnyNonQuerySqlCommandString(text);
-		}
-
-		private static string[] col(DataSet ds, string name)
-		{
-			return ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[name].ToString()).ToArray();
-		}
-
 		// a report over two tables: an id field and a name field that fill themselves, a date field that does not
 		private string makeReport(out string unitTbl)
 		{
 			string rpt = NewId("#RM");
 			unitTbl = postTable("Unit", NewId("u"));
 			string locTbl = postTable("LocSec", NewId("l"));
-			sql("INSERT INTO GQRptTbl (GQRptTblID, GQRptMastID, GQTblMastID) VALUES ('" + NewId("#RT") + "', '" + rpt + "', '" + unitTbl + "')");
-			sql("INSERT INTO GQRptTbl (GQRptTblID, GQRptMastID, GQTblMastID) VALUES ('" + NewId("#RT") + "', '" + rpt + "', '" + locTbl + "')");
+			Exec("INSERT INTO GQRptTbl (GQRptTblID, GQRptMastID, GQTblMastID) VALUES ('" + NewId("#RT") + "', '" + rpt + "', '" + unitTbl + "')");
+			Exec("INSERT INTO GQRptTbl (GQRptTblID, GQRptMastID, GQTblMastID) VALUES ('" + NewId("#RT") + "', '" + rpt + "', '" + locTbl + "')");
 			string ins = "INSERT INTO GQField (GQFieldId, GQTblMastID, FieldName, DisplayName, Type, ControlType, IsIdField, IsAutoFill, GQOperatorID, QueryString) VALUES ('";
-			sql(ins + NewId("#GF") + "', '" + unitTbl + "', 'UnitId', 'Unit', 'S', 'cb', 1, 1, '#Opt1', 'SELECT UnitId, UnitName FROM Unit')");
-			sql(ins + NewId("#GF") + "', '" + locTbl + "', 'Name', 'Location', 'S', ' ', 0, 1, '#Opt7', NULL)");
-			sql(ins + NewId("#GF") + "', '" + locTbl + "', 'YearStartDt', 'Year start', 'D', 'dtp', 0, 0, '#Opt3', NULL)");
+			Exec(ins + NewId("#GF") + "', '" + unitTbl + "', 'UnitId', 'Unit', 'S', 'cb', 1, 1, '#Opt1', 'SELECT UnitId, UnitName FROM Unit')");
+			Exec(ins + NewId("#GF") + "', '" + locTbl + "', 'Name', 'Location', 'S', ' ', 0, 1, '#Opt7', NULL)");
+			Exec(ins + NewId("#GF") + "', '" + locTbl + "', 'YearStartDt', 'Year start', 'D', 'dtp', 0, 0, '#Opt3', NULL)");
 			return rpt;
 		}
 
@@ -57,9 +46,9 @@ namespace DataAccess.Tests
 			Assert.Equal(id, tableDB.getByName(name.ToLower()));
 			Assert.Null(tableDB.getByName(NewId("none")));
 			Assert.Equal("#M1", tableDB.getentityproperty(id).Tables[0].Rows[0]["mid"]);
-			Assert.Contains(id, col(tableDB.getTblMastList(), "GQTblMastID"));
-			Assert.Contains(id, col(tableDB.getTblMastList(0), "GQTblMastID"));
-			Assert.DoesNotContain(id, col(tableDB.getTblMastList(1), "GQTblMastID"));
+			Assert.Contains(id, Col(tableDB.getTblMastList(), "GQTblMastID"));
+			Assert.Contains(id, Col(tableDB.getTblMastList(0), "GQTblMastID"));
+			Assert.DoesNotContain(id, Col(tableDB.getTblMastList(1), "GQTblMastID"));
 
 			row["Alias"] = "t2";
 			Assert.True(tableDB.post(ds, EntryEnum.Update));
@@ -79,13 +68,13 @@ namespace DataAccess.Tests
 			string unitTbl;
 			string rpt = makeReport(out unitTbl);
 			DataSet fields = new DACommand().DSField(rpt);
-			Assert.Equal(new[] { "Location", "Year start", "Unit" }, col(fields, "DisplayName"));
-			Assert.Equal(new[] { "LocSec", "LocSec", "Unit" }, col(fields, "TableName"));
+			Assert.Equal(new[] { "Location", "Year start", "Unit" }, Col(fields, "DisplayName"));
+			Assert.Equal(new[] { "LocSec", "LocSec", "Unit" }, Col(fields, "TableName"));
 			Assert.Empty(new DACommand().DSField(NewId("#RM")).Tables[0].Rows);
 
 			DataSet auto = tableDB.getGqFieldDefautDataList(rpt);
-			Assert.Equal(new[] { "Name", "UnitId" }, col(auto, "FieldName").OrderBy(s => s));
-			DataRow unit = auto.Tables[0].Rows.Cast<DataRow>().Single(r => (string)r["FieldName"] == "UnitId");
+			Assert.Equal(new[] { "Name", "UnitId" }, Col(auto, "FieldName").OrderBy(s => s));
+			DataRow unit = Rows(auto).Single(r => (string)r["FieldName"] == "UnitId");
 			Assert.Equal(unitTbl, unit["GQTblMastID"]);
 			Assert.Equal("SELECT UnitId, UnitName FROM Unit", unit["QueryString"]);
 		}
@@ -94,18 +83,18 @@ namespace DataAccess.Tests
 		public void SavedQueryIsReadAndTheQueryBuiltFromItRuns()
 		{
 			string rpt = NewId("#RM"), mast = NewId("#GM"), file = NewId("units") + ".qry", scripts = NewId("S");
-			sql("INSERT INTO GQMast (GQMastID, GQRptMastID, Queryfilename, QQueryString, QOrderString) VALUES ('" + mast + "', '" + rpt + "', '" + file
+			Exec("INSERT INTO GQMast (GQMastID, GQRptMastID, Queryfilename, QQueryString, QOrderString) VALUES ('" + mast + "', '" + rpt + "', '" + file
 				+ "', 'ScriptName LIKE ''" + scripts + "%''', NULL)");
-			sql("INSERT INTO GQMast (GQMastID, GQRptMastID, Queryfilename, R) VALUES ('" + NewId("#GM") + "', '" + rpt + "', 'old.qry', 1)");
+			Exec("INSERT INTO GQMast (GQMastID, GQRptMastID, Queryfilename, R) VALUES ('" + NewId("#GM") + "', '" + rpt + "', 'old.qry', 1)");
 			string det = "INSERT INTO GQDet (GQDetID, GQMastID, SlNo, QJoin, QOpenBracket, QFields, QOperator, Qvalue, QCloseBracket) VALUES ('";
-			sql(det + NewId("#GD") + "', '" + mast + "', 2, 'OR', '', 'ScriptName', '=', '" + scripts + "b', ')')");
-			sql(det + NewId("#GD") + "', '" + mast + "', 1, '', '(', 'ScriptName', '=', '" + scripts + "a', '')");
-			sql("INSERT INTO GQOrderDet (GQOrderDetID, GQMastID, GQFields, GQOrderBy) VALUES ('" + NewId("#GO") + "', '" + mast + "', 'ScriptName', 'DESC')");
+			Exec(det + NewId("#GD") + "', '" + mast + "', 2, 'OR', '', 'ScriptName', '=', '" + scripts + "b', ')')");
+			Exec(det + NewId("#GD") + "', '" + mast + "', 1, '', '(', 'ScriptName', '=', '" + scripts + "a', '')");
+			Exec("INSERT INTO GQOrderDet (GQOrderDetID, GQMastID, GQFields, GQOrderBy) VALUES ('" + NewId("#GO") + "', '" + mast + "', 'ScriptName', 'DESC')");
 			foreach (string s in new[] { "a", "b", "c" })
-				sql("INSERT INTO OneTimeScript (OneTimeScriptId, ScriptName) VALUES ('" + NewId("#OS") + "', '" + scripts + s + "')");
+				Exec("INSERT INTO OneTimeScript (OneTimeScriptId, ScriptName) VALUES ('" + NewId("#OS") + "', '" + scripts + s + "')");
 
 			QueryDB queries = new QueryDB();
-			Assert.Equal(new[] { mast }, col(queries.getQryMastList(rpt), "GQMastID"));
+			Assert.Equal(new[] { mast }, Col(queries.getQryMastList(rpt), "GQMastID"));
 			Assert.Equal("ScriptName LIKE '" + scripts + "%'", queries.getQryStrByID(mast));
 			Assert.Equal("", queries.getOrderStrByID(mast));
 			Assert.Equal("", queries.getCryQryStrByID(mast));
@@ -113,12 +102,12 @@ namespace DataAccess.Tests
 
 			DACommand command = new DACommand();
 			DataSet parts = command.DSQuery(file, rpt);
-			Assert.Equal(new[] { "(", "" }, col(parts, "QOpenBracket"));
-			string where = string.Concat(parts.Tables[0].Rows.Cast<DataRow>().Select(r =>
+			Assert.Equal(new[] { "(", "" }, Col(parts, "QOpenBracket"));
+			string where = string.Concat(Rows(parts).Select(r =>
 				" " + r["QJoin"] + " " + r["QOpenBracket"] + r["QFields"] + " " + r["QOperator"] + " '" + r["Qvalue"] + "'" + r["QCloseBracket"]));
 			DataRow order = command.DSOrder(file, rpt).Tables[0].Rows[0];
 			string query = "SELECT ScriptName FROM OneTimeScript WHERE" + where + " ORDER BY " + order["GQFields"] + " " + order["GQOrderBy"];
-			Assert.Equal(new[] { scripts + "b", scripts + "a" }, col(command.DSReport(query), "ScriptName"));
+			Assert.Equal(new[] { scripts + "b", scripts + "a" }, Col(command.DSReport(query), "ScriptName"));
 			Assert.Equal(3, command.DSType("SELECT ScriptName FROM OneTimeScript WHERE " + queries.getQryStrByID(mast)).Tables[0].Rows.Count);
 			Assert.Empty(command.DSQuery(file, NewId("#RM")).Tables[0].Rows);
 		}
@@ -127,8 +116,8 @@ namespace DataAccess.Tests
 		public void OperatorsAndPickListsAreOffered()
 		{
 			DACommand command = new DACommand();
-			Assert.Equal(new[] { "#Opt1", "#Opt2" }, col(command.DSOperatorForId(), "GQOperatorId").OrderBy(s => s));
-			Assert.Contains("LIKE", col(command.DSOperator(), "OperatorSymbol"));
+			Assert.Equal(new[] { "#Opt1", "#Opt2" }, Col(command.DSOperatorForId(), "GQOperatorId").OrderBy(s => s));
+			Assert.Contains("LIKE", Col(command.DSOperator(), "OperatorSymbol"));
 			DataTable types = tableDB.getRptTypeList();
 			Assert.Equal("rptType", types.TableName);
 			Assert.Equal(new[] { "N", "S", "D" }, types.Rows.Cast<DataRow>().Select(r => (string)r["RptTypeID"]));
@@ -143,11 +132,11 @@ namespace DataAccess.Tests
 			postTable(name, "a2");
 			Assert.Null(tableDB.getRecordByTableName("", "1=1", null, null));
 			DataSet all = tableDB.getRecordByTableName("GQTblMast", "TableName = '" + name + "'", "Alias DESC", null);
-			Assert.Equal(new[] { "a2", "a1" }, col(all, "Alias"));
+			Assert.Equal(new[] { "a2", "a1" }, Col(all, "Alias"));
 			Assert.Equal(8, all.Tables[0].Columns.Count);
 			DataSet some = tableDB.getRecordByTableName("GQTblMast", null, "order by GQTblMastID", "GQTblMastID, Alias");
 			Assert.Equal(2, some.Tables[0].Columns.Count);
-			Assert.Contains(id, col(some, "GQTblMastID"));
+			Assert.Contains(id, Col(some, "GQTblMastID"));
 		}
 
 		[Fact]
@@ -166,7 +155,7 @@ namespace DataAccess.Tests
 			Assert.Equal("Sales register", row["Remark"]);
 			string tNo = row["TNo"].ToString();
 			Assert.NotEqual("", tNo);
-			Assert.Equal(new[] { id1, id2 }, col(reports.getByCondi("Report.ReportId IN ('" + id1 + "', '" + id2 + "') ORDER BY Remark"), "ReportName"));
+			Assert.Equal(new[] { id1, id2 }, Col(reports.getByCondi("Report.ReportId IN ('" + id1 + "', '" + id2 + "') ORDER BY Remark"), "ReportName"));
 			Assert.Equal(id2, reports.getReportIDIsExist(id2));
 			Assert.Equal("", reports.getReportIDIsExist(NewId("#RP")));
 			Assert.Equal("#F1", reports.getFormID(id1));

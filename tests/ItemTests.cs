@@ -32,7 +32,7 @@ namespace DataAccess.Tests
 
 		private static string ids(DataSet ds, string column)
 		{
-			return set(ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[column].ToString()).ToArray());
+			return set(Col(ds, column));
 		}
 
 		private static string set(params string[] values)
@@ -76,12 +76,12 @@ namespace DataAccess.Tests
 		public void ItemsAreFoundByNameCodeGroupAndCondition()
 		{
 			string unit = NewId("#UN"), gName = NewId("Fittings"), name = NewId("Fit"), code = NewId("K");
-			Seed("Unit", "UnitId", unit, "UnitName", "Nos");
+			Insert("Unit", "UnitId", unit, "UnitName", "Nos");
 			string grp = postItem(NewId("G"), gName, null, "Type", 1);
 			string a = postItem(code + "1", name + " elbow", null, "ItParentId", grp, "UnitId", unit);
 			string b = postItem(code + "2", name + " tee", null, "ItParentId", grp, "UnitId", unit);
 			string lot = NewId("#RM");
-			Seed("ItRefMast", "ItRefMastId", lot, "ItmastId", a, "TrackNo", "L-7");
+			Insert("ItRefMast", "ItRefMastId", lot, "ItmastId", a, "TrackNo", "L-7");
 
 			string kind;
 			Assert.Equal(set(a, b), ids(itmastDB.getListByCodeOrItName(name, out kind), "ItMastId"));
@@ -107,11 +107,11 @@ namespace DataAccess.Tests
 		public void ItemAttributesComeFromItsUnitsRackAndProduct()
 		{
 			string u1 = NewId("#UN"), u2 = NewId("#UN"), u3 = NewId("#UN"), rack = NewId("#RK"), prod = NewId("#PP");
-			Seed("Unit", "UnitId", u1, "UnitName", "Nos");
-			Seed("Unit", "UnitId", u2, "UnitName", "Box");
-			Seed("Unit", "UnitId", u3, "UnitName", "Carton");
-			Seed("Rack", "RackId", rack, "Name", "R-12");
-			Seed("PipeProduct", "PipeProductId", prod, "Name", "GI pipe", "StockCount", "M", "Type", 2);
+			Insert("Unit", "UnitId", u1, "UnitName", "Nos");
+			Insert("Unit", "UnitId", u2, "UnitName", "Box");
+			Insert("Unit", "UnitId", u3, "UnitName", "Carton");
+			Insert("Rack", "RackId", rack, "Name", "R-12");
+			Insert("PipeProduct", "PipeProductId", prod, "Name", "GI pipe", "StockCount", "M", "Type", 2);
 			string id = postItem(NewId("C"), NewId("GI"), new[] { u2, u3 }, "UnitId", u1, "BasicUnitId", u1, "StockUnitId", u2, "rackid", rack,
 				"IsBatch", 1, "HasMultiUnit", 1, "HasItSub", 0, "ItVatGrpId", "#VG5", "pipeProductId", prod, "pipemtr", 6m, "pipekg", 1500m);
 			string plain = postItem(NewId("C"), NewId("Plain"), null, "IsBatch", 0);
@@ -134,7 +134,7 @@ namespace DataAccess.Tests
 		{
 			string vatGrp = NewId("#VG");
 			string id = postItem(NewId("C"), NewId("Tube"), null, "sAcmastid", "#SALES", "pAcmastid", "#PURCH", "ItVatGrpId", vatGrp);
-			Seed("TradeItConfig", "TradeItConfigID", NewId("#TC"), "ItvatGrpId", vatGrp, "VcTypeId", "#3", "VcTypeSubId", "#31", "AcmastId", "#VATSALE", "AcSubId", "#VAT5");
+			Insert("TradeItConfig", "TradeItConfigID", NewId("#TC"), "ItvatGrpId", vatGrp, "VcTypeId", "#3", "VcTypeSubId", "#31", "AcmastId", "#VATSALE", "AcSubId", "#VAT5");
 
 			Assert.Equal(new[] { "#SALES", "#PURCH", "#PURCH", "" }, new[] { "#3", "#4", "#41", "#5" }.Select(t => itmastDB.getTradeHead(id, t)));
 			BillItem item = itmastDB.getItemAcmastId(id, "#3", "#31");
@@ -147,31 +147,31 @@ namespace DataAccess.Tests
 		{
 			string sales = NewId("#AC"), party = NewId("#AC"), bill = NewId("#BM"), grp = postItem(NewId("G"), NewId("Pipes"), null, "Type", 1);
 			string a = postItem(NewId("C"), NewId("Pipe A"), null, "ItParentId", grp), b = postItem(NewId("C"), NewId("Pipe B"), null, "ItParentId", grp);
-			Seed("Account", "AcMastId", sales, "Account", "Sales", "AcParentId", "#INCOME");
-			Seed("Account", "AcMastId", party, "Account", "Debtors", "AcParentId", "#ASSETS");
-			Seed("Billmast", "BillmastId", bill, "BillNo", "S/7", "Vcno", 7, "VcTypeId", "#3", "Dt", new DateTime(2027, 1, 5));
-			Seed("voucher", "VoucherId", NewId("#VC"), "BillMastId", bill, "AcmastId", sales, "Cr", 250m, "Dr", 0m, "Dt", new DateTime(2027, 1, 5));
-			Seed("voucher", "VoucherId", NewId("#VC"), "BillMastId", bill, "AcmastId", party, "Cr", 0m, "Dr", 250m, "Dt", new DateTime(2027, 1, 5));
-			Seed("BillAdd", "BillAddId", NewId("#BA"), "BillMastId", bill, "Name", "Ravi Traders");
-			Seed("BillDet", "BillDetId", NewId("#BD"), "BillMastId", bill, "ItmastId", a, "Qty", 2m, "Amount", 100m, "td", 5m);
-			Seed("BillDet", "BillDetId", NewId("#BD"), "BillMastId", bill, "ItmastId", b, "Qty", 3m, "Amount", 150m, "td", 7.5m);
+			Insert("Account", "AcMastId", sales, "Account", "Sales", "AcParentId", "#INCOME");
+			Insert("Account", "AcMastId", party, "Account", "Debtors", "AcParentId", "#ASSETS");
+			Insert("Billmast", "BillmastId", bill, "BillNo", "S/7", "Vcno", 7, "VcTypeId", "#3", "Dt", new DateTime(2027, 1, 5));
+			Insert("voucher", "VoucherId", NewId("#VC"), "BillMastId", bill, "AcmastId", sales, "Cr", 250m, "Dr", 0m, "Dt", new DateTime(2027, 1, 5));
+			Insert("voucher", "VoucherId", NewId("#VC"), "BillMastId", bill, "AcmastId", party, "Cr", 0m, "Dr", 250m, "Dt", new DateTime(2027, 1, 5));
+			Insert("BillAdd", "BillAddId", NewId("#BA"), "BillMastId", bill, "Name", "Ravi Traders");
+			Insert("BillDet", "BillDetId", NewId("#BD"), "BillMastId", bill, "ItmastId", a, "Qty", 2m, "Amount", 100m, "td", 5m);
+			Insert("BillDet", "BillDetId", NewId("#BD"), "BillMastId", bill, "ItmastId", b, "Qty", 3m, "Amount", 150m, "td", 7.5m);
 
 			DataTable acc = itmastDB.getAccountingRegister("voucher.BillMastId = '" + bill + "'", null).Tables[0];
 			Assert.Equal(new[] { "Debtors:-250", "Sales:250" }, acc.Rows.Cast<DataRow>().Select(r => r["heads"] + ":" + ((decimal)r["drcr"]).ToString("0.##")).OrderBy(s => s));
 			Assert.All(acc.Rows.Cast<DataRow>(), r => Assert.Equal("Ravi Traders", r["name"]));
 			DataSet inv = itmastDB.getInvRegister("billmast.BillMastId = '" + bill + "'", null);
 			Assert.Equal(2, inv.Tables[0].Rows.Count);
-			Assert.All(inv.Tables[0].Rows.Cast<DataRow>(), r => Assert.Equal("S/7", r["billno"]));
-			Assert.Equal("12.5", inv.Tables[0].Rows.Cast<DataRow>().Sum(r => (decimal)r["tax"]).ToString("0.##"));
-			Assert.Equal(new[] { itmastDB.getItNameByItmastId(grp) }, inv.Tables[0].Rows.Cast<DataRow>().Select(r => r["groupname"].ToString()).Distinct());
+			Assert.All(Rows(inv), r => Assert.Equal("S/7", r["billno"]));
+			Assert.Equal("12.5", Rows(inv).Sum(r => (decimal)r["tax"]).ToString("0.##"));
+			Assert.Equal(new[] { itmastDB.getItNameByItmastId(grp) }, Col(inv, "groupname").Distinct());
 		}
 
 		[Fact]
 		public void ConfiguredItemsAreFoundByNameOrCode()
 		{
 			string name = NewId("Kit"), code = NewId("CK"), k1 = NewId("#CI"), k2 = NewId("#CI");
-			Seed("ConsItem", "ConsItemID", k1, "CitCode", code + "1", "ItName", name + " pump set", "Type", 2);
-			Seed("ConsItem", "ConsItemID", k2, "CitCode", code + "2", "ItName", name + " motor set", "Type", 2);
+			Insert("ConsItem", "ConsItemID", k1, "CitCode", code + "1", "ItName", name + " pump set", "Type", 2);
+			Insert("ConsItem", "ConsItemID", k2, "CitCode", code + "2", "ItName", name + " motor set", "Type", 2);
 
 			string kind;
 			Assert.Equal(set(k1, k2), ids(itmastDB.getCNItemListByCodeOrItName(name, out kind), "ConsItemID"));
@@ -190,29 +190,29 @@ namespace DataAccess.Tests
 		{
 			ItemClassDB classDB = new ItemClassDB();
 			string p = NewId("#PP"), d1 = NewId("#PD"), d2 = NewId("#PD"), s = NewId("#PS"), g = NewId("#PG"), m = NewId("#MM");
-			Seed("PipeProduct", "PipeProductId", p, "Code", "GI", "Name", "GI pipe", "StockCount", "T", "Type", 2);
-			Seed("PipeDim", "PipeDimId", d1, "Code", "A", "Name", "15 mm", "Type", 2);
-			Seed("PipeDim", "PipeDimId", d2, "Code", "B", "Name", "25 mm", "Type", 2);
-			Seed("PipeSize", "PipeSizeId", s, "Code", "S", "Name", "Medium", "PipeDimId", d1, "SizePara", 2.5m, "Type", 2);
-			Seed("Pipegauge", "PipeGaugeId", g, "Code", "G", "Name", "Heavy", "gaugePara", 4m, "Type", 2);
-			Seed("MakeMast", "MakeMastId", m, "Code", "M", "Name", "Tata", "Type", 2);
+			Insert("PipeProduct", "PipeProductId", p, "Code", "GI", "Name", "GI pipe", "StockCount", "T", "Type", 2);
+			Insert("PipeDim", "PipeDimId", d1, "Code", "A", "Name", "15 mm", "Type", 2);
+			Insert("PipeDim", "PipeDimId", d2, "Code", "B", "Name", "25 mm", "Type", 2);
+			Insert("PipeSize", "PipeSizeId", s, "Code", "S", "Name", "Medium", "PipeDimId", d1, "SizePara", 2.5m, "Type", 2);
+			Insert("Pipegauge", "PipeGaugeId", g, "Code", "G", "Name", "Heavy", "gaugePara", 4m, "Type", 2);
+			Insert("MakeMast", "MakeMastId", m, "Code", "M", "Name", "Tata", "Type", 2);
 			string item = postItem(NewId("C"), NewId("GI 15"), null, "pipeProductId", p, "pipeDimId", d1, "pipesizeid", s, "pipegaugeid", g, "MakeMastId", m, "pipemtr", 6.25m);
 			postItem(NewId("C"), NewId("GI 25"), null, "pipeDimId", d2, "T", 1);
 
 			Assert.Equal("T", classDB.getProductByCondi("PipeProductId = '" + p + "'", "Name").Tables[0].Rows[0]["StockCount"]);
-			Assert.Equal(new[] { d2, d1 }, classDB.getDimByCondi("PipeDimId IN ('" + d1 + "', '" + d2 + "')", "Code DESC").Tables[0].Rows.Cast<DataRow>().Select(r => r["PipeDimId"].ToString()));
+			Assert.Equal(new[] { d2, d1 }, Col(classDB.getDimByCondi("PipeDimId IN ('" + d1 + "', '" + d2 + "')", "Code DESC"), "PipeDimId"));
 			Assert.Equal(d1, classDB.getSizeByCondi("PipeSizeId = '" + s + "'", "Name").Tables[0].Rows[0]["dimId"]);
 			Assert.Equal("Heavy", classDB.getGaugeByCondi("PipeGaugeId = '" + g + "'", "Name").Tables[0].Rows[0]["Name"]);
 			Assert.Equal("Tata", classDB.getMakeByCondi("MakeMastId = '" + m + "'", "Code").Tables[0].Rows[0]["Name"]);
 			Assert.Equal(6.25m, classDB.getLengthByCondi("ItMastID = '" + item + "'", "pipemtr").Tables[0].Rows[0]["pipemtr"]);
 			Assert.Single(Col(itmastDB.getProductList(), "PipeProductId", "Name", p));
 
-			DataRow dim = classDB.getDimTree().Tables[0].Rows.Cast<DataRow>().Single(r => r["PipeDimId"].ToString() == d1 || r["PipeDimId"].ToString() == d2);
+			DataRow dim = Rows(classDB.getDimTree()).Single(r => r["PipeDimId"].ToString() == d1 || r["PipeDimId"].ToString() == d2);
 			Assert.Equal(new object[] { d1, m, p, g, s }, new[] { dim["PipeDimId"], dim["makeId"], dim["productId"], dim["gaugeId"], dim["sizeId"] });
 			Assert.Equal(new[] { d1 }, Col(classDB.getSizeTree(), "PipeSizeId", "dimId", s));
 			Assert.Equal(new[] { s }, Col(classDB.getGaugeTree(), "PipeGaugeId", "sizeId", g));
 			Assert.Equal(new[] { p }, Col(classDB.getMakeTree(), "MakeMastId", "productId", m));
-			Assert.Contains(classDB.getLengthTree().Tables[0].Rows.Cast<DataRow>(), r => (decimal)r["pipemtr"] == 6.25m);
+			Assert.Contains(Rows(classDB.getLengthTree()), r => (decimal)r["pipemtr"] == 6.25m);
 		}
 	}
 }

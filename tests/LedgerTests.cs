@@ -13,7 +13,7 @@ namespace DataAccess.Tests
 
 		public LedgerTests()
 		{
-			Sql("INSERT INTO AcMast (AcMastId, Account, Name) VALUES ('{0}', 'I{0}', 'Interest')", income);
+			Exec("INSERT INTO AcMast (AcMastId, Account, Name) VALUES ('{0}', 'I{0}', 'Interest')", income);
 		}
 
 		private ProvTrDS provision(string vcType, string billId)
@@ -70,8 +70,8 @@ namespace DataAccess.Tests
 		public void LinkedAccountBalancesOfASubAccount()
 		{
 			string linked = NewId("#AC"), plain = NewId("#AC"), head = NewId("#AC");
-			Sql("INSERT INTO Account (AcMastId, Account, linksub) VALUES ('{0}', 'Loan {0}', 1), ('{1}', 'Misc', 0); INSERT INTO AcMast (AcMastId, Account) VALUES ('{0}', 'Loan'), ('{1}', 'Misc')", linked, plain);
-			Sql("INSERT INTO voucher (VoucherId, AcmastId, AcHeadId, AcSubId, Dr, Cr, Dt, LocID, SecId) VALUES ('{0}1', '{0}', '{2}', '{3}', 0, 100, '15/03/2026', '{4}', '{5}'), "
+			Exec("INSERT INTO Account (AcMastId, Account, linksub) VALUES ('{0}', 'Loan {0}', 1), ('{1}', 'Misc', 0); INSERT INTO AcMast (AcMastId, Account) VALUES ('{0}', 'Loan'), ('{1}', 'Misc')", linked, plain);
+			Exec("INSERT INTO voucher (VoucherId, AcmastId, AcHeadId, AcSubId, Dr, Cr, Dt, LocID, SecId) VALUES ('{0}1', '{0}', '{2}', '{3}', 0, 100, '15/03/2026', '{4}', '{5}'), "
 				+ "('{0}2', '{0}', '{2}', '{3}', 30, 50, '10/05/2026', '{4}', '{5}'), ('{0}3', '{1}', '{2}', '{3}', 5, 0, '10/05/2026', '{4}', '{5}'), "
 				+ "('{0}4', '{0}', '{2}', '{3}', 0, 7, '10/10/2026', '{4}', '{5}')", linked, plain, head, party, loc, sec);
 			DataRow row = Rows(new LinkListDB().getLinkedListByAcMastID(party, "01/04/2026", "30/09/2026", "01/04/2026", loc, sec)).Single();
@@ -82,8 +82,8 @@ namespace DataAccess.Tests
 		public void OpeningBalancesTakeTheirSideFromTheAccountKind()
 		{
 			string dep = NewId("#AC"), inv = NewId("#AC"), other = NewId("#AC");
-			Sql("INSERT INTO AcSub (AcMastId, Account, Name, AcSuperID) VALUES ('{0}', 'D1', 'Deposit', '#ACMASDEPOSITLIABILITIES'), ('{1}', 'D2', 'Shares', '#ACMASINVINSHARES'), ('{2}', 'D3', 'Cash', '#ACMASCASH')", dep, inv, other);
-			Sql("INSERT INTO AcOp (AcOpId, AcmastId, OpIntDt) VALUES ('{0}', '{0}', '31/03/2026'), ('{1}', '{1}', NULL), ('{2}', '{2}', NULL)", dep, inv, other);
+			Exec("INSERT INTO AcSub (AcMastId, Account, Name, AcSuperID) VALUES ('{0}', 'D1', 'Deposit', '#ACMASDEPOSITLIABILITIES'), ('{1}', 'D2', 'Shares', '#ACMASINVINSHARES'), ('{2}', 'D3', 'Cash', '#ACMASCASH')", dep, inv, other);
+			Exec("INSERT INTO AcOp (AcOpId, AcmastId, OpIntDt) VALUES ('{0}', '{0}', '31/03/2026'), ('{1}', '{1}', NULL), ('{2}', '{2}', NULL)", dep, inv, other);
 			SubAccountOPBalDB db = new SubAccountOPBalDB();
 			string cond = "AcSub.AcMastId IN ('" + dep + "','" + inv + "','" + other + "')";
 			DataSet ds = db.getAcSubOpBalList(cond, "AcSub.Account");

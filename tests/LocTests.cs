@@ -1,36 +1,10 @@
 using System;
 using System.Data;
-using System.Linq;
 using Common;
 using Xunit;
 
 namespace DataAccess.Tests
 {
-	internal static class Sql
-	{
-		internal static void Exec(string sql)
-		{
-			DataBase db = new DataBase();
-			using (IDbConnection c = db.GetConnection()) db.ExecuteNonQuery(c, CommandType.Text, sql);
-		}
-
-		internal static DataTable Query(string sql)
-		{
-			DataBase db = new DataBase();
-			using (IDbConnection c = db.GetConnection()) return db.ExecuteDataset(c, CommandType.Text, sql).Tables[0];
-		}
-
-		internal static string[] Col(DataSet ds, string column)
-		{
-			return ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[column].ToString()).ToArray();
-		}
-
-		internal static bool Has(DataSet ds, string column, object value)
-		{
-			return ds.Tables[0].Rows.Cast<DataRow>().Any(r => r[column].Equals(value));
-		}
-	}
-
 	public class LocTests : DbTest
 	{
 		private readonly LocDB locDB = new LocDB();
@@ -63,7 +37,7 @@ namespace DataAccess.Tests
 		public void LocationIsSavedWithItsLanguageNamesAndRightsThenEdited()
 		{
 			string village = NewId("#VI");
-			Sql.Exec("INSERT INTO Village (villageId, PlaceName, DistrictName) VALUES ('" + village + "', 'Aluva', 'Ernakulam')");
+			Exec("INSERT INTO Village (villageId, PlaceName, DistrictName) VALUES ('" + village + "', 'Aluva', 'Ernakulam')");
 			string sec = PostLoc("#BRDIV", 0, null);
 			string id = PostLoc("#BRDIV", 1, (ds, me) => { addK(ds, me, "MAL", "ആലുവ"); addRight(ds, me, me); addRight(ds, me, sec); },
 				"Name", "Aluva", "BrPfix", "AL", "VillageId", village);
@@ -77,7 +51,7 @@ namespace DataAccess.Tests
 			Assert.Equal("ആലുവ", byId["Namek"]);
 			Assert.Equal("AL-Aluva", locDB.getLocSecByID(id).Tables[0].Rows[0]["Name"]);
 			Assert.Single(locDB.getentityproperty(id).Tables[0].Rows);
-			Assert.Single(Sql.Query("SELECT * FROM FinPeriod WHERE FinPeriodId = '#F4041'").Rows);
+			Assert.Single(Query("SELECT * FROM FinPeriod WHERE FinPeriodId = '#F4041'").Rows);
 
 			AddRow(loaded.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", id);
 			loaded.Tables["LocSec"].Rows[0]["Name"] = "Aluva Town";
@@ -86,14 +60,14 @@ namespace DataAccess.Tests
 			locDB.fillDSByID(id, form, "LocSec");
 			Assert.Equal("Aluva Town", form.Tables["LocSec"].Rows[0]["Name"]);
 			Assert.Equal("AL", locDB.getLocSecListByCondi("LocSecId = '" + id + "'").Tables[0].Rows[0]["BrPfix"]);
-			Assert.Single(Sql.Query("SELECT * FROM ERP_P.dbo.BackLog WHERE FactId = '" + id + "'").Rows);
+			Assert.Single(Query("SELECT * FROM ERP_P.dbo.BackLog WHERE FactId = '" + id + "'").Rows);
 		}
 
 		[Fact]
 		public void ASecondLocationOfTheSameYearAddsNoPeriodAndADuplicateIdIsRefused()
 		{
 			string id = PostLoc("#BRDIV", 1, null);
-			Assert.Single(Sql.Query("SELECT * FROM FinPeriod WHERE FinPeriodId LIKE '#F40%'").Rows);
+			Assert.Single(Query("SELECT * FROM FinPeriod WHERE FinPeriodId LIKE '#F40%'").Rows);
 			LocDS ds = new LocDS();
 			AddRow(ds.Tables["LocSec"], "LocSecId", id, "Name", "again", "YearStartDt", new DateTime(2040, 4, 1), "YearEndDt", new DateTime(2041, 3, 31));
 			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"));
@@ -106,7 +80,7 @@ namespace DataAccess.Tests
 		{
 			string ho = PostLoc("#HOAC", 1, null, "MailName", "Head Office", "BookBeginDT", new DateTime(2020, 4, 1), "DayBeginDt", new DateTime(2040, 5, 2));
 			string br = PostLoc("#BRDIV", 1, null);
-			Sql.Exec("INSERT INTO LocAcBegin (LocAcBeginId, AcMastID, Dt, LocSecID) VALUES ('" + NewId("#AB") + "', '#AC1', '15/06/2040', '" + br + "')");
+			Exec("INSERT INTO LocAcBegin (LocAcBeginId, AcMastID, Dt, LocSecID) VALUES ('" + NewId("#AB") + "', '#AC1', '15/06/2040', '" + br + "')");
 
 			Assert.Equal(ho.Substring(3, 6), locDB.getBrPfix(ho));
 			Assert.Equal(ho.Substring(3, 6), locDB.getByPfix(ho.Substring(3, 6)));
@@ -127,25 +101,25 @@ namespace DataAccess.Tests
 		public void PickListsSortLocationsSectionsAndTheirAreas()
 		{
 			string zone = NewId("#ZO"), region = NewId("#RE"), kind = NewId("#KI");
-			Sql.Exec("INSERT INTO zonal (zonalId, name, type) VALUES ('" + zone + "', 'North', 2)");
-			Sql.Exec("INSERT INTO region (regionId, name, type) VALUES ('" + region + "', 'Kerala', 2)");
-			Sql.Exec("INSERT INTO locKind (locKindId, Name, type) VALUES ('" + kind + "', 'Depot', 2)");
+			Exec("INSERT INTO zonal (zonalId, name, type) VALUES ('" + zone + "', 'North', 2)");
+			Exec("INSERT INTO region (regionId, name, type) VALUES ('" + region + "', 'Kerala', 2)");
+			Exec("INSERT INTO locKind (locKindId, Name, type) VALUES ('" + kind + "', 'Depot', 2)");
 			string ho = PostLoc("#HOAC", 1, null);
 			string sec = PostLoc("#BRDIV", 0, null, "LocKindid", kind, "ZonalId", zone, "RegionId", region);
 			string br = PostLoc("#BRDIV", 1, (ds, me) => { addK(ds, me, "ENG", "Branch K"); addRight(ds, me, sec); }, "Name", "Branch");
 			string brName = br.Substring(3, 6) + "-Branch";
-			Assert.True(Sql.Has(locDB.getLocations(), "LocSecId", br) && !Sql.Has(locDB.getLocations(), "LocSecId", sec));
-			Assert.True(Sql.Has(locDB.getSections(), "LocSecId", sec) && !Sql.Has(locDB.getSections(), "LocSecId", br));
-			Assert.True(Sql.Has(locDB.getLocationAndSections(), "Name", brName) && Sql.Has(locDB.getLocationAndSections(), "LocSecId", sec));
-			Assert.True(Sql.Has(locDB.getHoLocations(), "LocSecId", ho) && !Sql.Has(locDB.getHoLocations(), "LocSecId", br));
-			Assert.True(Sql.Has(locDB.getBranchLocations(), "Name", brName) && !Sql.Has(locDB.getBranchLocations(), "LocSecId", ho));
-			Assert.True(Sql.Has(locDB.getLocationsList(), "NameK", "Branch K") && !Sql.Has(locDB.getLocationsList(), "LocSecId", ho));
+			Assert.True(Has(locDB.getLocations(), "LocSecId", br) && !Has(locDB.getLocations(), "LocSecId", sec));
+			Assert.True(Has(locDB.getSections(), "LocSecId", sec) && !Has(locDB.getSections(), "LocSecId", br));
+			Assert.True(Has(locDB.getLocationAndSections(), "Name", brName) && Has(locDB.getLocationAndSections(), "LocSecId", sec));
+			Assert.True(Has(locDB.getHoLocations(), "LocSecId", ho) && !Has(locDB.getHoLocations(), "LocSecId", br));
+			Assert.True(Has(locDB.getBranchLocations(), "Name", brName) && !Has(locDB.getBranchLocations(), "LocSecId", ho));
+			Assert.True(Has(locDB.getLocationsList(), "NameK", "Branch K") && !Has(locDB.getLocationsList(), "LocSecId", ho));
 			Assert.Equal(sec, locDB.getSecListbyKindId(kind).Tables[0].Rows[0]["ID"]);
-			Assert.True(Sql.Has(locDB.getLocPfixList(), "Name", brName) && Sql.Has(locDB.getSecPfixList(), "BrPfix", sec.Substring(3, 6)));
+			Assert.True(Has(locDB.getLocPfixList(), "Name", brName) && Has(locDB.getSecPfixList(), "BrPfix", sec.Substring(3, 6)));
 			DataRow area = locDB.getArea(br).Tables[0].Rows[0], state = locDB.getState(br).Tables[0].Rows[0];
 			Assert.Equal(new object[] { zone, "North", region, "Kerala" }, new[] { area["AreaId"], area["Name"], state["StateId"], state["Name"] });
-			Assert.True(Sql.Has(locDB.getArea(ho), "AreaId", zone));
-			Assert.True(Sql.Has(locDB.getZone(), "zonalId", zone) && Sql.Has(locDB.getRegion(), "name", "Kerala") && Sql.Has(locDB.getKind(), "lockindId", kind));
+			Assert.True(Has(locDB.getArea(ho), "AreaId", zone));
+			Assert.True(Has(locDB.getZone(), "zonalId", zone) && Has(locDB.getRegion(), "name", "Kerala") && Has(locDB.getKind(), "lockindId", kind));
 		}
 
 		[Fact]
@@ -162,15 +136,15 @@ namespace DataAccess.Tests
 			Settings.userInfo.homeLocId = ho;
 			Settings.locationInfo.locationID = ho;
 
-			Assert.True(Sql.Has(locDB.getLocSecRight("LocSecID = '" + ho + "'"), "SecId", sec));
-			Assert.False(Sql.Has(locDB.getLocSecRight("LocSecID = '" + ho + "'"), "SecId", sec2));
-			Assert.True(Sql.Has(locDB.getLocSecView("LocSecID = '" + ho + "'"), "SecId", sec2));
-			Assert.Equal(new[] { sec }, Sql.Col(locDB.getEntrySectionsByUserID(plain), "EntrySecID"));
+			Assert.True(Has(locDB.getLocSecRight("LocSecID = '" + ho + "'"), "SecId", sec));
+			Assert.False(Has(locDB.getLocSecRight("LocSecID = '" + ho + "'"), "SecId", sec2));
+			Assert.True(Has(locDB.getLocSecView("LocSecID = '" + ho + "'"), "SecId", sec2));
+			Assert.Equal(new[] { sec }, Col(locDB.getEntrySectionsByUserID(plain), "EntrySecID"));
 			Assert.Empty(locDB.getEntryLocationsByUserID(plain).Tables[0].Rows);
-			Assert.True(Sql.Has(locDB.getViewSectionsByUserID(plain), "ViewSecID", sec2) && Sql.Has(locDB.getViewLocationsByUserID(plain), "ViewLocID", ho));
-			Assert.Equal(new[] { ho }, Sql.Col(locDB.getEntryLocationsByUserID(chosen), "EntryLocID"));
-			Assert.Equal(new[] { sec2 }, Sql.Col(locDB.getEntrySectionsByUserID(chosen), "EntrySecID"));
-			Assert.Equal(new[] { sec2 }, Sql.Col(locDB.getViewSectionsByUserID(chosen), "ViewSecID"));
+			Assert.True(Has(locDB.getViewSectionsByUserID(plain), "ViewSecID", sec2) && Has(locDB.getViewLocationsByUserID(plain), "ViewLocID", ho));
+			Assert.Equal(new[] { ho }, Col(locDB.getEntryLocationsByUserID(chosen), "EntryLocID"));
+			Assert.Equal(new[] { sec2 }, Col(locDB.getEntrySectionsByUserID(chosen), "EntrySecID"));
+			Assert.Equal(new[] { sec2 }, Col(locDB.getViewSectionsByUserID(chosen), "ViewSecID"));
 			Assert.Empty(locDB.getViewLocationsByUserID(chosen).Tables[0].Rows);
 			Assert.Equal(new[] { 1, 0, 1, 0 }, new[] { locDB.isEntryLocSecRight(chosen, sec2), locDB.isEntryLocSecRight(chosen, sec),
 				locDB.isEntryLocSecRight(plain, sec), locDB.isEntryLocSecRight(plain, sec2) });

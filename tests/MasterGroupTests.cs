@@ -6,33 +6,13 @@ using Xunit;
 
 namespace DataAccess.Tests
 {
-	/// <summary>Rows of tables no DB class writes (menus, users, bills, log rows, answers), saved the way a DataSet is saved.</summary>
+	/// <summary>Menus, users and groups that the tests of masters build on.</summary>
 	public abstract class MasterDbTest : DbTest
 	{
-		protected static void Save(string table, params object[] namesAndValues)
-		{
-			DataBase db = new DataBase();
-			DataSet ds;
-			using (IDbConnection conn = db.GetConnection())
-				ds = db.ExecuteDataset(conn, CommandType.Text, "SELECT * FROM " + table + " WHERE 1 = 0");
-			ds.Tables[0].TableName = table;
-			DataRow row = AddRow(ds.Tables[0], namesAndValues);
-			foreach (string c in new[] { "R", "T" })
-				if (ds.Tables[0].Columns.Contains(c) && row[c] == DBNull.Value)
-					row[c] = 0;
-			db.prepareDsForUpdationWithoutEDT(ds);
-			using (IDbConnection conn = db.GetConnection())
-			{
-				IDbTransaction tran = conn.BeginTransaction();
-				db.UpdateDataset(ds, EntryEnum.New, tran);
-				tran.Commit();
-			}
-		}
-
 		protected static string NewMenu(string softwareId = "#S1")
 		{
 			string id = NewId("#MI");
-			Save("MenuItem", "MenuItemID", id, "MenuName", "Menu " + id, "FormID", "frm" + id, "ParentID", "#MH1", "AuthenticationModule", "Masters", "SoftwareId", softwareId);
+			Insert("MenuItem", "MenuItemID", id, "MenuName", "Menu " + id, "FormID", "frm" + id, "ParentID", "#MH1", "AuthenticationModule", "Masters", "SoftwareId", softwareId);
 			return id;
 		}
 
@@ -40,7 +20,7 @@ namespace DataAccess.Tests
 		protected static string NewUser()
 		{
 			string id = NewId("#AU");
-			Save("AppUser", "AppUserId", id, "AppUserName", "User " + id);
+			Insert("AppUser", "AppUserId", id, "AppUserName", "User " + id);
 			Settings.userInfo.userId = id;
 			return id;
 		}
@@ -53,11 +33,6 @@ namespace DataAccess.Tests
 			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", id, "UN", Settings.userInfo.userId, "MID", menu);
 			Assert.True(new AllmastGroupDB().post(ds, EntryEnum.New));
 			return id;
-		}
-
-		protected static string[] Column(DataSet ds, string column)
-		{
-			return ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[column].ToString()).ToArray();
 		}
 	}
 
@@ -75,10 +50,10 @@ namespace DataAccess.Tests
 			groupDB.fillByID(loaded, idA);
 			Assert.Equal(a, loaded.Tables["Allmast"].Rows[0]["Name"]);
 			Assert.NotEqual("", loaded.Tables["Allmast"].Rows[0]["TNo"].ToString());
-			Assert.Equal(new[] { b, a }, Column(groupDB.getByCondi("Allmast.AllParentId = '" + parent + "'"), "Name"));
+			Assert.Equal(new[] { b, a }, Col(groupDB.getByCondi("Allmast.AllParentId = '" + parent + "'"), "Name"));
 			Assert.Equal(2, groupDB.getByParentID(parent).Tables[0].Rows.Count);
 			Assert.Equal(2, groupDB.getByEntityID(entity).Tables[0].Rows.Count);
-			Assert.Contains(idB, Column(groupDB.getAllGroupList(0), "AllMastId"));
+			Assert.Contains(idB, Col(groupDB.getAllGroupList(0), "AllMastId"));
 			Assert.Equal(idA, groupDB.getByName(a, entity));
 			Assert.Equal(idA, groupDB.getByName(a, string.Empty));
 			Assert.Equal(b, groupDB.getGroupNameByID(idB));
@@ -99,7 +74,7 @@ namespace DataAccess.Tests
 			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", removed);
 			groupDB.post(ds, EntryEnum.New);
 
-			Assert.Equal(new[] { name }, Column(groupDB.getByParentID(parent), "Name"));
+			Assert.Equal(new[] { name }, Col(groupDB.getByParentID(parent), "Name"));
 			Assert.Equal(kept, groupDB.getByName(name, string.Empty));
 			Assert.Null(groupDB.getByName(NewId("none"), string.Empty));
 		}
@@ -121,8 +96,8 @@ namespace DataAccess.Tests
 			string code = NewId("#GC"), a = NewId("Sales"), b = NewId("Purchase");
 			string idA = PostGroup(a, null, 1, null, null, code), idB = PostGroup(b, null, 1, null, null, code);
 			DataSet groups = groupDB.getBillGroups("Allgrpcode = '" + code + "'");
-			Assert.Equal(new[] { idB, idA }, Column(groups, "AllMastId"));
-			Assert.Equal(new[] { b, a }, Column(groups, "Name"));
+			Assert.Equal(new[] { idB, idA }, Col(groups, "AllMastId"));
+			Assert.Equal(new[] { b, a }, Col(groups, "Name"));
 		}
 	}
 
@@ -134,16 +109,16 @@ namespace DataAccess.Tests
 		public void PermissionTargetsAreTheEntitiesOfLiveMastersAndTheirNames()
 		{
 			string entity = NewId("#EN"), entityName = NewId("Ent"), act = NewId("#AA"), a = NewId("Bank"), b = NewId("Cash");
-			Save("Entity", "EntityID", entity, "Name", entityName, "SoftwareIdList", "#S1,#S2");
-			Save("AllAct", "AllActId", act, "Name", "Act " + act);
+			Insert("Entity", "EntityID", entity, "Name", entityName, "SoftwareIdList", "#S1,#S2");
+			Insert("AllAct", "AllActId", act, "Name", "Act " + act);
 			string idA = PostGroup(a, null, 2, null, entity), idB = PostGroup(b, null, 2, null, entity);
 
 			DataSet acts = permissionDB.getAllPermissionAct("AllMast", "EntityId = '" + entity + "'", "allact");
-			Assert.Equal(new[] { entityName }, Column(acts, "Name"));
+			Assert.Equal(new[] { entityName }, Col(acts, "Name"));
 			Assert.Equal(entity, acts.Tables[0].Rows[0]["EntityId"].ToString(), true);
 			Assert.Single(permissionDB.getAllPermissionAct("AllMast", "Name = '" + entityName + "' and SoftwareIdList like '%#S2%'", "allact").Tables[0].Rows);
-			Assert.Equal(new[] { idA, idB }, Column(permissionDB.getAllPermissionAct("AllMast", "EntityId = '" + entity + "'", "allmast"), "AllMastId"));
-			Assert.Equal(new[] { idB }, Column(permissionDB.getAllPermissionAct("AllMast", "Name = '" + b + "'", "allmast"), "AllMastId"));
+			Assert.Equal(new[] { idA, idB }, Col(permissionDB.getAllPermissionAct("AllMast", "EntityId = '" + entity + "'", "allmast"), "AllMastId"));
+			Assert.Equal(new[] { idB }, Col(permissionDB.getAllPermissionAct("AllMast", "Name = '" + b + "'", "allmast"), "AllMastId"));
 			Assert.Equal("Act " + act, permissionDB.getNameByAllActId(act));
 			Assert.Equal(a, permissionDB.getNameByAllMastId(idA));
 			Assert.Null(permissionDB.getNameByAllMastId(NewId("#none")));
@@ -160,7 +135,7 @@ namespace DataAccess.Tests
 			string user = NewUser(), menu = NewMenu(), name = NewId("Group");
 			string id = PostGroup(name, menu);
 
-			DataRow row = authenDB.getAuthenMastlst("FactTableId = '" + id + "'").Tables[0].Rows.Cast<DataRow>().Single();
+			DataRow row = Rows(authenDB.getAuthenMastlst("FactTableId = '" + id + "'")).Single();
 			Assert.Equal(name, row["LogDesc"]);
 			Assert.Equal("Menu " + menu, row["MenuName"]);
 			Assert.Equal(user, row["un"]);
@@ -168,19 +143,19 @@ namespace DataAccess.Tests
 			Assert.Equal(name, authenDB.getAuthenMastlstForAllMaster("AuthenMast.FactTableId = '" + id + "'").Tables[0].Rows[0]["Name"]);
 
 			string answer = NewId("#LD");
-			Save("AuthenDet", "LogDetId", answer, "LogMastId", row["LogMastId"], "FactTableId", id, "Response", "OK", "Name", user);
+			Insert("AuthenDet", "LogDetId", answer, "LogMastId", row["LogMastId"], "FactTableId", id, "Response", "OK", "Name", user);
 			Assert.Empty(authenDB.getAuthenMastlst("FactTableId = '" + id + "'").Tables[0].Rows);
-			Assert.Contains(answer, Column(authenDB.getAuthenDetlst(), "LogDetId"));
+			Assert.Contains(answer, Col(authenDB.getAuthenDetlst(), "LogDetId"));
 		}
 
 		[Fact]
 		public void EachQueueShowsTheChangesOfItsKindOfMaster()
 		{
 			string menu = NewMenu(), tNo = NewId("#T"), sub = NewId("#AS"), party = NewId("#PM");
-			Save("AcSub", "AcMastId", sub, "Name", "Sub " + sub, "AcParentId", "#AC1", "TNo", tNo, "vcno", 7);
-			Save("PartyMast", "PartyMastId", party, "Name", "Party " + party, "PartyNo", "P7", "TNo", tNo);
+			Insert("AcSub", "AcMastId", sub, "Name", "Sub " + sub, "AcParentId", "#AC1", "TNo", tNo, "vcno", 7);
+			Insert("PartyMast", "PartyMastId", party, "Name", "Party " + party, "PartyNo", "P7", "TNo", tNo);
 			foreach (string fact in new[] { sub, party })
-				Save("LogMast", "LogMastId", NewId("#LG"), "FactTableId", fact, "TNo", tNo, "MID", menu, "EDT", DateTime.Now);
+				Insert("LogMast", "LogMastId", NewId("#LG"), "FactTableId", fact, "TNo", tNo, "MID", menu, "EDT", DateTime.Now);
 			string group = PostGroup(NewId("Group"), menu);
 			UnitDS unit = new UnitDS();
 			string unitId = NewId("#UN");
@@ -189,13 +164,13 @@ namespace DataAccess.Tests
 			Assert.True(new UnitDB().post(unit, EntryEnum.New));
 			string all = "AuthenMast.FactTableId IN ('" + sub + "','" + party + "','" + group + "','" + unitId + "')";
 
-			DataRow s = authenDB.getAuthenMastlstByAcSuperId(all).Tables[0].Rows.Cast<DataRow>().Single();
+			DataRow s = Rows(authenDB.getAuthenMastlstByAcSuperId(all)).Single();
 			Assert.Equal("Sub " + sub, s["Name"]);
 			Assert.Equal(7, s["ShortNo"]);
-			Assert.Equal(new[] { sub }, Column(authenDB.getAuthenMastlstForOtherSubMaster(all), "FactTableId"));
-			Assert.Equal(new[] { "P7" }, Column(authenDB.getAuthenMastlstForPartyMaster(all), "ShortNo"));
-			Assert.Equal(new[] { group }, Column(authenDB.getAuthenMastlstForAllMaster(all), "FactTableId"));
-			Assert.Equal(new[] { unitId }, Column(authenDB.getAuthenMastlstForOtherMaster(all), "FactTableId"));
+			Assert.Equal(new[] { sub }, Col(authenDB.getAuthenMastlstForOtherSubMaster(all), "FactTableId"));
+			Assert.Equal(new[] { "P7" }, Col(authenDB.getAuthenMastlstForPartyMaster(all), "ShortNo"));
+			Assert.Equal(new[] { group }, Col(authenDB.getAuthenMastlstForAllMaster(all), "FactTableId"));
+			Assert.Equal(new[] { unitId }, Col(authenDB.getAuthenMastlstForOtherMaster(all), "FactTableId"));
 		}
 
 		[Fact]
@@ -205,12 +180,12 @@ namespace DataAccess.Tests
 			string[] bills = { NewId("#BM"), NewId("#BM") };
 			for (int i = 0; i < 2; i++)
 			{
-				Save("Billmast", "BillmastId", bills[i], "BillNo", "R" + i, "Dt", new DateTime(2026, 4, 1), "EDT", DateTime.Now.AddMinutes(i), "LocId", loc, "mid", menu, "TotCr", 100m + i, "VcTypeSubId", type);
-				Save("LogMast", "LogMastId", NewId("#LG"), "FactTableId", bills[i], "UN", user, "EDT", DateTime.Now);
+				Insert("Billmast", "BillmastId", bills[i], "BillNo", "R" + i, "Dt", new DateTime(2026, 4, 1), "EDT", DateTime.Now.AddMinutes(i), "LocId", loc, "mid", menu, "TotCr", 100m + i, "VcTypeSubId", type);
+				Insert("LogMast", "LogMastId", NewId("#LG"), "FactTableId", bills[i], "UN", user, "EDT", DateTime.Now);
 			}
 
 			DataSet list = authenDB.getAcAuthenMastlst("AuthenBillMast.LocId = '" + loc + "'");
-			Assert.Equal(new[] { bills[1], bills[0] }, Column(list, "BillmastId"));
+			Assert.Equal(new[] { bills[1], bills[0] }, Col(list, "BillmastId"));
 			DataRow first = list.Tables[0].Rows[1];
 			Assert.Equal(100m, first["TotCr"]);
 			Assert.Equal(user, first["un"]);
@@ -218,7 +193,7 @@ namespace DataAccess.Tests
 			Assert.Equal(typeName, first["VcTypeSubName"]);
 			Assert.Equal(2, authenDB.getTotAcAuthenMast("LocId = '" + loc + "'"));
 
-			Save("AuthenDet", "LogDetId", NewId("#LD"), "FactTableId", bills[0], "Response", "OK");
+			Insert("AuthenDet", "LogDetId", NewId("#LD"), "FactTableId", bills[0], "Response", "OK");
 			Assert.Equal(1, authenDB.getTotAcAuthenMast("LocId = '" + loc + "'"));
 			Assert.Equal(0, authenDB.getTotAcAuthenMast("LocId = '" + NewId("#L") + "'"));
 		}
@@ -228,9 +203,9 @@ namespace DataAccess.Tests
 		{
 			string menu = NewMenu(), fact = NewId("#F");
 			for (int i = 0; i < 2; i++)
-				Save("UndoRule", "UndoRuleId", NewId("#UR"), "FactID", fact, "edt", new DateTime(2026, 5, 1 + i), "mid", menu, "FactMid", menu, "Reason", "reason " + i, "UN", "#U1", "xmlDS", "<x/>");
+				Insert("UndoRule", "UndoRuleId", NewId("#UR"), "FactID", fact, "edt", new DateTime(2026, 5, 1 + i), "mid", menu, "FactMid", menu, "Reason", "reason " + i, "UN", "#U1", "xmlDS", "<x/>");
 			DataSet undo = authenDB.getUndoRulelst("UndoRule.FactID = '" + fact + "'");
-			Assert.Equal(new[] { "reason 1", "reason 0" }, Column(undo, "Reason"));
+			Assert.Equal(new[] { "reason 1", "reason 0" }, Col(undo, "Reason"));
 			Assert.Equal("Menu " + menu, undo.Tables[0].Rows[0]["MenuName"]);
 		}
 	}
@@ -252,12 +227,12 @@ namespace DataAccess.Tests
 			ds.Tables["Allmast"].Rows[0]["Name"] = NewId("New");
 			Assert.True(new AllmastGroupDB().post(ds, EntryEnum.Update));
 
-			DataRow log = backLogDB.getBackLogLstByCondi("BackLog.FactId = '" + id + "'").Tables[0].Rows.Cast<DataRow>().Single();
+			DataRow log = Rows(backLogDB.getBackLogLstByCondi("BackLog.FactId = '" + id + "'")).Single();
 			Assert.Equal("Menu " + menu, log["MenuName"]);
 			Assert.Equal("User " + user, log["AppUserName"]);
 			Assert.Equal("Allmast" + id, log["IdLogDesc"]);
 			Assert.Contains(name, log["xmlDs"].ToString());
-			Assert.Contains(log["BackLogId"].ToString(), Column(backLogDB.getBackLogList(), "BackLogId"));
+			Assert.Contains(log["BackLogId"].ToString(), Col(backLogDB.getBackLogList(), "BackLogId"));
 		}
 
 		[Fact]
@@ -290,9 +265,9 @@ namespace DataAccess.Tests
 			configCatDB.fillByID(loaded, idB);
 			Assert.Equal(b, loaded.Tables["ConfigCategory"].Rows[0]["Name"]);
 			Assert.NotEqual("", loaded.Tables["ConfigCategory"].Rows[0]["TNo"].ToString());
-			Assert.Equal(new[] { idA, idB }, Column(configCatDB.getByParentID(parent), "ConfigCategoryId").OrderBy(x => x == idB));
+			Assert.Equal(new[] { idA, idB }, Col(configCatDB.getByParentID(parent), "ConfigCategoryId").OrderBy(x => x == idB));
 			Assert.Empty(configCatDB.getByParentID(parent, 1).Tables[0].Rows);
-			Assert.Equal(new[] { idA }, Column(configCatDB.getListByCondi("ConfigCategory.Name = '" + a + "'"), "ConfigCategoryId"));
+			Assert.Equal(new[] { idA }, Col(configCatDB.getListByCondi("ConfigCategory.Name = '" + a + "'"), "ConfigCategoryId"));
 			Assert.Throws<DALException>(() => post(a, parent, idA));
 		}
 
@@ -307,9 +282,9 @@ namespace DataAccess.Tests
 			ds.Tables["ConfigCategory"].Rows[0]["Name"] = renamed;
 			Assert.True(configCatDB.post(ds, EntryEnum.Update));
 
-			Assert.Equal(new[] { renamed }, Column(configCatDB.getByParentID(parent), "Name"));
+			Assert.Equal(new[] { renamed }, Col(configCatDB.getByParentID(parent), "Name"));
 			DataSet kept = new DALHelper().excuteAnySqlCommandString("SELECT xmlDs FROM ERP_P.dbo.BackLog WHERE FactId = '" + id + "'");
-			Assert.Contains(name, Column(kept, "xmlDs").Single());
+			Assert.Contains(name, Col(kept, "xmlDs").Single());
 		}
 	}
 
@@ -328,7 +303,7 @@ namespace DataAccess.Tests
 			AddRow(ds.Tables["Favorite"], "FavoriteId", ids[2], "AppUserId", user, "MenuItemId", other, "Printorder", 3, "R", 0, "T", 0);
 			Assert.True(favoriteDB.post(ds, EntryEnum.New));
 
-			Assert.Equal(new[] { first, second }, Column(favoriteDB.getFavoriteByappUserID(user, "#S8"), "MenuItemId"));
+			Assert.Equal(new[] { first, second }, Col(favoriteDB.getFavoriteByappUserID(user, "#S8"), "MenuItemId"));
 			Assert.Equal(ids[0], favoriteDB.getFavoriteMenuIsExist(second, user));
 			Assert.Equal(ids[1], favoriteDB.getByMenuItemId(first));
 
@@ -366,8 +341,8 @@ namespace DataAccess.Tests
 			repAcLinkDB.fillByID(loaded, second);
 			Assert.Equal("Capital", loaded.Tables["RepAcLink"].Rows[0]["DispName"]);
 			Assert.Equal(2, loaded.Tables["RepAcLinkDet"].Rows.Count);
-			Assert.Equal(new[] { first, second }, Column(repAcLinkDB.getRepAcLinkList(acMast), "RepAcLinkID"));
-			Assert.Equal(new[] { "Assets", "Capital" }, Column(repAcLinkDB.getDispNameListByAcMastID(acMast), "DispName"));
+			Assert.Equal(new[] { first, second }, Col(repAcLinkDB.getRepAcLinkList(acMast), "RepAcLinkID"));
+			Assert.Equal(new[] { "Assets", "Capital" }, Col(repAcLinkDB.getDispNameListByAcMastID(acMast), "DispName"));
 			Assert.Equal(first, repAcLinkDB.getRepAcLinkIDByAcMastID(acMast));
 			Assert.Contains(repAcLinkDB.getFactTableIDbyAcMastID(acMast), new[] { first, second });
 			string det = loaded.Tables["RepAcLinkDet"].Rows.Cast<DataRow>().Single(r => (string)r["AcHeadID"] == head)["RepAcLinkDetID"].ToString();
@@ -387,9 +362,9 @@ namespace DataAccess.Tests
 			ds.Tables["RepAcLink"].Rows.Find(a)["PrintOrder"] = 3;
 
 			repAcLinkDB.postOrder(ds, EntryEnum.New);
-			Assert.Equal(new[] { a, b }, Column(repAcLinkDB.getRepAcLinkList(acMast), "RepAcLinkID"));
+			Assert.Equal(new[] { a, b }, Col(repAcLinkDB.getRepAcLinkList(acMast), "RepAcLinkID"));
 			repAcLinkDB.postOrder(ds, EntryEnum.EDT);
-			Assert.Equal(new[] { b, a }, Column(repAcLinkDB.getRepAcLinkList(acMast), "RepAcLinkID"));
+			Assert.Equal(new[] { b, a }, Col(repAcLinkDB.getRepAcLinkList(acMast), "RepAcLinkID"));
 		}
 	}
 }

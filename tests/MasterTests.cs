@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Common;
@@ -36,8 +35,8 @@ namespace DataAccess.Tests
 			Assert.Equal(id, db.getByName(name));
 			Assert.Equal(12.5, db.getTaxRate(other));
 			Assert.Equal(0, db.getTaxRate(NewId("#VG")));
-			Assert.True(Db.Col(db.getItVatGroupList(), "ItVatGrpId").Contains(id) && Db.Col(db.getItVatGroups(), "ItVatGrpId").Contains(other));
-			Assert.Equal(new[] { id }, Db.Col(db.getItVatGroupListByCondi("ItvatGrp.Name = '" + name + "'"), "ItVatGrpId"));
+			Assert.True(Col(db.getItVatGroupList(), "ItVatGrpId").Contains(id) && Col(db.getItVatGroups(), "ItVatGrpId").Contains(other));
+			Assert.Equal(new[] { id }, Col(db.getItVatGroupListByCondi("ItvatGrp.Name = '" + name + "'"), "ItVatGrpId"));
 			Assert.Equal("#VC1", db.getentityproperty(id).Tables[0].Rows[0]["VatItClassId"]);
 
 			ItvatGrpDS ds = new ItvatGrpDS();
@@ -98,7 +97,7 @@ namespace DataAccess.Tests
 				Master(ds, "locKind", "locKindId", k[0], "Name", k[1], "MId", "#MI7", "type", 2);
 				Assert.True(db.post(ds, EntryEnum.New));
 			}
-			Assert.Equal(new[] { id }, Db.Col(db.getKindListByCondi("Name = '" + name + "'"), "locKindId"));
+			Assert.Equal(new[] { id }, Col(db.getKindListByCondi("Name = '" + name + "'"), "locKindId"));
 			Assert.Equal("#MI7", db.getentityproperty(other).Tables[0].Rows[0]["MId"]);
 			KindDS loaded = new KindDS();
 			db.fillByID(loaded, id);
@@ -121,9 +120,9 @@ namespace DataAccess.Tests
 			string group = postMake(NewId("Tools"), 1, null), otherGroup = postMake(NewId("Paints"), 1, null);
 			string name = NewId("Bosch"), a = postMake(name, 2, group), b = postMake(NewId("Akita"), 2, group), c = postMake(NewId("Asian"), 2, otherGroup);
 
-			Assert.Equal(new[] { a, b }, Db.Col(db.getByParetnId(group), "MakeMastId").OrderBy(x => x == b));
-			Assert.Equal(new[] { b, a }, Db.Col(db.getMakeMastListByCondi("MakeMast.ParentId = '" + group + "'"), "MakeMastId"));
-			List<string> makes = Db.Col(db.getMakeMastList(), "MakeMastId"), groups = Db.Col(db.getMakeGroupList(), "MakeMastId");
+			Assert.Equal(new[] { a, b }, Col(db.getByParetnId(group), "MakeMastId").OrderBy(x => x == b));
+			Assert.Equal(new[] { b, a }, Col(db.getMakeMastListByCondi("MakeMast.ParentId = '" + group + "'"), "MakeMastId"));
+			string[] makes = Col(db.getMakeMastList(), "MakeMastId"), groups = Col(db.getMakeGroupList(), "MakeMastId");
 			Assert.True(makes.Contains(c) && !makes.Contains(group) && groups.Contains(group) && !groups.Contains(a));
 			Assert.Equal(a, db.getByName(name));
 			DataRow prop = db.getentityproperty(a).Tables[0].Rows[0];
@@ -148,16 +147,16 @@ namespace DataAccess.Tests
 		{
 			NarrationMastDB db = new NarrationMastDB();
 			string grp = NewId("#VB"), loc = NewId("#L"), text = NewId("Being cash paid");
-			Db.Seed("Allmast", "AllMastId", grp, "Name", "Payments", "type", 1);
+			Insert("Allmast", "AllMastId", grp, "Name", "Payments", "type", 1);
 			string a = postNarration(loc, text, grp), b = postNarration(loc, NewId("Being cash received"), "#ALL");
 			Exception e = Assert.ThrowsAny<Exception>(() => postNarration(loc, text, grp));
 			Assert.Contains("DUPLICATE", e.Message);
 			string elsewhere = postNarration(NewId("#L"), text, "#ALL");
 
-			DataTable list = db.getNarrationMastList("NarrationMast.LocId = '" + loc + "'").Tables[0];
-			Assert.Equal(new[] { b, a }, list.Rows.Cast<DataRow>().Select(r => r["NarrationMastID"].ToString()));
-			Assert.Equal(new[] { "ALL", "Payments" }, list.Rows.Cast<DataRow>().Select(r => r["VctypeName"].ToString()));
-			Assert.Equal(new[] { a, b }, Db.Col(db.getNarration("LocId = '" + loc + "'"), "NarrationMastID"));
+			DataSet list = db.getNarrationMastList("NarrationMast.LocId = '" + loc + "'");
+			Assert.Equal(new[] { b, a }, Col(list, "NarrationMastID"));
+			Assert.Equal(new[] { "ALL", "Payments" }, Col(list, "VctypeName"));
+			Assert.Equal(new[] { a, b }, Col(db.getNarration("LocId = '" + loc + "'"), "NarrationMastID"));
 			Assert.Equal(text, db.getentityproperty(elsewhere).Tables[0].Rows[0]["NarrationU"]);
 			NarrationMastDS loaded = new NarrationMastDS();
 			db.fillByID(loaded, a);
@@ -187,7 +186,7 @@ namespace DataAccess.Tests
 			Assert.Equal(2, loaded.Tables["nomaskDet"].Rows.Count);
 			Assert.Equal(6, loaded.Tables["NoMask"].Rows[0]["NoWidth"]);
 			Assert.Equal(2, db.GetNoMaskDetByNoMaskID(id).Tables[0].Rows.Count);
-			List<string> masks = Db.Col(db.getNoMaskList(), "NoMaskId");
+			string[] masks = Col(db.getNoMaskList(), "NoMaskId");
 			Assert.True(masks.Contains(id) && masks.Contains(other));
 		}
 
@@ -196,12 +195,12 @@ namespace DataAccess.Tests
 		{
 			NoMaskDB db = new NoMaskDB();
 			string s1 = NewId("#NM"), s2 = NewId("#NM");
-			Db.Seed("NoMast", "NoMastId", s1, "Abrv", "SAL");
-			Db.Seed("NoMast", "NoMastId", s2, "Abrv", "PUR");
+			Insert("NoMast", "NoMastId", s1, "Abrv", "SAL");
+			Insert("NoMast", "NoMastId", s2, "Abrv", "PUR");
 			string mask = postMask(NewId("Mask"), s1, s2);
 
 			DataSet dep = db.NoMaskDependency(mask);
-			Assert.Equal(new[] { s1 + "SAL", s2 + "PUR" }, dep.Tables[0].Rows.Cast<DataRow>().Select(r => r["NoMastId"] + "" + r["Name"]).OrderBy(x => x.StartsWith(s2)));
+			Assert.Equal(new[] { s1 + "SAL", s2 + "PUR" }, Rows(dep).Select(r => r["NoMastId"] + "" + r["Name"]).OrderBy(x => x.StartsWith(s2)));
 			Assert.Equal(mask, db.getNoMaskIDByNoMastID(s1));
 			Assert.Equal(mask, db.getNoMaskIdByNoMastID(s2));
 			Assert.Equal("", db.getNoMaskIDByNoMastID(NewId("#NM")));
@@ -229,9 +228,9 @@ namespace DataAccess.Tests
 			Assert.Contains("DUPLICATE NAME", e.Message);
 
 			string cond = "PLEntityId = '" + entity + "'";
-			Assert.Equal(new[] { parent }, Db.Col(db.getPLEntityList(cond), "PLCodeMastId"));
-			Assert.Equal(new[] { parent }, Db.Col(db.getPlParentListByPlEntityID(entity), "PLCodeMastId"));
-			Assert.Equal(new[] { b, parent, a }, Db.Col(db.getPLCodeMastListByCondi(cond), "PLCodeMastId"));
+			Assert.Equal(new[] { parent }, Col(db.getPLEntityList(cond), "PLCodeMastId"));
+			Assert.Equal(new[] { parent }, Col(db.getPlParentListByPlEntityID(entity), "PLCodeMastId"));
+			Assert.Equal(new[] { b, parent, a }, Col(db.getPLCodeMastListByCondi(cond), "PLCodeMastId"));
 			Assert.Equal(parent, db.getentityproperty(a).Tables[0].Rows[0]["PLParentId"]);
 			PlCodeMastDS loaded = new PlCodeMastDS();
 			db.fillByID(loaded, b);
@@ -252,7 +251,7 @@ namespace DataAccess.Tests
 			Assert.Equal("", db.getPlCodeNameByID(NewId("#PL")));
 			Assert.Equal("குறைவு", db.getNameKByCondi("PLCodeMastId = '" + a + "'"));
 			Assert.Equal("", db.getNameKByCondi("PLCodeMastId = '" + b + "'"));
-			Assert.Equal(new[] { title }, Db.Col(db.getSaluteByPLGrpCode("PLCodeMast.StrCode = '" + title + "' "), "PLCodeName"));
+			Assert.Equal(new[] { title }, Col(db.getSaluteByPLGrpCode("PLCodeMast.StrCode = '" + title + "' "), "PLCodeName"));
 		}
 
 		private static string postPin(string pin, string post, string district)
@@ -272,8 +271,8 @@ namespace DataAccess.Tests
 			DALException e = Assert.Throws<DALException>(() => postPin("600021", post, "#DI1"));
 			Assert.Contains("DUPLICATE POST", e.InnerException.Message);
 
-			Assert.Equal(new[] { b, a }, Db.Col(db.getPinMastList("PinMastID IN ('" + a + "', '" + b + "')"), "PinMastID"));
-			Assert.Contains(a, Db.Col(db.getPinAndPostList(), "PinMastID"));
+			Assert.Equal(new[] { b, a }, Col(db.getPinMastList("PinMastID IN ('" + a + "', '" + b + "')"), "PinMastID"));
+			Assert.Contains(a, Col(db.getPinAndPostList(), "PinMastID"));
 			Assert.Equal("600041", db.getByPinMastID(b).Tables[0].Rows[0]["PinCode"]);
 			Assert.Equal("அஞ்சல்", db.getEntityProperty(a).Tables[0].Rows[0]["PostK"]);
 			Assert.Equal("#DI2", db.getDistrictIDByPinMastID(b));
@@ -296,7 +295,7 @@ namespace DataAccess.Tests
 			}
 			Assert.Equal(id, db.getRackIDByRackName(name));
 			Assert.Equal("", db.getRackIDByRackName(NewId("Z")));
-			Assert.Equal(new[] { id, other }, Db.Col(db.getRackListByCondi("rackid IN ('" + id + "', '" + other + "')"), "rackid"));
+			Assert.Equal(new[] { id, other }, Col(db.getRackListByCondi("rackid IN ('" + id + "', '" + other + "')"), "rackid"));
 			Assert.Equal("#MI9", db.getentityproperty(other).Tables[0].Rows[0]["MId"]);
 			RackDS loaded = new RackDS();
 			db.fillByID(loaded, other);
@@ -308,8 +307,8 @@ namespace DataAccess.Tests
 		{
 			TemplePartyMastDB db = new TemplePartyMastDB();
 			string v1 = NewId("#PM"), v2 = NewId("#PM");
-			Db.Seed("Village", "villageId", NewId("#VI"), "PlaceMastId", v1, "PlaceName", "Mylapore");
-			Db.Seed("Village", "villageId", NewId("#VI"), "PlaceMastId", v2, "PlaceName", "Triplicane");
+			Insert("Village", "villageId", NewId("#VI"), "PlaceMastId", v1, "PlaceName", "Mylapore");
+			Insert("Village", "villageId", NewId("#VI"), "PlaceMastId", v2, "PlaceName", "Triplicane");
 			string no = NewId("P"), id = NewId("#PT");
 			foreach (string[] p in new[] { new[] { id, no }, new[] { NewId("#PT"), NewId("P") } })
 			{
@@ -319,9 +318,9 @@ namespace DataAccess.Tests
 				AddRow(ds.Tables["addresstemple"], "AddressTempleId", NewId("#AT"), "PartyMastId", p[0], "PlaceMastId", v2);
 				Assert.True(db.post(ds, EntryEnum.New));
 			}
-			Assert.Equal(new[] { id }, Db.Col(db.partyListByCondi("PartyNo = '" + no + "'"), "PartyMastTempleId"));
+			Assert.Equal(new[] { id }, Col(db.partyListByCondi("PartyNo = '" + no + "'"), "PartyMastTempleId"));
 			Assert.Equal(id, db.getByPartyNo(no));
-			Assert.Equal(new[] { "Mylapore", "Triplicane" }, Db.Col(db.getPlaceByPartyId(id), "PlaceName").OrderBy(x => x));
+			Assert.Equal(new[] { "Mylapore", "Triplicane" }, Col(db.getPlaceByPartyId(id), "PlaceName").OrderBy(x => x));
 			TemplePartyMastDS loaded = new TemplePartyMastDS();
 			db.fillByID(loaded, id);
 			Assert.NotEqual("", loaded.PartyMastTemple.Rows[0]["TranNo"].ToString());
@@ -350,7 +349,7 @@ namespace DataAccess.Tests
 			Assert.Empty(new LocKindDB().getKindListByCondi("Name = '" + id + "'").Tables[0].Rows);
 			Assert.Null(new MakeMastDB().getByName(id));
 			Assert.Equal("", new RackDB().getRackIDByRackName(id));
-			Assert.DoesNotContain(id, Db.Col(new NoMaskDB().getNoMaskList(), "NoMaskId"));
+			Assert.DoesNotContain(id, Col(new NoMaskDB().getNoMaskList(), "NoMaskId"));
 		}
 	}
 }

@@ -14,12 +14,12 @@ namespace DataAccess.Tests
 
 		public PriceTests()
 		{
-			Ins("Allmast", "AllMastId", list, "Name", "Retail " + list, "type", 2, "R", 0, "T", 0);
-			Ins("Unit", "UnitId", bag, "UnitName", "Bag", "R", 0, "T", 0);
-			Ins("Unit", "UnitId", box, "UnitName", "Box", "R", 0, "T", 0);
-			Ins("ItMast", "ItMastID", group, "ItName", "Cement", "Type", 1, "R", 0, "T", 0);
-			Ins("ItMast", "ItMastID", item, "ItName", "Cement 53", "CitCode", "C53" + item, "ItParentId", group, "Type", 2, "UnitId", bag, "pipemtr", 6m, "R", 0, "T", 0);
-			Ins("ItUnit", "ItUnitId", NewId("#IU"), "ItMastId", item, "UnitId", box, "R", 0, "T", 0);
+			Insert("Allmast", "AllMastId", list, "Name", "Retail " + list, "type", 2);
+			Insert("Unit", "UnitId", bag, "UnitName", "Bag");
+			Insert("Unit", "UnitId", box, "UnitName", "Box");
+			Insert("ItMast", "ItMastID", group, "ItName", "Cement", "Type", 1);
+			Insert("ItMast", "ItMastID", item, "ItName", "Cement 53", "CitCode", "C53" + item, "ItParentId", group, "Type", 2, "UnitId", bag, "pipemtr", 6m);
+			Insert("ItUnit", "ItUnitId", NewId("#IU"), "ItMastId", item, "UnitId", box);
 		}
 
 		/// <summary>Posts a rate entry as the price form does: lines of item, unit, batch, rate, discount rate.</summary>
@@ -39,18 +39,18 @@ namespace DataAccess.Tests
 		[Fact]
 		public void ARateEntryIsSavedAndListed()
 		{
-			Ins("ItSub", "ItSubId", batch, "ItMastID", item, "BatchNo", "B-7", "R", 0, "T", 0);
+			Insert("ItSub", "ItSubId", batch, "ItMastID", item, "BatchNo", "B-7");
 			string id = PostRates(Day1, item, bag, null, 350m, 2m, item, box, batch, 3400m, 0m);
 
 			PriceDS ds = new PriceDS();
 			price.fillByID(ds, id);
 			Assert.Equal(2, ds.Tables["RateDet"].Rows.Count);
 			Assert.Equal(list, ds.Tables["RateMast"].Rows[0]["PricelistId"]);
-			Assert.Equal(id, price.getPriceEntryList(list).Tables[0].Rows.Cast<DataRow>().Single()["RateMastId"]);
+			Assert.Equal(id, Rows(price.getPriceEntryList(list)).Single()["RateMastId"]);
 			Assert.Equal("R-" + id, price.getPriceEntryListByItmastId(list, item).Tables[0].Rows[0]["NO"]);
 			Assert.Equal("Cement 53", price.getItemnNoValueListByRatemastId(id).Tables[0].Rows[0]["ItName"]);
-			Assert.Equal(new[] { "Bag", "Box" }, price.getUnitListByRatemastId(id).Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["UnitName"]).OrderBy(s => s));
-			Assert.Equal("B-7", price.getBatchListByRatemastId(id).Tables[0].Rows.Cast<DataRow>().Single()["Batchno"]);
+			Assert.Equal(new[] { "Bag", "Box" }, Rows(price.getUnitListByRatemastId(id)).Select(r => (string)r["UnitName"]).OrderBy(s => s));
+			Assert.Equal("B-7", Rows(price.getBatchListByRatemastId(id)).Single()["Batchno"]);
 			Assert.Equal("C53" + item, price.getCitListByRatemastId(id).Tables[0].Rows[0]["citcode"]);
 			Assert.Equal("#MI90", price.getentityproperty(id).Tables[0].Rows[0]["mid"]);
 		}
@@ -88,14 +88,14 @@ namespace DataAccess.Tests
 			DataRow r1 = byCondi.Rows.Cast<DataRow>().Single(r => (string)r["UnitId"] == bag);
 			Assert.Equal(350m, r1["rate"]);
 			Assert.Equal("Cement", r1["ItGrpName"]);
-			Assert.Equal(370m, price.getPriceListByCondi(list, "15/04/2026", "ItMastUnit.ItMastID = '" + item + "' ", null, null)
-				.Tables[0].Rows.Cast<DataRow>().Single(r => (string)r["UnitId"] == bag)["rate"]);
+			Assert.Equal(370m, Rows(price.getPriceListByCondi(list, "15/04/2026", "ItMastUnit.ItMastID = '" + item + "' ", null, null))
+				.Single(r => (string)r["UnitId"] == bag)["rate"]);
 		}
 
 		[Fact]
 		public void AnItemsRateAndDiscountFollowItsUnitBatchAndDay()
 		{
-			Ins("ItSub", "ItSubId", batch, "ItMastID", item, "BatchNo", "B-8", "R", 0, "T", 0);
+			Insert("ItSub", "ItSubId", batch, "ItMastID", item, "BatchNo", "B-8");
 			PostRates(Day1, item, bag, null, 350m, 2.5m, item, bag, batch, 340m, 4m);
 			PostRates(Day2, item, bag, null, 370m, 3m);
 
@@ -121,8 +121,8 @@ namespace DataAccess.Tests
 
 		public PrdSlabTrTests()
 		{
-			Ins("Allmast", "AllMastId", type, "Name", "Interest slabs", "type", 2, "R", 0, "T", 0);
-			Ins("PLCodeMast", "PLCodeMastId", sub, "PLCodeName", "Days", "R", 0, "T", 0);
+			Insert("Allmast", "AllMastId", type, "Name", "Interest slabs", "type", 2);
+			Insert("PLCodeMast", "PLCodeMastId", sub, "PLCodeName", "Days");
 		}
 
 		/// <summary>Posts a slab table; each line is name, from date, to date, from amount, to amount.</summary>
@@ -147,11 +147,11 @@ namespace DataAccess.Tests
 			slab.fillByID(ds, id);
 			Assert.Equal(2, ds.Tables["PrdSlabTrDet"].Rows.Count);
 			string cond = "PrdSlabTr.PrdSlabTrId = '" + id + "'";
-			Assert.Equal("Slab " + id, slab.getPrdSlabTrList(cond).Tables[0].Rows.Cast<DataRow>().Single()["Name"]);
+			Assert.Equal("Slab " + id, Rows(slab.getPrdSlabTrList(cond)).Single()["Name"]);
 			Assert.Equal(30, slab.getTopPrdSlabTrList(cond).Tables[0].Rows[0]["IntwlPrd"]);
-			Assert.Equal(id, slab.getPrdSlabTrNameByPrdSlabTypeID(type).Tables[0].Rows.Cast<DataRow>().Single()["PrdSlabTrID"]);
-			Assert.Equal(new[] { "Days", "Days" }, slab.getPrdSlabTrDetListBycondi(cond).Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["PrdSlSubTypeName"]));
-			Assert.Equal(new[] { "Q2", "Q1" }, slab.getPrdSlabs(id).Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["Name"]));
+			Assert.Equal(id, Rows(slab.getPrdSlabTrNameByPrdSlabTypeID(type)).Single()["PrdSlabTrID"]);
+			Assert.Equal(new[] { "Days", "Days" }, Rows(slab.getPrdSlabTrDetListBycondi(cond)).Select(r => (string)r["PrdSlSubTypeName"]));
+			Assert.Equal(new[] { "Q2", "Q1" }, Rows(slab.getPrdSlabs(id)).Select(r => (string)r["Name"]));
 			Assert.Equal(type, slab.getentityproperty(id).Tables[0].Rows[0]["PrdSlabTypeId"]);
 
 			ds.Tables["PrdSlabTr"].Rows[0].SetAdded();
@@ -170,10 +170,10 @@ namespace DataAccess.Tests
 			Assert.Equal(may, slab.getTopPrdSlabTrID(type, "15/05/2026"));
 			Assert.Equal("", slab.getTopPrdSlabTrID(type, "15/03/2026"));
 
-			Assert.Equal(new[] { "Now" }, slab.getPeriodSlab(april, "01/04/2026", "30/04/2026").Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["Name"]));
+			Assert.Equal(new[] { "Now" }, Rows(slab.getPeriodSlab(april, "01/04/2026", "30/04/2026")).Select(r => (string)r["Name"]));
 			Assert.Equal(3, slab.getPeriodSlab(april, "15/03/2026", "15/07/2026").Tables[0].Rows.Count);
-			Assert.Equal("Now", slab.getAmountSlab(april, 500m).Tables[0].Rows.Cast<DataRow>().Single()["Name"]);
-			Assert.Equal("Later", slab.getAmountSlab(april, 25000m).Tables[0].Rows.Cast<DataRow>().Single()["Name"]);
+			Assert.Equal("Now", Rows(slab.getAmountSlab(april, 500m)).Single()["Name"]);
+			Assert.Equal("Later", Rows(slab.getAmountSlab(april, 25000m)).Single()["Name"]);
 		}
 	}
 
@@ -198,13 +198,13 @@ namespace DataAccess.Tests
 		public void AStockTransferIsSavedEditedAndListed()
 		{
 			string a = NewId("#AS"), b = NewId("#AS");
-			Ins("AcSub", "AcMastId", a, "Account", "A-1", "Name", "Depot A", "R", 0, "T", 0);
-			Ins("AcSub", "AcMastId", b, "Account", "B-1", "Name", "Depot B", "R", 0, "T", 0);
+			Insert("AcSub", "AcMastId", a, "Account", "A-1", "Name", "Depot A");
+			Insert("AcSub", "AcMastId", b, "Account", "B-1", "Name", "Depot B");
 			string id = PostTransfer("#L1", a, b);
 
-			Assert.Contains(tr.getStockTranList(0).Tables[0].Rows.Cast<DataRow>(), r => (string)r["StockTrMastID"] == id && (string)r["Location"] == "#L1");
+			Assert.Contains(Rows(tr.getStockTranList(0)), r => (string)r["StockTrMastID"] == id && (string)r["Location"] == "#L1");
 			Assert.Equal("#MI105", tr.getentityproperty(id).Tables[0].Rows[0]["mid"]);
-			Assert.Equal(new[] { "Depot A", "Depot B" }, tr.getSubNoValuelistByStockTrMastId(id).Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["Name"]).OrderBy(s => s));
+			Assert.Equal(new[] { "Depot A", "Depot B" }, Rows(tr.getSubNoValuelistByStockTrMastId(id)).Select(r => (string)r["Name"]).OrderBy(s => s));
 
 			StockTrDS ds = new StockTrDS();
 			tr.fillByID(ds, id);

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using Common;
 using Xunit;
 
@@ -35,26 +33,6 @@ namespace DataAccess.Tests
 			Insert("ItSub", "ItSubId", batch, "ItMastID", items[0], "BatchNo", "B-1");
 		}
 
-		/// <summary>Seeds a row of a table that these jobs only read.</summary>
-		protected static void Insert(string table, params object[] nv)
-		{
-			using (IDbConnection conn = new DataBase().GetConnection())
-			using (IDbCommand cmd = conn.CreateCommand())
-			{
-				List<string> names = new List<string>();
-				for (int i = 0; i < nv.Length; i += 2)
-				{
-					names.Add((string)nv[i]);
-					IDbDataParameter p = cmd.CreateParameter();
-					p.ParameterName = "@p" + i;
-					p.Value = nv[i + 1] ?? DBNull.Value;
-					cmd.Parameters.Add(p);
-				}
-				cmd.CommandText = "INSERT INTO " + table + " (" + string.Join(", ", names) + ") VALUES (" + string.Join(", ", cmd.Parameters.Cast<IDbDataParameter>().Select(p => p.ParameterName)) + ")";
-				cmd.ExecuteNonQuery();
-			}
-		}
-
 		protected void Post(DataSet ds, string master, EntryEnum entry, Func<IDbTransaction, bool> post)
 		{
 			db.prepareDsForUpdation(ds, master, entry);
@@ -67,7 +45,6 @@ namespace DataAccess.Tests
 		}
 
 		protected static DataRow Row(DataSet ds) { return ds.Tables[0].Rows[0]; }
-		protected static IEnumerable<DataRow> Rows(DataSet ds) { return ds.Tables[0].Rows.Cast<DataRow>(); }
 		protected static object V(DataSet ds, string table, string column, int row = 0) { return ds.Tables[table].Rows[row][column]; }
 		protected static string Id(DataSet ds, string table, int row = 0) { return V(ds, table, table + "Id", row).ToString(); }
 

@@ -22,7 +22,7 @@ namespace DataAccess.Tests
 			Assert.Equal("Street 1", V(loaded, "BillAdd", "Add1"));
 			Assert.Equal(90m, Row(purchaseDB.getByCondi("Billmast.BillmastId = '" + id + "'", 0))["TotCr"]);
 			Assert.Empty(Rows(purchaseDB.getByCondi("Billmast.BillmastId = '" + id + "'", 1)));
-			Assert.Equal(new[] { "C0", "C1" }, Rows(purchaseDB.getItemnNoValueListByBillmastId(id)).Select(r => r["CitCode"].ToString()).OrderBy(c => c));
+			Assert.Equal(new[] { "C0", "C1" }, Col(purchaseDB.getItemnNoValueListByBillmastId(id), "CitCode").OrderBy(c => c));
 		}
 
 		[Fact]

@@ -10,15 +10,10 @@ namespace DataAccess.Tests
 		private readonly CheckAliasNameDB alias = new CheckAliasNameDB();
 		private readonly VersionTestDB version = new VersionTestDB();
 
-		private static string[] col(DataSet ds, string name)
-		{
-			return ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[name].ToString()).ToArray();
-		}
-
 		// catalogue names, compared ignoring case as the server does
 		private static string[] names(DataSet ds, string name)
 		{
-			return col(ds, name).Select(s => s.ToLower()).ToArray();
+			return Col(ds, name).Select(s => s.ToLower()).ToArray();
 		}
 
 		[Fact]
@@ -32,9 +27,9 @@ namespace DataAccess.Tests
 			Assert.Throws<System.Data.SqlClient.SqlException>(() => alias.insert(id1, "BillMast", fk, "AcMast", "AcMastId"));
 
 			Assert.Equal("AcMastId", alias.CheckAliasField(fk));
-			Assert.Equal(new[] { "BillMast", "OrderMast" }, col(alias.getAliasNameDepencency(fk), "TblName"));
-			Assert.Equal(new[] { "AcMast", "AcSub" }, col(alias.getGrpByAliasNameDep(fk), "OriginalTbl").OrderBy(s => s));
-			Assert.Equal(new[] { id1 }, col(alias.getFromFrnKeyRef(fk, fk), "frnkeyRefId"));
+			Assert.Equal(new[] { "BillMast", "OrderMast" }, Col(alias.getAliasNameDepencency(fk), "TblName"));
+			Assert.Equal(new[] { "AcMast", "AcSub" }, Col(alias.getGrpByAliasNameDep(fk), "OriginalTbl").OrderBy(s => s));
+			Assert.Equal(new[] { id1 }, Col(alias.getFromFrnKeyRef(fk, fk), "frnkeyRefId"));
 			Assert.Equal("#HO1", alias.GetForignKeyTbl("BillMast", fk, "AcMastId").Tables[0].Rows[0]["locid"]);
 			Assert.Empty(alias.GetForignKeyTbl("BillMast", fk, fk).Tables[0].Rows);
 
@@ -51,7 +46,7 @@ namespace DataAccess.Tests
 			Assert.Equal(new[] { "frnkeyref" }, names(alias.getByFieldName("FRNKEYREFID"), "TBLNAME"));
 			Assert.Single(alias.GetFieldExist("GQTblMast", "alias").Tables[0].Rows);
 			Assert.Empty(alias.GetFieldExist("GQTblMast", "QueryString").Tables[0].Rows);
-			Assert.Single(alias.isforprimaryid("GQTblMast", "GQTblMastID").Tables[0].Rows.Cast<DataRow>().Where(r => r["TBLNAME"].ToString().ToLower() == "gqtblmast"));
+			Assert.Single(Rows(alias.isforprimaryid("GQTblMast", "GQTblMastID")).Where(r => r["TBLNAME"].ToString().ToLower() == "gqtblmast"));
 			Assert.Empty(alias.isforprimaryid("GQTblMast", "Alias").Tables[0].Rows);
 			DataTable dep = alias.getSelfNameDep("GQTblMastID").Tables[0];
 			Assert.Equal(new[] { "gqfield", "gqrpttbl", "gqtblmast" }, dep.Rows.Cast<DataRow>().Select(r => r["tblname"].ToString().ToLower()).OrderBy(s => s));
@@ -69,8 +64,7 @@ namespace DataAccess.Tests
 			Assert.Equal("", version.getPrimaryKeyCONSTRAINT_NAME("fieldlist"));
 
 			string branch = NewId("Stock") + "ForBranch";
-			DALHelper helper = new DALHelper();
-			helper.excuteAnyNonQuerySqlCommandString("CREATE TABLE " + branch + " (" + branch + "Id varchar(50) NOT NULL PRIMARY KEY, Qty decimal(18,3), EDT datetime)");
+			Exec("CREATE TABLE " + branch + " (" + branch + "Id varchar(50) NOT NULL PRIMARY KEY, Qty decimal(18,3), EDT datetime)");
 			try
 			{
 				Assert.Contains(branch.ToLower(), names(version.getForBranchTableList(), "TBLNAME"));
@@ -81,7 +75,7 @@ namespace DataAccess.Tests
 			}
 			finally
 			{
-				helper.excuteAnyNonQuerySqlCommandString("DROP TABLE " + branch);
+				Exec("DROP TABLE " + branch);
 			}
 			Assert.DoesNotContain(branch.ToLower(), names(version.getForBranchTableList(), "TBLNAME"));
 		}
@@ -110,12 +104,11 @@ namespace DataAccess.Tests
 			Settings.softwareInfo.softwareId = NewId("#SW");
 			string mine = NewId("#SM"), all = NewId("#SM"), other = NewId("#SM"), gone = NewId("#SM");
 			string ins = "INSERT INTO SOFTWAREMODULE (SOFTWAREMODULEID, RefDsClassName, SoftwareId, R) VALUES ('";
-			DALHelper helper = new DALHelper();
-			helper.excuteAnyNonQuerySqlCommandString(ins + mine + "', 'Common.UnitDS', '" + Settings.softwareInfo.softwareId + "', 0)");
-			helper.excuteAnyNonQuerySqlCommandString(ins + all + "', 'Common.LocDS', NULL, 0)");
-			helper.excuteAnyNonQuerySqlCommandString(ins + other + "', 'Common.PODS', '#SWother', 0)");
-			helper.excuteAnyNonQuerySqlCommandString(ins + gone + "', 'Common.DODS', '" + Settings.softwareInfo.softwareId + "', 1)");
-			string[] ids = col(version.getSoftDsModulesAsPerSoftwareID(), "SOFTWAREMODULEID");
+			Exec(ins + mine + "', 'Common.UnitDS', '" + Settings.softwareInfo.softwareId + "', 0)");
+			Exec(ins + all + "', 'Common.LocDS', NULL, 0)");
+			Exec(ins + other + "', 'Common.PODS', '#SWother', 0)");
+			Exec(ins + gone + "', 'Common.DODS', '" + Settings.softwareInfo.softwareId + "', 1)");
+			string[] ids = Col(version.getSoftDsModulesAsPerSoftwareID(), "SOFTWAREMODULEID");
 			Assert.Contains(mine, ids);
 			Assert.Contains(all, ids);
 			Assert.DoesNotContain(other, ids);

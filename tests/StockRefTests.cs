@@ -1,39 +1,18 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
-using System.Globalization;
 using System.Linq;
 using Xunit;
 
 namespace DataAccess.Tests
 {
-	/// <summary>Writes setup rows of tables that other documents own, straight through DataBase.</summary>
+	/// <summary>Two days of April, and the rows of a list that hold a value.</summary>
 	public abstract class StockDbTest : DbTest
 	{
 		protected static readonly DateTime Day1 = new DateTime(2026, 4, 1), Day2 = new DateTime(2026, 4, 10);
 
-		protected static void Ins(string table, params object[] namesAndValues)
-		{
-			Dictionary<string, object> row = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-			for (int i = 0; i < namesAndValues.Length; i += 2)
-				row[(string)namesAndValues[i]] = namesAndValues[i + 1];
-			string sql = "INSERT INTO " + table + " (" + string.Join(",", row.Keys) + ") VALUES (" + string.Join(",", row.Values.Select(Lit)) + ")";
-			DataBase db = new DataBase();
-			using (IDbConnection conn = db.GetConnection())
-				db.ExecuteNonQuery(conn, CommandType.Text, sql);
-		}
-
-		static string Lit(object v)
-		{
-			if (v == null) return "NULL";
-			if (v is string) return "'" + ((string)v).Replace("'", "''") + "'";
-			if (v is DateTime) return "'" + ((DateTime)v).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture) + "'";
-			return Convert.ToString(v, CultureInfo.InvariantCulture);
-		}
-
 		protected static DataRow[] Rows(DataSet ds, string column, object value)
 		{
-			return ds.Tables[0].Rows.Cast<DataRow>().Where(r => r[column].Equals(value)).ToArray();
+			return Rows(ds).Where(r => r[column].Equals(value)).ToArray();
 		}
 	}
 
@@ -47,21 +26,21 @@ namespace DataAccess.Tests
 
 		public StockRefTests()
 		{
-			Ins("Unit", "UnitId", unit, "UnitName", "Bag", "R", 0, "T", 0);
-			Ins("ItMast", "ItMastID", item, "ItName", "Steel " + item, "CitCode", "C" + item, "Type", 2, "UnitId", unit, "BasicUnitId", unit, "R", 0, "T", 0);
-			Ins("AcMast", "AcMastId", sub, "Name", "Ravi Traders", "Account", "S-" + sub, "R", 0, "T", 0);
-			Ins("AcSub", "AcMastId", sub, "Name", "Ravi Traders", "Account", "S-" + sub, "R", 0, "T", 0);
-			Ins("Account", "AcMastId", party, "Account", "Sundry Debtors", "Pfix", "SD", "R", 0, "T", 0);
-			Ins("StockBook", "StockBookId", book, "Name", "Main book", "R", 0);
-			Ins("Rack", "RackId", rack, "Name", "Rack A", "R", 0, "T", 0);
-			Ins("Allmast", "AllMastId", vcType, "Name", "Job issue", "Pname", "JI", "type", 2, "R", 0, "T", 0);
+			Insert("Unit", "UnitId", unit, "UnitName", "Bag");
+			Insert("ItMast", "ItMastID", item, "ItName", "Steel " + item, "CitCode", "C" + item, "Type", 2, "UnitId", unit, "BasicUnitId", unit);
+			Insert("AcMast", "AcMastId", sub, "Name", "Ravi Traders", "Account", "S-" + sub);
+			Insert("AcSub", "AcMastId", sub, "Name", "Ravi Traders", "Account", "S-" + sub);
+			Insert("Account", "AcMastId", party, "Account", "Sundry Debtors", "Pfix", "SD");
+			Insert("StockBook", "StockBookId", book, "Name", "Main book");
+			Insert("Rack", "RackId", rack, "Name", "Rack A");
+			Insert("Allmast", "AllMastId", vcType, "Name", "Job issue", "Pname", "JI", "type", 2);
 		}
 
 		string Lot(string track, DateTime dt, params object[] more)
 		{
 			string id = NewId("#IR");
-			Ins("ItRefMast", new object[] { "ItRefMastId", id, "ItRefBaseId", id, "TrackNo", track, "ItmastId", item, "LocId", loc, "AcmastId", party,
-				"Acsubid", sub, "stockbookid", book, "Dt", dt, "PartyBillNo", "PB-" + track, "VcTypeSubId", vcType, "R", 0, "T", 0 }.Concat(more).ToArray());
+			Insert("ItRefMast", new object[] { "ItRefMastId", id, "ItRefBaseId", id, "TrackNo", track, "ItmastId", item, "LocId", loc, "AcmastId", party,
+				"Acsubid", sub, "stockbookid", book, "Dt", dt, "PartyBillNo", "PB-" + track, "VcTypeSubId", vcType }.Concat(more).ToArray());
 			return id;
 		}
 
@@ -70,9 +49,9 @@ namespace DataAccess.Tests
 		{
 			string id = NewId("#RD");
 			decimal q = Math.Abs(qty), p = qty > 0 ? q : 0, s = qty < 0 ? q : 0;
-			Ins("ItRefDet", new object[] { "itRefDetId", id, "ItRefMastId", lot, "ItRefBaseId", lot, "EntryRefId", lot, "ItmastId", item, "LocID", loc,
+			Insert("ItRefDet", new object[] { "itRefDetId", id, "ItRefMastId", lot, "ItRefBaseId", lot, "EntryRefId", lot, "ItmastId", item, "LocID", loc,
 				"Dt", Day1, "Qty", q, "MQty", 0, "Tqty", 0, "PurchQty", p, "SalesQty", s, "MPurchQty", 0, "MSalesQty", 0, "TpurchQty", 0, "TsalesQty", 0,
-				"AcMastId", party, "Acsubid", sub, "RackId", rack, "WorkId", "#N", "flag", 0, "RefType", 0, "Slno", 1, "R", 0, "T", 0 }.Concat(more).ToArray());
+				"AcMastId", party, "Acsubid", sub, "RackId", rack, "WorkId", "#N", "flag", 0, "RefType", 0, "Slno", 1 }.Concat(more).ToArray());
 			return id;
 		}
 
@@ -102,13 +81,13 @@ namespace DataAccess.Tests
 		public void TheItemsStockCountPicksTheBalanceThatMustBeOpen()
 		{
 			string product = NewId("#PP");
-			Ins("PipeProduct", "PipeProductId", product, "Name", "Pipe", "StockCount", "M", "R", 0, "T", 0);
-			Ins("ItMast", "ItMastID", item + "M", "ItName", "Pipe " + item, "Type", 2, "UnitId", unit, "pipeProductId", product, "R", 0, "T", 0);
+			Insert("PipeProduct", "PipeProductId", product, "Name", "Pipe", "StockCount", "M");
+			Insert("ItMast", "ItMastID", item + "M", "ItName", "Pipe " + item, "Type", 2, "UnitId", unit, "pipeProductId", product);
 			string metres = Lot("M1", Day1, "ItmastId", item + "M"), pieces = Lot("M2", Day1, "ItmastId", item + "M");
 			Mov(metres, 0, "ItmastId", item + "M", "MPurchQty", 12.5m);
 			Mov(pieces, 3, "ItmastId", item + "M");
 
-			DataRow r = itRef.getPendingItRefList(item + "M", null, loc).Tables[0].Rows.Cast<DataRow>().Single();
+			DataRow r = Rows(itRef.getPendingItRefList(item + "M", null, loc)).Single();
 			Assert.Equal(metres, r["ItRefmastId"]);
 			Assert.Equal(12.5m, r["BalMqty"]);
 		}
@@ -120,15 +99,15 @@ namespace DataAccess.Tests
 			Mov(lot, 10);
 			Mov(lot, -3, "BillMastId", bill);
 
-			Assert.Equal(3m, itRef.getListByPartyAndItem(party, sub, item, "#N", loc).Tables[0].Rows.Cast<DataRow>().Single()["BalQty"]);
-			Assert.Equal(10m, itRef.getPreturnListByPartyAndItem(party, sub, item, "#N", loc).Tables[0].Rows.Cast<DataRow>().Single()["BalQty"]);
-			DataRow a = itRef.getAgainstListByItem(item, "#N", loc).Tables[0].Rows.Cast<DataRow>().Single();
+			Assert.Equal(3m, Rows(itRef.getListByPartyAndItem(party, sub, item, "#N", loc)).Single()["BalQty"]);
+			Assert.Equal(10m, Rows(itRef.getPreturnListByPartyAndItem(party, sub, item, "#N", loc)).Single()["BalQty"]);
+			DataRow a = Rows(itRef.getAgainstListByItem(item, "#N", loc)).Single();
 			Assert.Equal("Ravi Traders", a["Name"]);
 			Assert.Equal("Rack A", a["RackName"]);
-			Assert.Equal("B1", itRef.getListByParty(party, sub).Tables[0].Rows.Cast<DataRow>().Single()["trackNo"]);
+			Assert.Equal("B1", Rows(itRef.getListByParty(party, sub)).Single()["trackNo"]);
 			Assert.Empty(itRef.getListByParty(party, null, 10).Tables[0].Rows);
-			Assert.Equal(3m, itRef.getListByPartyAndTrack(party, sub, bill, null, null).Tables[0].Rows.Cast<DataRow>().Single()["Qty"]);
-			Assert.Equal(10m, itRef.getListByPartyAndTrack(party, sub, null, null, null).Tables[0].Rows.Cast<DataRow>().Single()["Qty"]);
+			Assert.Equal(3m, Rows(itRef.getListByPartyAndTrack(party, sub, bill, null, null)).Single()["Qty"]);
+			Assert.Equal(10m, Rows(itRef.getListByPartyAndTrack(party, sub, null, null, null)).Single()["Qty"]);
 		}
 
 		[Fact]
@@ -139,7 +118,7 @@ namespace DataAccess.Tests
 			Mov(lot, -4, "BillMastId", bm, "BillDetId", bd, "flag", 1, "Dt", Day2, "Slno", 2);
 			Mov(lot, -1, "MandiDetId", md, "Dt", Day2, "Slno", 3);
 
-			Assert.Equal("C1", itRef.getItRefListByBillDetId(bd, item).Tables[0].Rows.Cast<DataRow>().Single()["trackNo"]);
+			Assert.Equal("C1", Rows(itRef.getItRefListByBillDetId(bd, item)).Single()["trackNo"]);
 			Assert.Single(itRef.getItRefListByBillDetId(bd, item, 1).Tables[0].Rows);
 			Assert.Empty(itRef.getItRefListByBillDetId(bd, item, 0).Tables[0].Rows);
 			Assert.Equal("PB-C1", itRef.getItRefListByGoodsDetId(gd, item).Tables[0].Rows[0]["PartyBillNo"]);
@@ -181,10 +160,10 @@ namespace DataAccess.Tests
 			Mov(lot, 8, "WorkId", "#J"); Mov(lot, -3, "WorkId", "#J");
 			Mov(closed, 2, "WorkId", "#J"); Mov(closed, -2, "WorkId", "#J");
 
-			DataRow r = job.getPendingItRefJobList(party, sub, "#J").Tables[0].Rows.Cast<DataRow>().Single();
+			DataRow r = Rows(job.getPendingItRefJobList(party, sub, "#J")).Single();
 			Assert.Equal(lot, r["ItRefMastId"]);
 			Assert.Equal(5m, r["Balqty"]);
-			Assert.Equal(5m, job.getPendingItRefJobListByItmastID(item, "#J").Tables[0].Rows.Cast<DataRow>().Single()["Balqty"]);
+			Assert.Equal(5m, Rows(job.getPendingItRefJobListByItmastID(item, "#J")).Single()["Balqty"]);
 			Assert.Empty(job.getPendingItRefJobList(party, sub, "#N").Tables[0].Rows);
 			Assert.Equal(5m, Rows(job.getAganistListByParty(party, sub), "ItRefMastId", lot).Single()["Balqty"]);
 			Assert.Equal(2, job.getAganistListByParty(party, null).Tables[0].Rows.Count);
@@ -197,13 +176,13 @@ namespace DataAccess.Tests
 		public void MandiReceiptsStayPendingUntilTheirLotsAreCleared()
 		{
 			string mandi = NewId("#MM"), cleared = NewId("#MM");
-			Ins("MandiMast", "MandiMastId", mandi, "mid", "#MI5", "R", 0, "T", 0);
+			Insert("MandiMast", "MandiMastId", mandi, "mid", "#MI5");
 			string lot = Lot("M1", Day1, "MandiMastId", mandi), done = Lot("M2", Day1, "MandiMastId", cleared);
 			Mov(lot, 6, "MandiMastId", mandi, "WorkId", "#M"); Mov(lot, -2, "WorkId", "#M");
 			Mov(done, 1, "MandiMastId", cleared, "WorkId", "#M"); Mov(done, -1, "WorkId", "#M");
 
-			Assert.Equal(mandi, job.getGrnDnNoPendingList(party, sub, loc).Tables[0].Rows.Cast<DataRow>().Single()["MandiMastId"]);
-			DataRow r = job.getGRNDNPendingList("'" + mandi + "'").Tables[0].Rows.Cast<DataRow>().Single();
+			Assert.Equal(mandi, Rows(job.getGrnDnNoPendingList(party, sub, loc)).Single()["MandiMastId"]);
+			DataRow r = Rows(job.getGRNDNPendingList("'" + mandi + "'")).Single();
 			Assert.Equal(4m, r["BalQty"]);
 			Assert.Equal("Bag", r["UnitName"]);
 			Assert.Single(job.getByMandiMastID(mandi).Tables[0].Rows);

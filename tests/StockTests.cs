@@ -14,7 +14,7 @@ namespace DataAccess.Tests
 		/// <summary>A stock movement: a receipt (book and physical quantities) or an issue (negative).</summary>
 		private static void move(string item, string lot, string loc, DateTime dt, decimal book, decimal phys, int r = 0)
 		{
-			Seed("ItRefDet", "itRefDetId", NewId("#RD"), "ItmastId", item, "ItRefMastId", lot, "LocID", loc, "Dt", dt, "R", r,
+			Insert("ItRefDet", "itRefDetId", NewId("#RD"), "ItmastId", item, "ItRefMastId", lot, "LocID", loc, "Dt", dt, "R", r,
 				"PurchQty", Math.Max(book, 0), "SalesQty", Math.Max(-book, 0), "phyPurchQty", Math.Max(phys, 0), "PhySalesQty", Math.Max(-phys, 0));
 		}
 
@@ -22,8 +22,8 @@ namespace DataAccess.Tests
 		public void StockBalancesSumTheLiveMovementsOfAnItem()
 		{
 			string item = NewId("#IT"), lot = NewId("#RM"), l1 = NewId("#LC"), l2 = NewId("#LC");
-			Seed("LocSec", "LocSecId", l1, "Name", "Main store");
-			Seed("LocSec", "LocSecId", l2, "Name", "Yard");
+			Insert("LocSec", "LocSecId", l1, "Name", "Main store");
+			Insert("LocSec", "LocSecId", l2, "Name", "Yard");
 			move(item, lot, l1, new DateTime(2027, 1, 10), 10, 10);
 			move(item, lot, l1, new DateTime(2027, 1, 20), -3, -3);
 			move(item, NewId("#RM"), l2, new DateTime(2027, 1, 20), 0, 5);
@@ -69,7 +69,7 @@ namespace DataAccess.Tests
 			Assert.NotEqual("", row["TNo"].ToString());
 			Assert.Equal(b2, batchDB.getByBatchNo(no2));
 			Assert.Equal("", batchDB.getByBatchNo(NewId("B")));
-			Assert.Equal(new[] { b2, b1 }, batchDB.getItBacthListByCondi("ItSub.ItMastID = '" + item + "'").Tables[0].Rows.Cast<DataRow>().Select(r => r["ItSubId"].ToString()));
+			Assert.Equal(new[] { b2, b1 }, Col(batchDB.getItBacthListByCondi("ItSub.ItMastID = '" + item + "'"), "ItSubId"));
 			Assert.Equal(2, batchDB.getBatchListByItMastId(item).Tables[0].Rows.Count);
 			Assert.Single(Col(batchDB.getItBacthList(), "ItSubId", "BatchNo", b1));
 			Assert.Single(Col(batchDB.getItBatchNoList(), "ItSubId", "BatchNo", b2));
@@ -101,17 +101,17 @@ namespace DataAccess.Tests
 			for (int i = 0; i < 3; i++)
 			{
 				lots[i] = NewId("#RM");
-				Seed("ItRefMast", "ItRefMastId", lots[i], "ItmastId", item, "LocId", loc, "TrackNo", nos[i], "Dt", new DateTime(2027, 2, 1 + i), "SaleRate", 10m + i);
+				Insert("ItRefMast", "ItRefMastId", lots[i], "ItmastId", item, "LocId", loc, "TrackNo", nos[i], "Dt", new DateTime(2027, 2, 1 + i), "SaleRate", 10m + i);
 				move(item, lots[i], loc, new DateTime(2027, 2, 1 + i), 0, 4 + bal[i]);
 				move(item, lots[i], loc, new DateTime(2027, 2, 5), 0, -4);
 			}
 
-			DataTable one = batchDB.getItTrackNoList(item, loc, nos[1]).Tables[0];
-			Assert.Equal(new[] { lots[1] }, one.Rows.Cast<DataRow>().Select(r => r["ItRefmastId"].ToString()));
-			Assert.Equal(5m, one.Rows[0]["PhyBalQty"]);
+			DataSet one = batchDB.getItTrackNoList(item, loc, nos[1]);
+			Assert.Equal(new[] { lots[1] }, Col(one, "ItRefmastId"));
+			Assert.Equal(5m, one.Tables[0].Rows[0]["PhyBalQty"]);
 			string[] all = { lots[1], lots[2], lots[0] };
-			Assert.Equal(all, batchDB.getItTrackNoList(item, loc, NewId("T")).Tables[0].Rows.Cast<DataRow>().Select(r => r["ItRefmastId"].ToString()));
-			Assert.Equal(all, batchDB.getItTrackNoList(item, loc, null).Tables[0].Rows.Cast<DataRow>().Select(r => r["ItRefmastId"].ToString()));
+			Assert.Equal(all, Col(batchDB.getItTrackNoList(item, loc, NewId("T")), "ItRefmastId"));
+			Assert.Equal(all, Col(batchDB.getItTrackNoList(item, loc, null), "ItRefmastId"));
 			Assert.Equal(lots[2], batchDB.getItTrackNoListByTrackNo(item, loc, nos[2]).Tables[0].Rows[0]["ITREFMASTID"]);
 			Assert.Empty(batchDB.getItTrackNoListByTrackNo(item, NewId("#LC"), nos[2]).Tables[0].Rows);
 		}

@@ -20,18 +20,13 @@ namespace DataAccess.Tests
 			return sent;
 		}
 
-		private void sql(string text)
-		{
-			helper.excuteAnyNonQuerySqlCommandString(text);
-		}
-
 		// a branch change queued for head office: the changed rows as XML in byteData
-		private static void queue(DataTable q, string id, DataSet changed, DateTime cdt, string tNo, int isSync, int r)
+		private static void queue(string id, DataSet changed, DateTime cdt, string tNo, int isSync, int r)
 		{
 			MemoryStream ms = new MemoryStream();
 			changed.WriteXml(ms, XmlWriteMode.WriteSchema);
-			AddRow(q, "DataForHoId", id, "byteData", ms.ToArray(), "CDT", cdt, "FactCode", "F-" + tNo, "FactEdt", cdt.AddMinutes(-5),
-				"FactTable", changed.Tables[0].TableName, "IsNewData", 1, "IsSync", isSync, "PHId", "#L1", "TNo", tNo, "R", r, "T", 0);
+			Insert("DataForHo", "DataForHoId", id, "byteData", ms.ToArray(), "CDT", cdt, "FactCode", "F-" + tNo, "FactEdt", cdt.AddMinutes(-5),
+				"FactTable", changed.Tables[0].TableName, "IsNewData", 1, "IsSync", isSync, "PHId", "#L1", "TNo", tNo, "R", r);
 		}
 
 		[Fact]
@@ -40,24 +35,24 @@ namespace DataAccess.Tests
 			string name = NewId("Upgrade_") + "'s.sql";
 			OneTimeScriptDB scripts = new OneTimeScriptDB();
 			Assert.False(scripts.isScriptUpdated(name));
-			sql("INSERT INTO OneTimeScript (OneTimeScriptId, ScriptName) VALUES ('" + NewId("#OS") + "', '" + name.Replace("'", "''") + "')");
-			sql("INSERT INTO OneTimeScript (OneTimeScriptId, ScriptName, R) VALUES ('" + NewId("#OS") + "', '" + name.Replace("'", "''") + "x', 1)");
+			Exec("INSERT INTO OneTimeScript (OneTimeScriptId, ScriptName) VALUES ('" + NewId("#OS") + "', '" + name.Replace("'", "''") + "')");
+			Exec("INSERT INTO OneTimeScript (OneTimeScriptId, ScriptName, R) VALUES ('" + NewId("#OS") + "', '" + name.Replace("'", "''") + "x', 1)");
 
 			Assert.True(scripts.isScriptUpdated(name.ToUpper()));
 			Assert.False(scripts.isScriptUpdated(name + "x"));
 			DataTable t = helper.excuteAnySqlCommandString("SELECT ScriptName, R FROM OneTimeScript WHERE ScriptName LIKE '" + name.Replace("'", "''") + "%' ORDER BY R").Tables[0];
 			Assert.Equal(new[] { name, name + "x" }, t.Rows.Cast<DataRow>().Select(r => (string)r["ScriptName"]));
-			Assert.Throws<System.Data.SqlClient.SqlException>(() => sql("INSERT INTO NoSuchTable (A) VALUES (1)"));
+			Assert.Throws<System.Data.SqlClient.SqlException>(() => helper.excuteAnyNonQuerySqlCommandString("INSERT INTO NoSuchTable (A) VALUES (1)"));
 		}
 
 		[Fact]
 		public void BackupDatesAndDatabaseStatusComeFromTheServer()
 		{
 			Assert.Equal("", helper.getLastBackUpLogDate());
-			sql("INSERT INTO msdb.dbo.backupset (backup_finish_date, type, database_name) VALUES ('02/03/2031 22:15:00', 'D', 'ERP')");
-			sql("INSERT INTO msdb.dbo.backupset (backup_finish_date, type, database_name) VALUES ('01/03/2031 10:00:00', 'D', 'ERP')");
-			sql("INSERT INTO msdb.dbo.backupset (backup_finish_date, type, database_name) VALUES ('05/03/2031 10:00:00', 'D', 'OtherDb')");
-			sql("INSERT INTO msdb.dbo.backupset (backup_finish_date, type, database_name) VALUES ('03/03/2031 06:30:00', 'L', 'ERP')");
+			Exec("INSERT INTO msdb.dbo.backupset (backup_finish_date, type, database_name) VALUES ('02/03/2031 22:15:00', 'D', 'ERP')");
+			Exec("INSERT INTO msdb.dbo.backupset (backup_finish_date, type, database_name) VALUES ('01/03/2031 10:00:00', 'D', 'ERP')");
+			Exec("INSERT INTO msdb.dbo.backupset (backup_finish_date, type, database_name) VALUES ('05/03/2031 10:00:00', 'D', 'OtherDb')");
+			Exec("INSERT INTO msdb.dbo.backupset (backup_finish_date, type, database_name) VALUES ('03/03/2031 06:30:00', 'L', 'ERP')");
 
 			Assert.Equal(new DateTime(2031, 3, 2, 22, 15, 0).ToString(), helper.getLastBackUpDate());
 			Assert.Equal("03/03/2031 06:30:00", helper.getLastBackUpLogDate());
@@ -70,33 +65,23 @@ namespace DataAccess.Tests
 		public void QueuedBranchDataGoesToHeadOfficeOneRowPerCallAndSentRowsArePurged()
 		{
 			Assert.Equal("", helper.getVPN_URL());
-			sql("INSERT INTO ConfigSub (ConfigSubId, ConfigMastId, AnyValue) VALUES ('" + NewId("#CS") + "', '#CM644', '" + Environment.GetEnvironmentVariable("HEADOFFICE_URL") + "')");
+			Exec("INSERT INTO ConfigSub (ConfigSubId, ConfigMastId, AnyValue) VALUES ('" + NewId("#CS") + "', '#CM644', '" + Environment.GetEnvironmentVariable("HEADOFFICE_URL") + "')");
 			Settings.companyInfo.VPN_URL = helper.getVPN_URL();
 			Assert.StartsWith("net.tcp://127.0.0.1:", Settings.companyInfo.VPN_URL);
 
 			UnitDS units = new UnitDS();
 			AddRow(units.Tables["Unit"], "UnitId", "#UN1", "UnitName", "Box", "ConvQty", 1m);
 			AddRow(units.Tables["Unit"], "UnitId", "#UN2", "UnitName", "Bag", "ConvQty", 50m);
-			DataSet q = new DataSet();
-			DataTable t = dataForHoTable(q);
 			string tNo = NewId("T"), id1 = NewId("#HO"), id2 = NewId("#HO"), deleted = NewId("#HO"), oldSent = NewId("#HO"), newSent = NewId("#HO");
-			queue(t, id1, units, new DateTime(2001, 1, 1, 9, 0, 0), tNo + "a", 0, 0);
-			queue(t, id2, units, new DateTime(2001, 1, 2, 9, 0, 0), tNo + "b", 0, 0);
-			queue(t, deleted, units, new DateTime(2000, 1, 1), tNo + "c", 0, 1);
-			queue(t, oldSent, units, DateTime.Now.AddDays(-8), tNo + "d", 1, 0);
-			queue(t, newSent, units, DateTime.Now.AddDays(-6), tNo + "e", 1, 0);
-			q.ExtendedProperties["PrepareDSForUpdation"] = true;
-			DataBase db = new DataBase();
-			using (IDbConnection conn = db.GetConnection())
-			{
-				IDbTransaction tran = conn.BeginTransaction();
-				db.UpdateDataset(q, EntryEnum.New, tran);
-				tran.Commit();
-			}
+			queue(id1, units, new DateTime(2001, 1, 1, 9, 0, 0), tNo + "a", 0, 0);
+			queue(id2, units, new DateTime(2001, 1, 2, 9, 0, 0), tNo + "b", 0, 0);
+			queue(deleted, units, new DateTime(2000, 1, 1), tNo + "c", 0, 1);
+			queue(oldSent, units, DateTime.Now.AddDays(-8), tNo + "d", 1, 0);
+			queue(newSent, units, DateTime.Now.AddDays(-6), tNo + "e", 1, 0);
 
 			Assert.True(send());
 			string first = Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "a.xml").Single();
-			Assert.Equal(id1, helper.excuteAnySqlCommandString("SELECT DataForHoId FROM DataForHo WHERE IsSync = 1 AND TNo LIKE '" + tNo + "%' AND CDT < '01/01/2002'").Tables[0].Rows.Cast<DataRow>().Single()[0]);
+			Assert.Equal(id1, Query("SELECT DataForHoId FROM DataForHo WHERE IsSync = 1 AND TNo LIKE '" + tNo + "%' AND CDT < '01/01/2002'").Rows.Cast<DataRow>().Single()[0]);
 			while (send()) { }
 			Assert.Single(Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "b.xml"));
 			Assert.Empty(Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "c.xml"));
@@ -105,34 +90,22 @@ namespace DataAccess.Tests
 			Assert.Equal(new[] { "Box", "Bag" }, arrived.Tables["Unit"].Rows.Cast<DataRow>().Select(r => r["UnitName"].ToString()));
 
 			helper.deleteSyncDataForHO();
-			DataTable left = helper.excuteAnySqlCommandString("SELECT DataForHoId, IsSync FROM DataForHo WHERE TNo LIKE '" + tNo + "%' ORDER BY CDT").Tables[0];
+			DataTable left = Query("SELECT DataForHoId, IsSync FROM DataForHo WHERE TNo LIKE '" + tNo + "%' ORDER BY CDT");
 			Assert.Equal(new[] { deleted, newSent }, left.Rows.Cast<DataRow>().Select(r => (string)r[0]));
 			Assert.Equal(new[] { 0, 1 }, left.Rows.Cast<DataRow>().Select(r => (int)r[1]));
-		}
-
-		private static DataTable dataForHoTable(DataSet q)
-		{
-			DataTable t = q.Tables.Add("DataForHo");
-			foreach (string c in "DataForHoId FactCode FactTable PHId TNo".Split(' ')) t.Columns.Add(c);
-			t.Columns.Add("byteData", typeof(byte[]));
-			t.Columns.Add("CDT", typeof(DateTime));
-			t.Columns.Add("FactEdt", typeof(DateTime));
-			foreach (string c in "IsNewData IsSync R T".Split(' ')) t.Columns.Add(c, typeof(int));
-			t.PrimaryKey = new[] { t.Columns["DataForHoId"] };
-			return t;
 		}
 
 		[Fact]
 		public void IntegrationStatusShowsTheLatestLiveSyncOfEachLocation()
 		{
 			string a = NewId("#LS"), b = NewId("#LS"), nameA = NewId("Alpha"), nameB = NewId("Beta");
-			sql("INSERT INTO LocSec (LocSecId, Name) VALUES ('" + a + "', '" + nameA + "')");
-			sql("INSERT INTO LocSec (LocSecId, Name) VALUES ('" + b + "', '" + nameB + "')");
+			Exec("INSERT INTO LocSec (LocSecId, Name) VALUES ('" + a + "', '" + nameA + "')");
+			Exec("INSERT INTO LocSec (LocSecId, Name) VALUES ('" + b + "', '" + nameB + "')");
 			string ins = "INSERT INTO SyncMast (SyncMastId, LocId, fdt, Tdt, LastBackupdt, R) VALUES ('";
-			sql(ins + NewId("#SY") + "', '" + a + "', '01/05/2030', '10/05/2030 18:00:00', '09/05/2030', 0)");
-			sql(ins + NewId("#SY") + "', '" + a + "', '11/05/2030', '02/06/2030 09:05:00', '01/06/2030', 0)");
-			sql(ins + NewId("#SY") + "', '" + a + "', '03/06/2030', '20/06/2030', '19/06/2030', 1)");
-			sql(ins + NewId("#SY") + "', '" + b + "', '01/05/2030', '15/05/2030 14:00:00', NULL, 0)");
+			Exec(ins + NewId("#SY") + "', '" + a + "', '01/05/2030', '10/05/2030 18:00:00', '09/05/2030', 0)");
+			Exec(ins + NewId("#SY") + "', '" + a + "', '11/05/2030', '02/06/2030 09:05:00', '01/06/2030', 0)");
+			Exec(ins + NewId("#SY") + "', '" + a + "', '03/06/2030', '20/06/2030', '19/06/2030', 1)");
+			Exec(ins + NewId("#SY") + "', '" + b + "', '01/05/2030', '15/05/2030 14:00:00', NULL, 0)");
 
 			DataTable t = new IntegStatusDB().getIntegrationStatusByCondi("SyncMast.LocId IN ('" + a + "', '" + b + "')").Tables[0];
 			Assert.Equal(new[] { nameA, nameB }, t.Rows.Cast<DataRow>().Select(r => (string)r["Name"]));

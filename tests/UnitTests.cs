@@ -32,7 +32,7 @@ namespace DataAccess.Tests
 			Assert.NotEqual("", row["TNo"].ToString());
 			Assert.Equal(id, unitDB.getByName(name.ToUpper()));
 			Assert.Equal(name, unitDB.getNameByUnitId(id));
-			Assert.Contains(unitDB.getUnitList().Tables[0].Rows.Cast<DataRow>(), r => (string)r["UnitId"] == id);
+			Assert.Contains(Rows(unitDB.getUnitList()), r => (string)r["UnitId"] == id);
 			Assert.Single(unitDB.getUnit("Unit.UnitId = '" + id + "'").Tables[0].Rows);
 		}
 
@@ -62,10 +62,10 @@ namespace DataAccess.Tests
 
 			Assert.Equal(20.5m, unitDB.getConvQtyByUnitId(compId));
 			Assert.Equal(0m, unitDB.getConvQtyByUnitId(NewId("#none")));
-			Assert.Contains(unitDB.getSimpleUnit().Tables[0].Rows.Cast<DataRow>(), r => (string)r["unitid"] == simpleId);
+			Assert.Contains(Rows(unitDB.getSimpleUnit()), r => (string)r["unitid"] == simpleId);
 			DataTable comp = unitDB.getCompUnitListbySimpID(simpleId).Tables[0];
 			Assert.Contains(comp.Rows.Cast<DataRow>(), r => (string)r["UnitId"] == compId);
-			Assert.Equal(2, unitDB.getByConvUnitId(simpleId).Tables[0].Rows.Cast<DataRow>().Count(r => (string)r["unitid"] == compId || (string)r["unitid"] == simpleId));
+			Assert.Equal(2, Rows(unitDB.getByConvUnitId(simpleId)).Count(r => (string)r["unitid"] == compId || (string)r["unitid"] == simpleId));
 			Assert.Equal(simpleId, unitDB.getListByUnitId(compId).Tables[0].Rows[0]["ConvUnitId"]);
 		}
 

@@ -31,7 +31,7 @@ namespace DataAccess.Tests
 
 			DataSet loaded = new DataSet();
 			configDB.fillConfigMast(loaded, parent);
-			Assert.Equal(new[] { a, b }, Sql.Col(loaded, "ConfigMastId"));
+			Assert.Equal(new[] { a, b }, Col(loaded, "ConfigMastId"));
 			DataTable values = configDB.getUserConfigByConfigMastID(a).Tables[0];
 			Assert.Equal(12.5m, values.Select("CharValue = 'Yes'")[0]["NumValue"]);
 			Assert.Equal(2, values.Rows.Count);
@@ -39,8 +39,8 @@ namespace DataAccess.Tests
 			configDB.fillUserConfigByID(loaded, a);
 			loaded.Tables["UserConfig"].Select("CharValue = 'No'")[0]["CharValue"] = "Maybe";
 			Assert.True(configDB.post(loaded, EntryEnum.Update));
-			Assert.True(Sql.Has(configDB.getUserConfigByConfigMastID(a), "CharValue", "Maybe"));
-			DataRow log = Sql.Query("SELECT mid, uid, LocId FROM ERP_P.dbo.BackLog WHERE FactId = '" + a + "'").Rows[0];
+			Assert.True(Has(configDB.getUserConfigByConfigMastID(a), "CharValue", "Maybe"));
+			DataRow log = Query("SELECT mid, uid, LocId FROM ERP_P.dbo.BackLog WHERE FactId = '" + a + "'").Rows[0];
 			Assert.Equal(new object[] { "#B39", "#U1", "#L1" }, log.ItemArray);
 		}
 
@@ -60,12 +60,12 @@ namespace DataAccess.Tests
 			configDB.fillConfigMast(byParent, parent);
 			configDB.fillConfigMastALL(byCondi, "ParentId = '" + parent + "'");
 			configDB.fillConfigMast(all);
-			Assert.Equal(new[] { mine, shared }, Sql.Col(byParent, "ConfigMastId"));
-			Assert.Equal(new[] { mine, shared }, Sql.Col(byCondi, "ConfigMastId"));
-			Assert.True(Sql.Has(all, "ConfigMastId", shared) && !Sql.Has(all, "ConfigMastId", foreign));
+			Assert.Equal(new[] { mine, shared }, Col(byParent, "ConfigMastId"));
+			Assert.Equal(new[] { mine, shared }, Col(byCondi, "ConfigMastId"));
+			Assert.True(Has(all, "ConfigMastId", shared) && !Has(all, "ConfigMastId", foreign));
 			Settings.softwareInfo.softwareId = "#SWB";
 			configDB.fillConfigMast(other, parent);
-			Assert.Equal(new[] { shared, foreign }, Sql.Col(other, "ConfigMastId"));
+			Assert.Equal(new[] { shared, foreign }, Col(other, "ConfigMastId"));
 		}
 
 		[Fact]
@@ -84,7 +84,7 @@ namespace DataAccess.Tests
 			Assert.True(configDB.postConfigSub(loaded, EntryEnum.Update));
 			DataSet again = new DataSet();
 			configDB.fillConfigSub(again, cm);
-			Assert.Equal(new[] { "Daily", "Monthly" }, Sql.Col(again, "AnyValue"));
+			Assert.Equal(new[] { "Daily", "Monthly" }, Col(again, "AnyValue"));
 
 			DataSet dup = new DataSet();
 			configDB.fillConfigSub(dup, NewId("#CM"));
@@ -96,9 +96,9 @@ namespace DataAccess.Tests
 		public void SmsProgressIsStampedOnTheLiveRowsTheConditionPicks()
 		{
 			string a = NewId("#SM"), b = NewId("#SM"), gone = NewId("#SM");
-			Sql.Exec("INSERT INTO SMSMast (SMSMastId, R) VALUES ('" + a + "', 0), ('" + b + "', 0), ('" + gone + "', 1)");
+			Exec("INSERT INTO SMSMast (SMSMastId, R) VALUES ('" + a + "', 0), ('" + b + "', 0), ('" + gone + "', 1)");
 			configDB.setSMSMailLastEdtTNo("T00'19", "SMSMastId IN ('" + a + "', '" + gone + "')");
-			var rows = Sql.Query("SELECT SMSMastId, InnerLTNo, InnerLEDt FROM SMSMast WHERE SMSMastId IN ('" + a + "', '" + b + "', '" + gone + "')")
+			var rows = Query("SELECT SMSMastId, InnerLTNo, InnerLEDt FROM SMSMast WHERE SMSMastId IN ('" + a + "', '" + b + "', '" + gone + "')")
 				.Rows.Cast<DataRow>().ToDictionary(r => (string)r[0]);
 			Assert.Equal("T00'19", rows[a]["InnerLTNo"]);
 			Assert.IsType<DateTime>(rows[a]["InnerLEDt"]);

@@ -91,13 +91,13 @@ namespace DataAccess.Tests
 		public void RolesRuleSetsAndAdministrators()
 		{
 			string role = NewId("#RO"), rule = NewId("#RS");
-			Sql.Exec("INSERT INTO Rolemast (RolemastID, RoleName) VALUES ('" + role + "', 'Clerk')");
-			Sql.Exec("INSERT INTO RuleSet (RuleSetId, RuleSetName) VALUES ('" + rule + "', 'Strict')");
+			Exec("INSERT INTO Rolemast (RolemastID, RoleName) VALUES ('" + role + "', 'Clerk')");
+			Exec("INSERT INTO RuleSet (RuleSetId, RuleSetName) VALUES ('" + rule + "', 'Strict')");
 			string admin = PostUser(NewId("adm"), 0, 0, None, None, "#ADMINROLE", role);
 			string clerk = PostUser(NewId("clk"), 0, 0, None, None, role);
-			Assert.True(Sql.Has(userDB.getAllRolemast(), "RolemastID", role) && Sql.Has(userDB.getAllRolemast(), "RoleName", "Administrator"));
+			Assert.True(Has(userDB.getAllRolemast(), "RolemastID", role) && Has(userDB.getAllRolemast(), "RoleName", "Administrator"));
 			Assert.Equal(2, userDB.getUserRolemast(admin).Tables[0].Rows.Count);
-			Assert.True(Sql.Has(userDB.getRuleSet(), "RuleSetId", rule));
+			Assert.True(Has(userDB.getRuleSet(), "RuleSetId", rule));
 			Assert.True(userDB.hasAdminRole("#ADMIN") && userDB.hasAdminRole(admin));
 			Assert.False(userDB.hasAdminRole(clerk));
 		}
@@ -109,23 +109,23 @@ namespace DataAccess.Tests
 			string clerk = PostUser(NewId("clk"), 0, 0, None, None), other = PostUser(NewId("oth"), 0, 0, None, None);
 			string admin = PostUser(NewId("adm"), 0, 0, None, None, "#ADMINROLE");
 			string ins = "INSERT INTO MenuItem (MenuItemID, MenuName, MenuHeadId, ParentID, AppUserID, MISelect, MIInsert, PrintOrder) VALUES ";
-			Sql.Exec(ins + "('" + menu + "', 'Sales', '" + head + "', NULL, NULL, 1, 0, 1)");
-			Sql.Exec(ins + "('" + menu + "a', 'Sales bill', '" + head + "', '" + menu + "', '" + clerk + "', 1, 1, 2)");
-			Sql.Exec(ins + "('" + menu + "b', 'Sales return', '" + head + "', '" + menu + "', '" + other + "', 1, 1, 3)");
-			Sql.Exec("INSERT INTO AcMast (AcMastId, Name) VALUES ('" + ac + "', 'Cash')");
-			Sql.Exec("INSERT INTO Allmast (AllMastId, Name, type) VALUES ('" + all + "', 'Retail', 2)");
+			Exec(ins + "('" + menu + "', 'Sales', '" + head + "', NULL, NULL, 1, 0, 1)");
+			Exec(ins + "('" + menu + "a', 'Sales bill', '" + head + "', '" + menu + "', '" + clerk + "', 1, 1, 2)");
+			Exec(ins + "('" + menu + "b', 'Sales return', '" + head + "', '" + menu + "', '" + other + "', 1, 1, 3)");
+			Exec("INSERT INTO AcMast (AcMastId, Name) VALUES ('" + ac + "', 'Cash')");
+			Exec("INSERT INTO Allmast (AllMastId, Name, type) VALUES ('" + all + "', 'Retail', 2)");
 
 			Settings.userInfo.userId = clerk;
 			DataSet mine = userDB.getPermission();
-			Assert.True(Sql.Has(mine, "MenuItemID", menu) && Sql.Has(mine, "MenuItemID", menu + "a") && !Sql.Has(mine, "MenuItemID", menu + "b"));
+			Assert.True(Has(mine, "MenuItemID", menu) && Has(mine, "MenuItemID", menu + "a") && !Has(mine, "MenuItemID", menu + "b"));
 			DataRow p = userDB.getPermission(menu).Tables[0].Rows[0];
 			Assert.Equal(new object[] { 1, 0 }, new[] { p["MISelect"], p["MIInsert"] });
 			Assert.Equal("Cash", userDB.getPermission(menu, ac).Tables[0].Rows[0]["Name"]);
 			Assert.Equal("Retail", userDB.getPermission(menu, ac, all).Tables[0].Rows[0]["Name"]);
 			Assert.Empty(userDB.getPermission(menu + "b", ac).Tables[0].Rows);
 			Assert.Null(userDB.getPermission(menu, "", null));
-			Assert.Equal(new[] { menu + "a", menu + "b" }, Sql.Col(userDB.getSubPermission(menu), "MenuItemID"));
-			Assert.Equal(new[] { menu, menu + "a", menu + "b" }, Sql.Col(userDB.getSubPremissionByMenuHeadId(head), "MenuItemID"));
+			Assert.Equal(new[] { menu + "a", menu + "b" }, Col(userDB.getSubPermission(menu), "MenuItemID"));
+			Assert.Equal(new[] { menu, menu + "a", menu + "b" }, Col(userDB.getSubPremissionByMenuHeadId(head), "MenuItemID"));
 
 			Settings.userInfo.userId = admin;
 			Assert.Equal(1, userDB.getPermission(menu).Tables[0].Rows[0]["MIInsert"]);
@@ -145,9 +145,9 @@ namespace DataAccess.Tests
 		public void SoftwareListHoldsTheLiveSoftware()
 		{
 			string live = NewId("#SW"), gone = NewId("#SW");
-			Sql.Exec("INSERT INTO Software (SoftwareId, SoftwareName, R, T) VALUES ('" + live + "', 'Accounts', 0, 0), ('" + gone + "', 'Old', 1, 0)");
+			Exec("INSERT INTO Software (SoftwareId, SoftwareName, R, T) VALUES ('" + live + "', 'Accounts', 0, 0), ('" + gone + "', 'Old', 1, 0)");
 			DataSet list = userDB.getSoftwareList();
-			Assert.True(Sql.Has(list, "SoftwareName", "Accounts") && Sql.Has(list, "SoftwareId", live) && !Sql.Has(list, "SoftwareId", gone));
+			Assert.True(Has(list, "SoftwareName", "Accounts") && Has(list, "SoftwareId", live) && !Has(list, "SoftwareId", gone));
 		}
 	}
 }
