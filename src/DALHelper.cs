@@ -141,6 +141,7 @@ namespace DataAccess
 
             DataBase dataBase = new DataBase();
 
+            System.Transactions.Transaction ambient = System.Transactions.Transaction.Current;
 
             try
             {
@@ -177,6 +178,11 @@ namespace DataAccess
             {
 
                 throw new Exception(ex.ToString());
+            }
+            finally
+            {
+                // Mono's WCF client leaves a transaction of its own on the thread: give the caller's back
+                System.Transactions.Transaction.Current = ambient;
             }
             return blnResult;
         }

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Common;
 using Xunit;
 
@@ -10,15 +11,6 @@ namespace DataAccess.Tests
 	public class SyncTests : DbTest
 	{
 		private readonly DALHelper helper = new DALHelper();
-
-		// Mono's WCF client opens a TransactionScope with each channel factory and never disposes it, which leaves an ambient
-		// transaction on the thread (.NET Framework does not); clear it, as a caller under Mono must, so later connections don't enlist.
-		private bool send()
-		{
-			bool sent = helper.sendDataForHO();
-			System.Transactions.Transaction.Current = null;
-			return sent;
-		}
 
 		// a branch change queued for head office: the changed rows as XML in byteData
 		private static void queue(string id, DataSet changed, DateTime cdt, string tNo, int isSync, int r)
@@ -79,20 +71,25 @@ namespace DataAccess.Tests
 			queue(oldSent, units, DateTime.Now.AddDays(-8), tNo + "d", 1, 0);
 			queue(newSent, units, DateTime.Now.AddDays(-6), tNo + "e", 1, 0);
 
-			Assert.True(send());
+			Assert.True(helper.sendDataForHO());
 			string first = Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "a.xml").Single();
 			Assert.Equal(id1, Query("SELECT DataForHoId FROM DataForHo WHERE IsSync = 1 AND TNo LIKE '" + tNo + "%' AND CDT < '01/01/2002'").Rows.Cast<DataRow>().Single()[0]);
-			while (send()) { }
+			while (helper.sendDataForHO()) { }
 			Assert.Single(Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "b.xml"));
 			Assert.Empty(Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "c.xml"));
 			DataSet arrived = new DataSet();
 			arrived.ReadXml(first);
 			Assert.Equal(new[] { "Box", "Bag" }, arrived.Tables["Unit"].Rows.Cast<DataRow>().Select(r => r["UnitName"].ToString()));
 
+			// after the sends the program's writes are its own: a write without a transaction is seen from another thread's
+			// connection, and a number is handed out beside a caller's open transaction
 			helper.deleteSyncDataForHO();
-			DataTable left = Query("SELECT DataForHoId, IsSync FROM DataForHo WHERE TNo LIKE '" + tNo + "%' ORDER BY CDT");
+			DataTable left = Task.Run(() => Query("SELECT DataForHoId, IsSync FROM DataForHo WHERE TNo LIKE '" + tNo + "%' ORDER BY CDT")).Result;
 			Assert.Equal(new[] { deleted, newSent }, left.Rows.Cast<DataRow>().Select(r => (string)r[0]));
 			Assert.Equal(new[] { 0, 1 }, left.Rows.Cast<DataRow>().Select(r => (int)r[1]));
+			using (IDbConnection conn = new DataBase().GetConnection())
+			using (IDbTransaction tran = conn.BeginTransaction())
+				Assert.NotEqual(TranDB.getTranNo(), TranDB.getTranNo());
 		}
 
 		[Fact]
