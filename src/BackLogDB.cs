@@ -23,7 +23,7 @@ namespace DataAccess
                     string pFix = conn.Database + "_P";
                     pFix = pFix + "." + Settings.dbFuncPfix;
                     condiStr = condiStr.ToUpper();
-                    condiStr = condiStr.Replace("BACKLOG", pFix + "BACKLOG");
+                    condiStr = System.Text.RegularExpressions.Regex.Replace(condiStr, @"\bBACKLOG\b", pFix + "BACKLOG");
                     string strCmd = "SELECT " + pFix +
                         "BackLog.BackLogId," + pFix +
                         "BackLog.FactId," + pFix +

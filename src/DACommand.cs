@@ -63,7 +63,7 @@ namespace DataAccess
 			DataSet dsFromDB = new DataSet ();
 			using (IDbConnection dbConnection = dtb.GetConnection ())
 			{
-				dsFromDB = dtb.ExecuteDataset (dbConnection, CommandType.Text, "Select GQOperatorId,OperatorSymbol,OperatorName from GQOperator where GQOperator.R=0 and GQOperator.T=0 and GQOperatorID='#Opt1' or GQOperatorID='#Opt2'  ");
+				dsFromDB = dtb.ExecuteDataset (dbConnection, CommandType.Text, "Select GQOperatorId,OperatorSymbol,OperatorName from GQOperator where GQOperator.R=0 and GQOperator.T=0 and (GQOperatorID='#Opt1' or GQOperatorID='#Opt2')  ");
 			}
 			
 			return dsFromDB;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using Common;
 using Common.Model;
 using DataAccess.RDBMS;
@@ -169,8 +170,9 @@ namespace DataAccess
 		{
 			DataTable master = ds.Tables[tableName];
 			string tNo = string.Empty;
-			if (master != null && master.Rows.Count > 0 && master.Columns.Contains("TNo"))
-				tNo = master.Rows[0]["TNo"].ToString();
+			DataRow first = master == null ? null : master.Rows.Cast<DataRow>().FirstOrDefault(r => r.RowState != DataRowState.Deleted);
+			if (first != null && master.Columns.Contains("TNo"))
+				tNo = first["TNo"].ToString();
 			prepareDsForUpdation(ds, entry, GetEntrydt(), tNo);
 		}
 

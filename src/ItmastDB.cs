@@ -76,7 +76,7 @@ namespace DataAccess
             bool valid = true;
             if (entry == EntryEnum.Add)
             {
-                string itmastID = getItCodeByCitCode(Utility.CleanString(ds.Tables["Itmast"].Rows[0]["CitCode"].ToString()));
+                string itmastID = getItCodeByCitCode(ds.Tables["Itmast"].Rows[0]["CitCode"].ToString());
                 if (itmastID != null && itmastID != string.Empty 
                     && !ds.Tables["Itmast"].Rows[0]["ItMastId"].Equals(itmastID))
                 {

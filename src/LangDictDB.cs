@@ -80,7 +80,7 @@ namespace DataAccess
 
             if (myLangDictRow["EngWord"].ToString() != string.Empty)
             {
-                string langDictId = getLangDictIdByEngWord(Utility.CleanString(myLangDictRow["EngWord"].ToString()), tran, dataBase);
+                string langDictId = getLangDictIdByEngWord(myLangDictRow["EngWord"].ToString(), tran, dataBase);
                 if (langDictId != null && langDictId != string.Empty)
                 {
                     if (entry == EntryEnum.Save)// for save

@@ -117,6 +117,15 @@ namespace DataAccess.Tests
 		{
 			DACommand command = new DACommand();
 			Assert.Equal(new[] { "#Opt1", "#Opt2" }, Col(command.DSOperatorForId(), "GQOperatorId").OrderBy(s => s));
+			try
+			{
+				Exec("UPDATE GQOperator SET R = 1 WHERE GQOperatorId = '#Opt2'");
+				Assert.Equal(new[] { "#Opt1" }, Col(command.DSOperatorForId(), "GQOperatorId"));
+			}
+			finally
+			{
+				Exec("UPDATE GQOperator SET R = 0 WHERE GQOperatorId = '#Opt2'");
+			}
 			Assert.Contains("LIKE", Col(command.DSOperator(), "OperatorSymbol"));
 			DataTable types = tableDB.getRptTypeList();
 			Assert.Equal("rptType", types.TableName);

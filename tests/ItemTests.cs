@@ -70,6 +70,9 @@ namespace DataAccess.Tests
 			Assert.False(itmastDB.post(itemDs(NewId("#IT"), code, NewId("Valve"), null, new object[0]), EntryEnum.Add));
 			Assert.Equal(first, itmastDB.getItCodeByCitCode(code));
 			Assert.Single(itmastDB.getByCitCode(code).Tables[0].Rows);
+			string quoted = NewId("O'RING-");
+			postItem(quoted, NewId("Ring"), null);
+			Assert.False(itmastDB.post(itemDs(NewId("#IT"), quoted, NewId("Ring"), null, new object[0]), EntryEnum.Add));
 		}
 
 		[Fact]

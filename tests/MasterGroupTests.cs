@@ -233,6 +233,8 @@ namespace DataAccess.Tests
 			Assert.Equal("Allmast" + id, log["IdLogDesc"]);
 			Assert.Contains(name, log["xmlDs"].ToString());
 			Assert.Contains(log["BackLogId"].ToString(), Col(backLogDB.getBackLogList(), "BackLogId"));
+			foreach (string column in new[] { "BackLog.BackLogId", "BackLogId" })
+				Assert.Equal(new[] { log["BackLogId"].ToString() }, Col(backLogDB.getBackLogLstByCondi(column + " = '" + log["BackLogId"] + "'"), "BackLogId"));
 		}
 
 		[Fact]
@@ -313,6 +315,12 @@ namespace DataAccess.Tests
 			Assert.True(favoriteDB.post(edit, EntryEnum.Update));
 			Assert.Equal(string.Empty, favoriteDB.getFavoriteMenuIsExist(second, user));
 			Assert.Null(favoriteDB.getByMenuItemId(second));
+
+			// the first loaded row removed too
+			DataSet rest = favoriteDB.fillByID(new DataSet(), user);
+			rest.Tables["Favorite"].Rows[0].Delete();
+			Assert.True(favoriteDB.post(rest, EntryEnum.Update));
+			Assert.Equal(new[] { ids[2] }, Col(favoriteDB.fillByID(new DataSet(), user), "FavoriteId"));
 		}
 	}
 

@@ -64,6 +64,9 @@ namespace DataAccess.Tests
 			postWord(NewId("bye"), "TAM", "poitu varen");
 			Exception e = Assert.ThrowsAny<Exception>(() => postWord(word, "HIN", "namaste"));
 			Assert.Contains("DUPLICATE", e.Message);
+			string quoted = NewId("Don't save ");
+			postWord(quoted, "TAM", "semikka vendam");
+			Assert.Contains("DUPLICATE", Assert.ThrowsAny<Exception>(() => postWord(quoted, "HIN", "save mat karo")).Message);
 
 			LangDictDS ds = new LangDictDS();
 			db.fillByID(ds, id);
