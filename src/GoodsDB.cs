@@ -203,7 +203,7 @@ namespace DataAccess
             {
                 obj = dataBase.ExecuteScalar(conn, CommandType.Text, strCmd);
             }
-            return DateTime.Parse(obj.ToString());
+            return Convert.ToDateTime(obj);
         }
 
         public DataSet getBatchNoListByGoodsMastId(string GoodsMastID)

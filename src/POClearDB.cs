@@ -259,7 +259,7 @@ namespace DataAccess
             {               
                 result = dataBase.ExecuteScalar(dbConnection,CommandType.Text,sqlCommText);
             }
-            return DateTime.Parse(result.ToString());
+            return Convert.ToDateTime(result);
         }
 
         public DataSet getBatchNoListByPOMastId(string PoMastID)
@@ -353,7 +353,7 @@ namespace DataAccess
             string sqlCommText = "SELECT TOP 20 pomast.pomastid,poMAST.DT,pomast.BILLNO,podet.qty,podet.mqty,podet.tqty,podet.amount,podet.discount as discount,podet.rate,podet.tax" 
                  + " from pomast INNER JOIN podet ON pomast.pomastid = podet.pomastid " 
                  + " AND poDet.r = 0  WHERE PoMast.T = 0 AND PoMast.R = 0 AND " + dCondi 
-                 + "ORDER BY Pomast.DT DESC ";
+                 + " ORDER BY Pomast.DT DESC ";
 
             using (IDbConnection dbConnection = dataBase.GetConnection())
             {

@@ -214,7 +214,7 @@ namespace DataAccess
             {
                 value = dataBase.ExecuteScalar(conn, CommandType.Text, strSQL);
             }
-            return DateTime.Parse(value.ToString());
+            return Convert.ToDateTime(value);
         }
         /// <summary>
         /// Gets BatchNo By POMAstId

@@ -213,7 +213,7 @@ namespace DataAccess
             {
                 retValue = dataBase.ExecuteScalar(dbConnection, System.Data.CommandType.Text, strSQLCmd);
             }
-            return retValue.ToString(); 
+            return Convert.ToString(retValue); 
         }
 		public System.Data.DataSet getFactTableID(string billmastID)
 		{
@@ -326,7 +326,7 @@ namespace DataAccess
 			int returnValue = 0;
             using(IDbConnection connection=dataBase.GetConnection())
             {
-				returnValue= (int)dataBase.ExecuteScalar(connection,CommandType.Text,strSQLCmd);            
+				returnValue= Convert.ToInt32(dataBase.ExecuteScalar(connection,CommandType.Text,strSQLCmd));            
             }
             return returnValue;
 		}

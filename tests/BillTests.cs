@@ -198,6 +198,7 @@ namespace DataAccess.Tests
 			DataRow[] lines = Rows(voucherDB.getByBillID(id));
 			Assert.Equal(new object[] { "SL SB012", "paid" }, new[] { lines[0]["acno"], lines[0]["narration"] });
 			Assert.Equal("#NA1", voucherDB.getNoticeActIdByBillMastId(id));
+			Assert.Equal("", voucherDB.getNoticeActIdByBillMastId(postVoucher()));
 		}
 
 		[Fact]
@@ -208,6 +209,7 @@ namespace DataAccess.Tests
 			Assert.Equal(pfx + "1/A", Rows(voucherDB.getRefNo(acc, id, id + "4")).Single()["RefNo"]);
 			Assert.Equal(new[] { 1, 2, 3, 4 }, Rows(voucherDB.getRefType()).Select(r => (int)r["IntCode"]));
 			Assert.Equal(1, voucherDB.getOutStandBySubAcId(party));
+			Assert.Equal(0, voucherDB.getOutStandBySubAcId(acc));
 			DataRow all = Rows(voucherDB.getSummerisedCurVoucher(id, acc, acc, null))[0], sub = Rows(voucherDB.getSummerisedCurVoucher(id, acc, "", party))[0];
 			Assert.Equal(new object[] { 100m, 100m, 0m }, new[] { all["DR"], all["CR"], all["BALANCE"] });
 			Assert.Equal(-100m, sub["BALANCE"]);

@@ -123,7 +123,7 @@ namespace DataAccess.Tests
 			Assert.Equal(vcSub, Row(clearDB.getentityproperty(id))["VcTypeSubId"]);
 			Assert.Equal(id, clearDB.getByBillNo(pfix + "1/S"));
 			Assert.Single(Rows(clearDB.getByPoMastID(id + ", " + NewId("#PO"))));
-			Assert.Equal(2, Rows(clearDB.showHistory("POMast.POMastId = '" + id + "' ")).Count());
+			Assert.Equal(2, Rows(clearDB.showHistory("POMast.POMastId = '" + id + "' AND POMast.BillNo IS NOT NULL")).Count());
 			Assert.Equal(new[] { 5m, 3m }, Rows(clearDB.getPODetListByPomastID(id)).Select(r => (decimal)r["Qty"]).OrderByDescending(q => q));
 			Assert.Equal(new[] { 2, 2, 1, 2, 2, 1 }, new[] { clearDB.getItemnNoValueListByPoMastId(id), clearDB.getUnitListByPOMastId(id), clearDB.getBatchNoListByPOMastId(id),
 				clearDB.getAcSubNoListByPoMastId(id), clearDB.getAcSubNoListByPOMastId(id), clearDB.getEntryRefIdListByPORefmastIdList(refId) }.Select(d => Rows(d).Count()));
