@@ -280,7 +280,7 @@ namespace DataAccess
 			    returnValue =dataBase.ExecuteScalar(dbConnection,System.Data.CommandType.Text,strSQLCmd);	
 			}
             
-			return DateTime.Parse(returnValue.ToString());
+			return Convert.ToDateTime(returnValue);
 
 
 
