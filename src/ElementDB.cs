@@ -119,7 +119,7 @@ namespace DataAccess
 			using(IDbConnection connection = dataBase.GetConnection())
 				obj = dataBase.ExecuteScalar(connection, CommandType.Text, strSql );
 
-			return obj.ToString();
+			return Convert.ToString(obj);
 		}
 		
 		/// <summary>

@@ -694,8 +694,8 @@ namespace DataAccess
                        + " left join itrefmast "
                        + Settings.dbNoLockString + " "
                        + " on itall.itmastid = itRefMast.itmastid "
-                       + " WHERE (Itall.R = 0) AND (Itall.T = 0) AND "
-                       + " ItRefMast.R = 0 and ItRefMast.T = 0 and " + strCondi;
+                       + " and ItRefMast.R = 0 and ItRefMast.T = 0 "
+                       + " WHERE (Itall.R = 0) AND (Itall.T = 0) AND " + strCondi;
                 ds = db.ExecuteDataset(conn, CommandType.Text, strSQL);
             }
             
@@ -763,7 +763,7 @@ namespace DataAccess
 					+ Settings.dbNoLockString + " "
 					+ " on itmast.itparentid=itparent.itmastid " 
 					+ " WHERE  "
-					+ condiString + "and billmast.R=0 and billmast.T=0"
+					+ condiString + " and billmast.R=0 and billmast.T=0"
 					+" ORDER by billmast.vcno ";
 				ds = db.ExecuteDataset(conn, CommandType.Text, strSQL);
 			}

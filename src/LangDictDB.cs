@@ -80,7 +80,7 @@ namespace DataAccess
 
             if (myLangDictRow["EngWord"].ToString() != string.Empty)
             {
-                string langDictId = getLangDictIdByEngWord(myLangDictRow["EngWord"].ToString(), tran, dataBase);
+                string langDictId = getLangDictIdByEngWord(myLangDictRow["EngWord"].ToString(), myLangDictRow["Lang"].ToString(), tran, dataBase);
                 if (langDictId != null && langDictId != string.Empty)
                 {
                     if (entry == EntryEnum.Save)// for save
@@ -99,9 +99,9 @@ namespace DataAccess
             return isValid;
         }
 
-        private string getLangDictIdByEngWord(string engWord, IDbTransaction tran, DataBase dataBase)
+        private string getLangDictIdByEngWord(string engWord, string lang, IDbTransaction tran, DataBase dataBase)
         {
-            string qry = "SELECT LangDictId FROM LangDict " + Settings.dbNoLockString + " WHERE  EngWord ='" + escapeQuotes(engWord) + "'";
+            string qry = "SELECT LangDictId FROM LangDict " + Settings.dbNoLockString + " WHERE  EngWord ='" + escapeQuotes(engWord) + "' AND Lang ='" + escapeQuotes(lang) + "'";
             return (String)dataBase.ExecuteScalar(tran, System.Data.CommandType.Text, qry);
         }
 

@@ -199,7 +199,7 @@ namespace DataAccess
 
         public DataSet getPrdSlabs(string prdSlabTrId)
         {
-            string strCmd = "SELECT PrdSlabTrDetID, Name FROM PrdSlabTrDet" + Settings.dbNoLockString +
+            string strCmd = "SELECT PrdSlabTrDetID, Name FROM PrdSlabTrDet " + Settings.dbNoLockString +
                            " WHERE PrdSlabTrDet.PrdSlabTrId ='" + escapeSql(prdSlabTrId) + "' Order by PrdSlabTrDet.PrintOrder";
 
             DataSet tempDataSet;

@@ -17,7 +17,7 @@ namespace DataAccess
             string fname;
             using (IDbConnection conn = dataBase.GetConnection())
             {
-                fname = (string)dataBase.ExecuteScalar(conn, CommandType.Text, command);
+                fname = dataBase.ExecuteScalar(conn, CommandType.Text, command) as string;
             }
             return fname;
         }

@@ -57,7 +57,7 @@ namespace DataAccess
                 query = query + " AND ItRefJobSum.Dt <= '" + escapeSql(toDate) + "'";
             }
 
-            query = query + "AND " + strCondi + " GROUP BY ItRefJobSum.ItmastId";
+            query = query + " AND " + strCondi + " GROUP BY ItRefJobSum.ItmastId";
             dbCon = dbObj.GetConnection();
 
             try
@@ -112,7 +112,7 @@ namespace DataAccess
             + " LEFT OUTER JOIN " + "AcSub  "+Settings.dbNoLockString+ " ON ItRefDet.AcsubId = AcSub.AcmastId"
             + " WHERE ItRefDet.ItmastId ='" + escapeSql(itmastID) + "' AND ItRefDet.locID='" + escapeSql(locID) + "' AND ItRefDet.Dt >='"
             + escapeSql(fromDt) + "' AND ItRefDet.Dt <='" + escapeSql(toDt) + "' AND ItRefDet.workid='#J' AND " + stackCond + " AND " + strCondi
-            + "ORDER BY ItRefDet.Dt,ItRefmast.TNO,ItRefDet.Slno ";
+            + " ORDER BY ItRefDet.Dt,ItRefmast.TNO,ItRefDet.Slno ";
             dbCon = dbObj.GetConnection();
 
             try

@@ -65,6 +65,7 @@ namespace DataAccess.Tests
 			Assert.Equal(new[] { 1, 0 }, acList.Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["IsExclude"])));
 			Assert.Single(elementDB.getAcElementList(ac, low, inList).Tables[0].Rows);
 			Assert.Equal("-", elementDB.getElementType(high));
+			Assert.Equal("", elementDB.getElementType(NewId("#none")));
 			Assert.Equal(7, elementDB.getElementOrd(high));
 			Assert.Equal(0, elementDB.getElementOrd(NewId("#none")));
 			Assert.Equal(low, elementDB.getAcElementListByVoAcmastID(vo).Tables[0].Rows[0]["ElementID"]);

@@ -104,6 +104,7 @@ namespace DataAccess.Tests
 			Assert.Equal(set(a, b), ids(itmastDB.getByCondi("ItMast.ItParentId = '" + grp + "'"), "ItMastID"));
 			Assert.Equal("Nos,Nos", ids(itmastDB.getItAllListByCondi("ItAll.ItParentId = '" + grp + "'"), "UnitName"));
 			Assert.Equal("L-7", itmastDB.GetAllByCondi("ItAll.ItMastID = '" + a + "'").Tables[0].Rows[0]["TrackNo"]);
+			Assert.Single(itmastDB.GetAllByCondi("ItAll.ItMastID = '" + b + "'").Tables[0].Rows);
 		}
 
 		[Fact]
@@ -164,6 +165,7 @@ namespace DataAccess.Tests
 			Assert.All(acc.Rows.Cast<DataRow>(), r => Assert.Equal("Ravi Traders", r["name"]));
 			DataSet inv = itmastDB.getInvRegister("billmast.BillMastId = '" + bill + "'", null);
 			Assert.Equal(2, inv.Tables[0].Rows.Count);
+			Assert.Equal(2, itmastDB.getInvRegister("billmast.BillMastId = '" + bill + "' AND billdet.Qty < billdet.Amount", null).Tables[0].Rows.Count);
 			Assert.All(Rows(inv), r => Assert.Equal("S/7", r["billno"]));
 			Assert.Equal("12.5", Rows(inv).Sum(r => (decimal)r["tax"]).ToString("0.##"));
 			Assert.Equal(new[] { itmastDB.getItNameByItmastId(grp) }, Col(inv, "groupname").Distinct());

@@ -91,6 +91,9 @@ namespace DataAccess.Tests
 			Insert("Source", "SourceId", id, "Fname", "ledger.rpt");
 			Assert.Equal("ledger.rpt", new SourceDB().getFname(id));
 			Assert.Null(new SourceDB().getFname(NewId("#SR")));
+			string noName = NewId("#SR");
+			Insert("Source", "SourceId", noName);
+			Assert.Null(new SourceDB().getFname(noName));
 		}
 
 		[Fact]

@@ -62,11 +62,12 @@ namespace DataAccess.Tests
 			LangDictDB db = new LangDictDB();
 			string word = NewId("hello"), id = postWord(word, "TAM", "vanakkam");
 			postWord(NewId("bye"), "TAM", "poitu varen");
-			Exception e = Assert.ThrowsAny<Exception>(() => postWord(word, "HIN", "namaste"));
+			Exception e = Assert.ThrowsAny<Exception>(() => postWord(word, "TAM", "vanakkam"));
 			Assert.Contains("DUPLICATE", e.Message);
 			string quoted = NewId("Don't save ");
 			postWord(quoted, "TAM", "semikka vendam");
-			Assert.Contains("DUPLICATE", Assert.ThrowsAny<Exception>(() => postWord(quoted, "HIN", "save mat karo")).Message);
+			Assert.Contains("DUPLICATE", Assert.ThrowsAny<Exception>(() => postWord(quoted, "TAM", "semikka vendam")).Message);
+			postWord(word, "HIN", "namaste");
 
 			LangDictDS ds = new LangDictDS();
 			db.fillByID(ds, id);

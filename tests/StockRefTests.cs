@@ -205,6 +205,7 @@ namespace DataAccess.Tests
 			Assert.Equal("Job issue", l.Rows[0]["VctypeName"]);
 			Assert.Equal("Sundry Debtors", l.Rows[0]["Account"]);
 			Assert.Equal("S-" + sub, l.Rows[0]["AcNo"]);
+			Assert.Single(stock.getItRefLedger(party, sub, item, loc, "01/04/2026", "30/04/2026", "ItRefDet.Amount = ItRefDet.Qty * ItRefDet.Rate").Tables[0].Rows);
 		}
 
 		[Fact]
