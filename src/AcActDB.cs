@@ -27,7 +27,7 @@ namespace DataAccess {
 			DataBase dtb = new DataBase();
 			string strSql;
 			string dbNoLock = Settings.dbNoLockString;
-			strSql = "SELECT AcAct.acactid, AcAct.name,AcAct.Type FROM  AcAct" + dbNoLock + " WHERE  (T = 0) AND (R = 0) and  " + strCondi + " ORDER BY AcAct.name ";
+			strSql = "SELECT AcAct.acactid, AcAct.name,AcAct.Type FROM  AcAct " + dbNoLock + " WHERE  (T = 0) AND (R = 0) and  " + strCondi + " ORDER BY AcAct.name ";
 			System.Data.IDbConnection dbConnection = dtb.GetConnection();
 			System.Data.DataSet dsAcAct;
 			try {
@@ -57,8 +57,8 @@ namespace DataAccess {
 			DataBase dtb = new DataBase();
 			string dbNoLock = Settings.dbNoLockString;
 			string strSql;
-			strSql = "SELECT AcAct.acactid, AcAct.name FROM  AcAct " + dbNoLock + " WHERE  (T = 0) AND (R = 0)  and  AcSuperId ='" +
-				(strAcSuperID ?? string.Empty).Replace("'", "''") + "' OR AcActId ='#ACACTGENERAL' ORDER BY AcAct.name ";
+			strSql = "SELECT AcAct.acactid, AcAct.name FROM  AcAct " + dbNoLock + " WHERE  (T = 0) AND (R = 0)  and  (AcSuperId ='" +
+				(strAcSuperID ?? string.Empty).Replace("'", "''") + "' OR AcActId ='#ACACTGENERAL') ORDER BY AcAct.name ";
 			System.Data.IDbConnection dbConnection = dtb.GetConnection();
 			System.Data.DataSet dsAcAct;
 			try 

@@ -19,7 +19,7 @@ namespace DataAccess
             {
                 value = dataBase.ExecuteScalar(conn, CommandType.Text, strSQL);
             }
-            if (value != null)
+            if (value != null && value != DBNull.Value)
             {
                 return int.Parse(value.ToString());
             }

@@ -36,7 +36,10 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null)
+                {
+                    tran.Dispose();
+                }
             }
         }
 

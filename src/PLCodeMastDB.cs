@@ -258,7 +258,7 @@ namespace DataAccess
         public DataSet getSaluteByPLGrpCode(string strCondi)
         {
             DataBase dataBase = new DataBase();
-            string sqlString = "SELECT PLCodeMast.PLCodeName,PLCodeMast.strCode  FROM  PLCodeMast " + Settings.dbNoLockString + " WHERE (PLCodeMast.R = 0) AND (PLCodeMast.T = 0) AND PLCodeMast.type = 2  AND PLCodeMast.PLEntityId='#SALUTE' AND " + strCondi + "Order by PLCodeMast.PLCodeName";
+            string sqlString = "SELECT PLCodeMast.PLCodeName,PLCodeMast.strCode  FROM  PLCodeMast " + Settings.dbNoLockString + " WHERE (PLCodeMast.R = 0) AND (PLCodeMast.T = 0) AND PLCodeMast.type = 2  AND PLCodeMast.PLEntityId='#SALUTE' AND " + strCondi + " Order by PLCodeMast.PLCodeName";
 
             DataSet ds;
             using (IDbConnection conn = dataBase.GetConnection())

@@ -100,7 +100,7 @@ namespace DataAccess
                 string newUName = ds.Tables["Unit"].Rows[0]["UnitName"].ToString().Trim();
                 string oldUName = getNameByUnitId(unitId).Trim();
 
-                string sqlStrID = "SELECT Unit.* FROM Unit " + Settings.dbNoLockString + "  WHERE Unit.T = 0 AND Unit.R =0 AND Unit.ConvUnitId = '" + escapeSql(unitId) + "' OR Unit.StockUnitId = '" + escapeSql(unitId) + "'";
+                string sqlStrID = "SELECT Unit.* FROM Unit " + Settings.dbNoLockString + "  WHERE Unit.T = 0 AND Unit.R =0 AND (Unit.ConvUnitId = '" + escapeSql(unitId) + "' OR Unit.StockUnitId = '" + escapeSql(unitId) + "')";
 
                 DataSet retDS = dataBase.ExecuteDataset(tran, CommandType.Text, sqlStrID);
 
@@ -239,7 +239,7 @@ namespace DataAccess
 		{
 			DataBase db = new DataBase();
 
-			string strSql = "SELECT unit.unitid,unit.unitname FROM unit " + Settings.dbNoLockString + "  where unit.R=0 and unit.T=0 AND Unit.ConvUnitId ='" +escapeSql(unitId) + "' OR Unit.UnitId = '"+escapeSql(unitId)+"'";
+			string strSql = "SELECT unit.unitid,unit.unitname FROM unit " + Settings.dbNoLockString + "  where unit.R=0 and unit.T=0 AND (Unit.ConvUnitId ='" +escapeSql(unitId) + "' OR Unit.UnitId = '"+escapeSql(unitId)+"')";
 			
 			using(IDbConnection cn = db.GetConnection())
 			{
