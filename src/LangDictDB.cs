@@ -104,8 +104,8 @@ namespace DataAccess
 
         private string getLangDictIdByEngWord(string engWord, string lang, IDbTransaction tran, DataBase dataBase)
         {
-            string qry = "SELECT LangDictId FROM LangDict " + Settings.dbNoLockString + " WHERE  EngWord ='" + escapeQuotes(engWord) + "' AND Lang ='" + escapeQuotes(lang) + "'";
-            return (String)dataBase.ExecuteScalar(tran, System.Data.CommandType.Text, qry);
+            string qry = "SELECT LangDictId FROM LangDict " + Settings.dbNoLockString + " WHERE  EngWord ='" + escapeQuotes(engWord) + "' AND Lang = @p0";
+            return (String)dataBase.ExecuteScalar(null, tran, qry, lang);
         }
 
         private static string escapeQuotes(string value)
