@@ -36,7 +36,10 @@ namespace DataAccess
             }
             finally
             {
-                tran.Dispose();
+                if (tran != null)
+                {
+                    tran.Dispose();
+                }
             }
         }
 
@@ -80,7 +83,7 @@ namespace DataAccess
 
             if (myLangDictRow["EngWord"].ToString() != string.Empty)
             {
-                string langDictId = getLangDictIdByEngWord(myLangDictRow["EngWord"].ToString(), tran, dataBase);
+                string langDictId = getLangDictIdByEngWord(myLangDictRow["EngWord"].ToString(), myLangDictRow["Lang"].ToString(), tran, dataBase);
                 if (langDictId != null && langDictId != string.Empty)
                 {
                     if (entry == EntryEnum.Save)// for save
@@ -99,10 +102,10 @@ namespace DataAccess
             return isValid;
         }
 
-        private string getLangDictIdByEngWord(string engWord, IDbTransaction tran, DataBase dataBase)
+        private string getLangDictIdByEngWord(string engWord, string lang, IDbTransaction tran, DataBase dataBase)
         {
-            string qry = "SELECT LangDictId FROM LangDict " + Settings.dbNoLockString + " WHERE  EngWord ='" + escapeQuotes(engWord) + "'";
-            return (String)dataBase.ExecuteScalar(tran, System.Data.CommandType.Text, qry);
+            string qry = "SELECT LangDictId FROM LangDict " + Settings.dbNoLockString + " WHERE  EngWord ='" + escapeQuotes(engWord) + "' AND Lang = @p0";
+            return (String)dataBase.ExecuteScalar(null, tran, qry, lang);
         }
 
         private static string escapeQuotes(string value)
