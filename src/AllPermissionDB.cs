@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Text.RegularExpressions;
 using Common;
 
 namespace DataAccess
@@ -27,9 +28,10 @@ namespace DataAccess
             }
             else if (recorSourceFor.ToLower() == "allact")
             {
-                selectCondi =  selectCondi.ToLower().Replace("entityid", "AllMast.EntityId");
-                selectCondi =  selectCondi.ToLower().Replace("name", "Entity.Name");
-                selectCondi =  selectCondi.ToLower().Replace("softwareidlist", "Entity.SoftwareIdList");
+                // bare column names only: quoted values and qualified names stay as given
+                selectCondi =  Regex.Replace(selectCondi, @"'[^']*'|(?<![.\w])entityid\b", m => m.Value.StartsWith("'") ? m.Value : "AllMast.EntityId", RegexOptions.IgnoreCase);
+                selectCondi =  Regex.Replace(selectCondi, @"'[^']*'|(?<![.\w])name\b", m => m.Value.StartsWith("'") ? m.Value : "Entity.Name", RegexOptions.IgnoreCase);
+                selectCondi =  Regex.Replace(selectCondi, @"'[^']*'|(?<![.\w])softwareidlist\b", m => m.Value.StartsWith("'") ? m.Value : "Entity.SoftwareIdList", RegexOptions.IgnoreCase);
 
             }
 

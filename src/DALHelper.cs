@@ -142,6 +142,7 @@ namespace DataAccess
             DataBase dataBase = new DataBase();
 
             System.Transactions.Transaction ambient = System.Transactions.Transaction.Current;
+            ICommunicationObject channel = null;
 
             try
             {
@@ -162,6 +163,7 @@ namespace DataAccess
                         int intIsNewData = int.Parse(brDataRow["IsNewData"].ToString());
 
                         IConnectionService appService = getVPNConnectionService();
+                        channel = (ICommunicationObject)appService;
                         if (appService.UpdateBranchData(strPHId, dataToSend, strFactTable, dtCDT, strTNo,dtFactEdt,strFactCode,intIsNewData).ToUpper() == "OK")
                         {
                             string strDataForHOId = brDataSet.Tables[0].Rows[0]["DataForHOId"].ToString();
@@ -183,6 +185,12 @@ namespace DataAccess
             {
                 // Mono's WCF client leaves a transaction of its own on the thread: give the caller's back
                 System.Transactions.Transaction.Current = ambient;
+                // each call's channel is closed, or aborted where it can't close
+                if (channel != null)
+                {
+                    try { channel.Close(); }
+                    catch (Exception) { channel.Abort(); }
+                }
             }
             return blnResult;
         }

@@ -640,7 +640,7 @@ namespace DataAccess
                 result = dataBase.ExecuteScalar(dbConnection, CommandType.Text, strSelectString);
             }
 
-            return result.ToString();
+            return Convert.ToString(result);
         }
 
         public string getYearStartDate(string locID)
@@ -655,7 +655,7 @@ namespace DataAccess
             {
                  result = dataBase.ExecuteScalar(dbConnection, CommandType.Text, strSelectString);
             }
-            return result.ToString();
+            return Convert.ToString(result);
         }
 
 
@@ -670,7 +670,7 @@ namespace DataAccess
             {
                  result = dataBase.ExecuteScalar(dbConnection, CommandType.Text, strSelectString);
             }
-            return result.ToString();
+            return Convert.ToString(result);
         }
         public string getDayBeginDate(string locID)
         {

@@ -48,7 +48,7 @@ namespace DataAccess
             string strCondi = string.Empty;
             #region Software CONDI
            
-                strCondi = " AND (SoftwareIdList LIKE '%" + Settings.softwareInfo.softwareId + ",%' OR SoftwareIdList IS NULL)";
+                strCondi = " AND (',' + SoftwareIdList LIKE '%," + Settings.softwareInfo.softwareId + ",%' OR SoftwareIdList IS NULL)";
             
             #endregion
             using (IDbConnection objConnection = objData.GetConnection())
@@ -62,7 +62,7 @@ namespace DataAccess
         {
             DataBase objData = new DataBase();
 
-            string strCondiForSftwreId = " (SoftwareIdList LIKE '%" + Settings.softwareInfo.softwareId + ",%' OR SoftwareIdList IS NULL)";
+            string strCondiForSftwreId = " (',' + SoftwareIdList LIKE '%," + Settings.softwareInfo.softwareId + ",%' OR SoftwareIdList IS NULL)";
             using (IDbConnection objConnection = objData.GetConnection())
             {
                 objData.FillDataset(objConnection, CommandType.Text,
@@ -88,7 +88,7 @@ namespace DataAccess
             string strCondi = string.Empty;
             #region Software CONDI
            
-                strCondi = " AND (SoftwareIdList LIKE '%" + Settings.softwareInfo.softwareId + ",%' OR SoftwareIdList IS NULL)";
+                strCondi = " AND (',' + SoftwareIdList LIKE '%," + Settings.softwareInfo.softwareId + ",%' OR SoftwareIdList IS NULL)";
             
             #endregion
             using (IDbConnection objConnection = objData.GetConnection())

@@ -99,6 +99,17 @@ namespace DataAccess.Tests
 		}
 
 		[Fact]
+		public void EachResultSetOfABatchFillsTheTableNamedForIt()
+		{
+			DataBase db = new DataBase();
+			DataSet ds = new DataSet();
+			using (IDbConnection conn = db.GetConnection())
+				db.FillDataset(conn, CommandType.Text, "SELECT 1 AS A; SELECT 2 AS B; SELECT 3 AS C; SELECT 4 AS D", ds, new[] { "Unit", "Item", "Rate", "Stock" });
+			Assert.Equal(new[] { "Unit", "Item", "Rate", "Stock" }, ds.Tables.Cast<DataTable>().Select(t => t.TableName));
+			Assert.Equal(new object[] { 1, 2, 3, 4 }, ds.Tables.Cast<DataTable>().Select(t => t.Rows[0][0]));
+		}
+
+		[Fact]
 		public void DataSetModulesAreThoseOfThisSoftwareOrOfAll()
 		{
 			Settings.softwareInfo.softwareId = NewId("#SW");

@@ -21,6 +21,14 @@ namespace DataAccess.Tests
 				"FactTable", changed.Tables[0].TableName, "IsNewData", 1, "IsSync", isSync, "PHId", "#L1", "TNo", tNo, "R", r);
 		}
 
+		// connections held open to the head office's port (the client ends, in /proc/net/tcp)
+		private static int openToHeadOffice()
+		{
+			string port = ":" + new Uri(Environment.GetEnvironmentVariable("HEADOFFICE_URL")).Port.ToString("X4");
+			return File.ReadAllLines("/proc/net/tcp").Skip(1).Select(l => l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+				.Count(f => f[2].EndsWith(port) && f[3] == "01");
+		}
+
 		[Fact]
 		public void ArbitrarySqlRecordsAOneTimeScriptThatIsThenFound()
 		{
@@ -75,6 +83,8 @@ namespace DataAccess.Tests
 			string first = Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "a.xml").Single();
 			Assert.Equal(id1, Query("SELECT DataForHoId FROM DataForHo WHERE IsSync = 1 AND TNo LIKE '" + tNo + "%' AND CDT < '01/01/2002'").Rows.Cast<DataRow>().Single()[0]);
 			while (helper.sendDataForHO()) { }
+			// each send closes its channel: no connection to head office is left open
+			Assert.Equal(0, openToHeadOffice());
 			Assert.Single(Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "b.xml"));
 			Assert.Empty(Directory.GetFiles(Environment.GetEnvironmentVariable("HEADOFFICE_DIR"), "*" + tNo + "c.xml"));
 			DataSet arrived = new DataSet();

@@ -66,6 +66,23 @@ namespace DataAccess.Tests
 			Settings.softwareInfo.softwareId = "#SWB";
 			configDB.fillConfigMast(other, parent);
 			Assert.Equal(new[] { shared, foreign }, Col(other, "ConfigMastId"));
+
+			// software 1 is not software 11 or 21
+			string eleven = NewId("#CM");
+			DataSet more = new DataSet(), one = new DataSet(), oneByCondi = new DataSet(), oneAll = new DataSet(), elevenOnly = new DataSet();
+			configDB.fillConfigMast(more, NewId("#CP"));
+			addOption(more, eleven, parent, 4, "11,21,");
+			Assert.True(configDB.post(more, EntryEnum.New));
+			Settings.softwareInfo.softwareId = "1";
+			configDB.fillConfigMast(one, parent);
+			configDB.fillConfigMastALL(oneByCondi, "ParentId = '" + parent + "'");
+			configDB.fillConfigMast(oneAll);
+			Assert.Equal(new[] { shared }, Col(one, "ConfigMastId"));
+			Assert.Equal(new[] { shared }, Col(oneByCondi, "ConfigMastId"));
+			Assert.True(Has(oneAll, "ConfigMastId", shared) && !Has(oneAll, "ConfigMastId", eleven));
+			Settings.softwareInfo.softwareId = "11";
+			configDB.fillConfigMast(elevenOnly, parent);
+			Assert.Equal(new[] { shared, eleven }, Col(elevenOnly, "ConfigMastId"));
 		}
 
 		[Fact]

@@ -153,7 +153,7 @@ namespace DataAccess.RDBMS
                             throw new ArgumentException("The tableNames parameter must contain a list of tables, a value was provided as null or empty string.", "tableNames");
                         }
                         adapter.TableMappings.Add(TableName, tableNames[index]);
-                        TableName += (index + 1).ToString();
+                        TableName = "Table" + (index + 1).ToString();
                     }
                 }
                 adapter.Fill(dataSet);
