@@ -16,6 +16,12 @@ namespace DataAccess
             return value == null ? null : value.Replace("'", "''");
         }
 
+        // the bare column name only: quoted values and qualified names stay as given
+        private static string qualifyColumn(string condi, string column, string qualified)
+        {
+            return Regex.Replace(condi, @"'[^']*'|(?<![.\w])" + column + @"\b", m => m.Value.StartsWith("'") ? m.Value : qualified, RegexOptions.IgnoreCase);
+        }
+
         public DataSet getAllPermissionAct(string fromTable, string selectCondi, string recorSourceFor)
         {
             DataBase db = new DataBase();
@@ -28,10 +34,9 @@ namespace DataAccess
             }
             else if (recorSourceFor.ToLower() == "allact")
             {
-                // bare column names only: quoted values and qualified names stay as given
-                selectCondi =  Regex.Replace(selectCondi, @"'[^']*'|(?<![.\w])entityid\b", m => m.Value.StartsWith("'") ? m.Value : "AllMast.EntityId", RegexOptions.IgnoreCase);
-                selectCondi =  Regex.Replace(selectCondi, @"'[^']*'|(?<![.\w])name\b", m => m.Value.StartsWith("'") ? m.Value : "Entity.Name", RegexOptions.IgnoreCase);
-                selectCondi =  Regex.Replace(selectCondi, @"'[^']*'|(?<![.\w])softwareidlist\b", m => m.Value.StartsWith("'") ? m.Value : "Entity.SoftwareIdList", RegexOptions.IgnoreCase);
+                selectCondi =  qualifyColumn(selectCondi, "entityid", "AllMast.EntityId");
+                selectCondi =  qualifyColumn(selectCondi, "name", "Entity.Name");
+                selectCondi =  qualifyColumn(selectCondi, "softwareidlist", "Entity.SoftwareIdList");
 
             }
 
