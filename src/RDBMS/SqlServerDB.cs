@@ -45,7 +45,7 @@ namespace DataAccess.RDBMS
             {
                 throw new ArgumentNullException("command");
             }
-            if ((commandText == null) || ((int)commandText.Length == 0))
+            if ((commandText == null) || (commandText.Length == 0))
             {
                 throw new ArgumentNullException("commandText");
             }
@@ -143,12 +143,12 @@ namespace DataAccess.RDBMS
                 adapter.SelectCommand = (SqlCommand)command;
 
                 // Fill the DataSet
-                if (tableNames != null && (int)tableNames.Length > 0)
+                if (tableNames != null && tableNames.Length > 0)
                 {
                     string TableName = "Table";
                     for (int index = 0; index < tableNames.Length; index++)
                     {
-                        if ((tableNames[index] == null) || ((int)tableNames[index].Length == 0))
+                        if ((tableNames[index] == null) || (tableNames[index].Length == 0))
                         {
                             throw new ArgumentException("The tableNames parameter must contain a list of tables, a value was provided as null or empty string.", "tableNames");
                         }
