@@ -16,7 +16,7 @@ namespace DataAccess {
 			DataBase dtb = new DataBase ();
 			System.Data.IDbTransaction dbTransaction = null;
 			try {
-				if(entry == EntryEnum.Create){
+				if(entry == EntryEnum.New){
 					replanceTranNo(ds);
 				}
 				using(System.Data.IDbConnection dbConnection=dtb.GetConnection())

@@ -16,7 +16,7 @@ namespace DataAccess
 
             try
             {
-                if (entry == EntryEnum.Insert)
+                if (entry == EntryEnum.New)
                 {
                     replanceTranNo(ds);
                 }
