@@ -173,12 +173,12 @@ namespace DataAccess {
 			//no need to have a parameterised sqlstring
 			string sqlSelect = "SELECT ScriptVer FROM Company " + Settings.dbNoLockString + " WHERE R = 0 AND T = 0  AND " + filterCondiString;
 			DataBase dtb = new DataBase();
-			string majorVer;
+			string scriptVer;
 			using(System.Data.IDbConnection dbCon = dtb.GetConnection()) 
 			{
-				majorVer = (string)dtb.ExecuteScalar(dbCon, System.Data.CommandType.Text, sqlSelect);
+				scriptVer = (string)dtb.ExecuteScalar(dbCon, System.Data.CommandType.Text, sqlSelect);
 			}
-			return majorVer;
+			return scriptVer;
 		}
 
 		public string getSendTno() 
