@@ -26,7 +26,7 @@ namespace DataAccess
 		public string getQryStrByID(string mastID)
 		{
 			DataBase dataBase = new DataBase();
-			string strID;
+			string strQuery;
 			
 			string ps="SELECT QQueryString,GQMastID FROM GQMast where GQMast.R=0 and GQMast.T=0 and GQMast.GQMastID='"+escapeSql(mastID)+"'";
 
@@ -34,18 +34,18 @@ namespace DataAccess
 			{
 				object obj = dataBase.ExecuteScalar(cn,CommandType.Text,ps);
 				if(obj==null || obj == System.DBNull.Value)
-					strID = string.Empty;
+					strQuery = string.Empty;
 				else
-					strID=(string)obj;
+					strQuery=(string)obj;
 				
-				return strID;
+				return strQuery;
 			}
 
 		}
 		public string getCryQryStrByID(string mastID)
 		{
 			DataBase dataBase = new DataBase();
-			string strID;
+			string strQuery;
 			
 			string ps="SELECT CrQueryString,GQMastID FROM GQMast where GQMast.R=0 and GQMast.T=0 and GQMast.GQMastID='"+escapeSql(mastID)+"'";
 
@@ -53,11 +53,11 @@ namespace DataAccess
 			{
 				object obj = dataBase.ExecuteScalar(cn,CommandType.Text,ps);
 				if(obj==null || obj == System.DBNull.Value)
-					strID = string.Empty;
+					strQuery = string.Empty;
 				else
-					strID=(string)obj;
+					strQuery=(string)obj;
 				
-				return strID;
+				return strQuery;
 			}
 
 		}
@@ -66,7 +66,7 @@ namespace DataAccess
 		public string getOrderStrByID(string mastID)
 		{
 			DataBase dataBase = new DataBase();
-			string strID;
+			string strOrder;
 			
 			string ps="SELECT QOrderString,GQMastID FROM GQMast where GQMast.R=0 and GQMast.T=0 and GQMast.GQMastID='"+escapeSql(mastID)+"'";
 
@@ -74,18 +74,18 @@ namespace DataAccess
 			{
 				object obj = dataBase.ExecuteScalar(cn,CommandType.Text,ps);
 				if(obj==null || obj == System.DBNull.Value)
-					strID = string.Empty;
+					strOrder = string.Empty;
 				else
-					strID=(string)obj;
+					strOrder=(string)obj;
 				
-				return strID;
+				return strOrder;
 			}
 
 		}
 		public string getCryOrderStrByID(string mastID)
 		{
 			DataBase dataBase = new DataBase();
-			string strID;
+			string strOrder;
 			
 			string ps="SELECT CrOrderString,GQMastID FROM GQMast where GQMast.R=0 and GQMast.T=0 and GQMast.GQMastID='"+escapeSql(mastID)+"'";
 
@@ -93,11 +93,11 @@ namespace DataAccess
 			{
 				object obj = dataBase.ExecuteScalar(cn,CommandType.Text,ps);
 				if(obj==null || obj == System.DBNull.Value)
-					strID = string.Empty;
+					strOrder = string.Empty;
 				else
-					strID=(string)obj;
+					strOrder=(string)obj;
 				
-				return strID;
+				return strOrder;
 			}
 
 		}
