@@ -29,7 +29,7 @@ namespace DataAccess
                
                 string strSQL = "SELECT FinPeriodId FROM FinPeriod WHERE     (R = 0) AND (T = 0) AND YearStartDt ='"
                               +quoteValue(yearStartDt)+"' AND YearEndDt ='"+ quoteValue(yearEndDt)+"'";
-                string str="#F";
+                string finPeriodId="#F";
                 int intYearStartDt = DateTime.Parse(yearStartDt).Year;
                 string strYearStartDt = intYearStartDt.ToString();
                 int intlengYearStartDt = strYearStartDt.Length;
@@ -39,10 +39,10 @@ namespace DataAccess
                 int intlengYearEndDt = strYearEndDt.Length;
                
                
-                        str +=strYearStartDt.Substring(intlengYearStartDt -2,2);
-                        str +=strYearEndDt.Substring(intlengYearEndDt -2 ,2);
-                string strSQl = "INSERT INTO FinPeriod (FinPeriodId,YearStartDt,YearEndDt,LocId) VALUES ('"
-                              + str + "','" + quoteValue(yearStartDt) + "','" + quoteValue(yearEndDt) 
+                        finPeriodId +=strYearStartDt.Substring(intlengYearStartDt -2,2);
+                        finPeriodId +=strYearEndDt.Substring(intlengYearEndDt -2 ,2);
+                string finPeriodInsertSql = "INSERT INTO FinPeriod (FinPeriodId,YearStartDt,YearEndDt,LocId) VALUES ('"
+                              + finPeriodId + "','" + quoteValue(yearStartDt) + "','" + quoteValue(yearEndDt) 
                               + "','" + quoteValue(Settings.locationInfo.locationID) + "')";
                 
 
@@ -58,7 +58,7 @@ namespace DataAccess
                     DataSet dt = dataBase.ExecuteDataset(dbTransaction, CommandType.Text, strSQL);
                     if (dt.Tables[0].Rows.Count == 0 || dt.Tables[0]==null)
                     {
-                        dataBase.ExecuteNonQuery(dbTransaction, CommandType.Text, strSQl);
+                        dataBase.ExecuteNonQuery(dbTransaction, CommandType.Text, finPeriodInsertSql);
                     }
                     dbTransaction.Commit();
                     return true;
