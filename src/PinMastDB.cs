@@ -29,7 +29,7 @@ namespace DataAccess
             }
             catch (Exception err)
             {
-                throw new Common.DALException("Updataion failure" , err, (System.Data.DataSet)pinMastDS);
+                throw new Common.DALException("Updataion failure" , err, pinMastDS);
             }
             finally
             {
