@@ -37,7 +37,7 @@ namespace DataAccess
             catch (Exception eX)
             {
 
-                throw new DALException(eX.Message + " [" + "Updatefailure" + "]", eX, ds);
+                throw new DALException(eX.Message + " [Updatefailure]", eX, ds);
             }
             finally
             {
