@@ -30,7 +30,7 @@ namespace DataAccess
             }
             else
             {
-                return (decimal)0;
+                return 0;
             }
         }
 
@@ -83,7 +83,7 @@ namespace DataAccess
             }
             else
             {
-                return (decimal)0; 
+                return 0; 
             }
 
         }
@@ -107,7 +107,7 @@ namespace DataAccess
             }
             else
             {
-                return (decimal)0; 
+                return 0; 
             }
             
         }
@@ -134,7 +134,7 @@ namespace DataAccess
             }
             else
             {
-                return (decimal)0; 
+                return 0; 
             }
             
         }
@@ -157,7 +157,7 @@ namespace DataAccess
             }
             else
             {
-                return (decimal)0;
+                return 0;
             }
 
         }
@@ -184,7 +184,7 @@ namespace DataAccess
             }
             else
             {
-                return (decimal)0; 
+                return 0; 
             }
 
         }
