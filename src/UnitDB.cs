@@ -260,7 +260,7 @@ namespace DataAccess
 				if(obj != null)
 					return decimal.Parse(obj.ToString());
 
-				return new decimal(0);
+				return 0;
 			}
 		}
 		
