@@ -98,7 +98,7 @@ namespace DataAccess
 				dataSet = dataBase.ExecuteDataset(connection, CommandType.Text, 
 					strSql + " AND ElementAc.VoAcMastID ='" + EscapeSql(acmastID) + "'");
 
-				if(dataSet.Tables[0].Rows.Count == 0 && dataSet.Tables[0].Rows.Count == 0)
+				if(dataSet.Tables[0].Rows.Count == 0)
 				{
 					strSql = "SELECT ElementID, ElementName FROM Element " +
 						"WHERE R = 0 AND T = 0 " + " AND ElementID = '#OTHER-CH'";
