@@ -61,11 +61,11 @@ namespace DataAccess
 				if(obj == null)
 				{
 					AccountDB acd = new AccountDB();
-					String actactid = acd.getAcActIdByID(acmastID);
-					if(actactid != null && actactid != string.Empty)
+					String acactid = acd.getAcActIdByID(acmastID);
+					if(acactid != null && acactid != string.Empty)
 					{
 						obj = dataBase.ExecuteScalar(connection, CommandType.Text, 
-							strSql + " AND AcActId ='" + EscapeSql(actactid.ToString()) + "'");
+							strSql + " AND AcActId ='" + EscapeSql(acactid.ToString()) + "'");
 					}
 					if(obj == null)
 					{
