@@ -65,7 +65,7 @@ namespace DataAccess
 					if(acactid != null && acactid != string.Empty)
 					{
 						obj = dataBase.ExecuteScalar(connection, CommandType.Text, 
-							strSql + " AND AcActId ='" + EscapeSql(acactid.ToString()) + "'");
+							strSql + " AND AcActId ='" + EscapeSql(acactid) + "'");
 					}
 					if(obj == null)
 					{
@@ -73,7 +73,7 @@ namespace DataAccess
 						if(acsuperid != null && acsuperid != string.Empty)
 						{
 							obj = dataBase.ExecuteScalar(connection, CommandType.Text,
-								strSql + " AND AcSuperID ='" + EscapeSql(acsuperid.ToString()) + "'");
+								strSql + " AND AcSuperID ='" + EscapeSql(acsuperid) + "'");
 						}
 					}
 				}
