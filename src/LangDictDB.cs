@@ -58,17 +58,17 @@ namespace DataAccess
                             + " WHERE R = 0 AND T = 0 AND EngWord ='" + escapeQuotes(englishWord) + "' AND Lang ='" + Settings.generalSetting.lang + "'";
 
             object objVal=null;
-            DataBase dataBase1 = new DataBase();
-            IDbConnection mycon1 = dataBase1.GetConnection();
+            DataBase dataBase = new DataBase();
+            IDbConnection mycon = dataBase.GetConnection();
             try
             {
-                objVal = dataBase1.ExecuteScalar(mycon1, System.Data.CommandType.Text, qry);
+                objVal = dataBase.ExecuteScalar(mycon, System.Data.CommandType.Text, qry);
             }
             finally
             {
-                if (mycon1 != null)
+                if (mycon != null)
                 {
-                    mycon1.Dispose();
+                    mycon.Dispose();
                 }
             }
             if (objVal != null)
