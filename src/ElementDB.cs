@@ -61,11 +61,11 @@ namespace DataAccess
 				if(obj == null)
 				{
 					AccountDB acd = new AccountDB();
-					String actactid = acd.getAcActIdByID(acmastID);
-					if(actactid != null && actactid != string.Empty)
+					String acactid = acd.getAcActIdByID(acmastID);
+					if(acactid != null && acactid != string.Empty)
 					{
 						obj = dataBase.ExecuteScalar(connection, CommandType.Text, 
-							strSql + " AND AcActId ='" + EscapeSql(actactid.ToString()) + "'");
+							strSql + " AND AcActId ='" + EscapeSql(acactid) + "'");
 					}
 					if(obj == null)
 					{
@@ -73,7 +73,7 @@ namespace DataAccess
 						if(acsuperid != null && acsuperid != string.Empty)
 						{
 							obj = dataBase.ExecuteScalar(connection, CommandType.Text,
-								strSql + " AND AcSuperID ='" + EscapeSql(acsuperid.ToString()) + "'");
+								strSql + " AND AcSuperID ='" + EscapeSql(acsuperid) + "'");
 						}
 					}
 				}
@@ -98,7 +98,7 @@ namespace DataAccess
 				dataSet = dataBase.ExecuteDataset(connection, CommandType.Text, 
 					strSql + " AND ElementAc.VoAcMastID ='" + EscapeSql(acmastID) + "'");
 
-				if(dataSet.Tables[0].Rows.Count == 0 && dataSet.Tables[0].Rows.Count == 0)
+				if(dataSet.Tables[0].Rows.Count == 0)
 				{
 					strSql = "SELECT ElementID, ElementName FROM Element " +
 						"WHERE R = 0 AND T = 0 " + " AND ElementID = '#OTHER-CH'";
