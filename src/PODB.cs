@@ -12,7 +12,7 @@ namespace DataAccess
         {
             try
             {
-                dataBase.TrackUpdate((DataSet)ds, entry, tran, "PoMast", "PoMastId");
+                dataBase.TrackUpdate(ds, entry, tran, "PoMast", "PoMastId");
 
                 
                 if (entry == EntryEnum.New)
@@ -32,16 +32,16 @@ namespace DataAccess
                 
 
 
-                dataBase.UpdateDataset((DataSet)ds, entry, tran, ds.Tables["PoRefMAst"]);
+                dataBase.UpdateDataset(ds, entry, tran, ds.Tables["PoRefMAst"]);
 
                 ds.ExtendedProperties.Add("PrepareDSForUpdation", true);
-                dataBase.UpdateDataset((DataSet)ds, entry, tran, "PoMast", "PoMastId");
+                dataBase.UpdateDataset(ds, entry, tran, "PoMast", "PoMastId");
                
                 return true;
             }
             catch (Exception err)
             {
-                throw new Common.DALException(err.Message + " [Updatefailure]", err, (System.Data.DataSet)ds);
+                throw new Common.DALException(err.Message + " [Updatefailure]", err, ds);
             }
         }
 
