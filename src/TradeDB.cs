@@ -14,7 +14,7 @@ namespace DataAccess
         {
             try
             {
-                dataBase.TrackUpdate((DataSet)ds, entry, tran, "Billmast", "BillmastId");                
+                dataBase.TrackUpdate(ds, entry, tran, "Billmast", "BillmastId");                
                 if (entry == EntryEnum.NewEntry)
                 {
                     replanceNewNo(ds, tran, dataBase);
@@ -24,12 +24,12 @@ namespace DataAccess
                 { throw new Exception("Duplicate Number"); };
                 updateNewNo(ds, tran, dataBase);
                 ds.Tables["LogMast"].Rows[0]["LogDesc"] = ds.Tables["Billmast"].Rows[0]["BillNo"];
-                dataBase.UpdateDataset((DataSet)ds, entry, tran, "Billmast", "BillmastId");
+                dataBase.UpdateDataset(ds, entry, tran, "Billmast", "BillmastId");
                 return true;
             }
             catch (Exception ex)
             {
-                throw new DALException(ex.Message + " [Updatefailure]", ex, (DataSet)ds);
+                throw new DALException(ex.Message + " [Updatefailure]", ex, ds);
             }
         }
         private static string escapeSql(string value)
