@@ -23,7 +23,7 @@ namespace DataAccess
             DataBase dataBase = new DataBase();
             try
             {
-                if (entry == EntryEnum.Add)
+                if (entry == EntryEnum.New)
                 {
                     replanceTranNo(ds);
                 }
@@ -35,7 +35,7 @@ namespace DataAccess
                     IDbTransaction tran = connection.BeginTransaction(IsolationLevel.ReadCommitted);
                     dataBase.TrackUpdate(ds, entry, tran, "DOMast", "DOMastId");
 
-                    if (entry == EntryEnum.Add)
+                    if (entry == EntryEnum.New)
                     {
                         replanceNewNo(ds, tran, dataBase);
                     }

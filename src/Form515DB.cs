@@ -37,7 +37,7 @@ namespace DataAccess
                 {
                     IDbTransaction objTran = objConnection.BeginTransaction(IsolationLevel.ReadCommitted);
                     objData.TrackUpdate(ds, entry, objTran, "Form515", "Form515Id");
-                    if (entry == EntryEnum.AddNew)
+                    if (entry == EntryEnum.New)
                     {
                         DataRow drHeader = ds.Tables["form515"].Rows[0];
                         string nomastId = drHeader["NoMastId"].ToString();

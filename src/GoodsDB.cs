@@ -23,7 +23,7 @@ namespace DataAccess
             {
                 dataBase.TrackUpdate(ds, entry, tran, "GoodsMast", "GoodsMastId");
                 #region NumberManagemnt/Creation
-                if (entry == EntryEnum.Add) //This entry code is Necessary
+                if (entry == EntryEnum.New) //This entry code is Necessary
                 {
                     replanceNewNo(ds,tran,dataBase);
                 }

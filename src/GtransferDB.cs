@@ -28,7 +28,7 @@ namespace DataAccess {
 				dataBase.TrackUpdate(ds, entry, tran,"Billmast","BillmastId",relationBillmast);
 
 				//if the entry is create
-				if(entry == EntryEnum.Create) 
+				if(entry == EntryEnum.New) 
 				{
 					replanceNewNo(ds, tran, dataBase);
 					this.replanceTranNo(ds);

@@ -36,7 +36,7 @@ namespace DataAccess
                     if (lstrVcTypeID == "#403")
                     {
                         DataRow myBillMastRow = provTrDS.Tables["BillMast"].Rows[0];
-                        if (entry == EntryEnum.Insert)
+                        if (entry == EntryEnum.New)
                         {
                             replanceNewNo(myBillMastRow, tran, database);
                         }

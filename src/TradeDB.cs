@@ -15,7 +15,7 @@ namespace DataAccess
             try
             {
                 dataBase.TrackUpdate(ds, entry, tran, "Billmast", "BillmastId");                
-                if (entry == EntryEnum.NewEntry)
+                if (entry == EntryEnum.New)
                 {
                     replanceNewNo(ds, tran, dataBase);
                 }
