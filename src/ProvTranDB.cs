@@ -97,7 +97,6 @@ namespace DataAccess
             if (myBillMastRow["NoEntryType"].ToString() == "0")
             {
                 #region Automatical Number Entry
-                AllmastDB clsAllMast = new AllmastDB();
                 string vcNoMastId = myBillMastRow["NoMastId"].ToString();
 
                 string LocId = myBillMastRow["LocId"].ToString();

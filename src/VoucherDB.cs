@@ -85,7 +85,6 @@ namespace DataAccess
 
 			if(row["NoEntryType"].ToString() == "0")//Auto
 			{
-                AllmastDB allMastDB = new AllmastDB();
                 string noMastID = row["NoMastId"].ToString();
                 string cmpID = row["LocId"].ToString();
                 string grpID = row["SecId"].ToString();
