@@ -11,7 +11,7 @@ namespace DataAccess
         {
         }
 
-        private static string sqlText(string value)
+        private static string escapeSql(string value)
         {
             return value == null ? null : value.Replace("'", "''");
         }
@@ -116,7 +116,7 @@ namespace DataAccess
             string sql = " SELECT OrderDet.ItmastId, ItMast.ItName, ItMast.CitCode " +
             " FROM OrderDet INNER JOIN ItMast ON OrderDet.ItmastId = ItMast.ItMastID " +
             " WHERE OrderDet.R = 0 AND OrderDet.T = 0 AND ItMast.T = 0 AND ItMast.R = 0 " +
-            " AND OrderDet.OrderMastId = '" + sqlText(orderMastId) + "'";
+            " AND OrderDet.OrderMastId = '" + escapeSql(orderMastId) + "'";
             DataSet ds;
             using (IDbConnection conn = dataBase.GetConnection())
             {
@@ -165,7 +165,7 @@ namespace DataAccess
             string sql = "SELECT OrderDet.OrderDetId,OrderDet.UnitId,Unit.UnitName FROM OrderDet" +
             " INNER JOIN Unit  ON OrderDet.UnitId = Unit.UnitId" +
             " WHERE Unit.T = 0 AND Unit.R = 0 AND OrderDet.T = 0 " +
-            " AND OrderDet.OrdermastId ='" + sqlText(orderMastID) + "'";
+            " AND OrderDet.OrdermastId ='" + escapeSql(orderMastID) + "'";
 
             DataSet ds;
             using (IDbConnection conn = dataBase.GetConnection())
@@ -184,7 +184,7 @@ namespace DataAccess
             string sql = "SELECT OrderDet.OrderDetId, OrderDet.ItSubId,ItSub.BatchNo FROM OrderDet" +
             " INNER JOIN ItSub  ON OrderDet.ItSubId = ItSub.ItSubId" +
             " WHERE ItSub.T = 0 AND ItSub.R = 0 AND OrderDet.T = 0 " +
-            " AND OrderDet.OrdermastId ='" + sqlText(orderMastID) + "'";
+            " AND OrderDet.OrdermastId ='" + escapeSql(orderMastID) + "'";
 
             DataSet ds;
             using (IDbConnection conn = dataBase.GetConnection())
@@ -201,7 +201,7 @@ namespace DataAccess
         {
             DataBase dataBase = new DataBase();
             string sqlString = "SELECT OrderMast.VcTypeId, OrderMast.VcTypeSubId, OrderMast.PrdTypeId, OrderMast.mid" +
-            " FROM OrderMast WHERE (OrderMast.R = 0) AND (OrderMast.T = 0) AND OrderMast.OrderMastId ='" + sqlText(orderMastID) + "'";
+            " FROM OrderMast WHERE (OrderMast.R = 0) AND (OrderMast.T = 0) AND OrderMast.OrderMastId ='" + escapeSql(orderMastID) + "'";
 
             DataSet ds;
             using (IDbConnection conn = dataBase.GetConnection())
@@ -218,7 +218,7 @@ namespace DataAccess
             DataBase dataBase = new DataBase();
             string oldOrderMastID;
             string sqlString = " SELECT Ordermast.OrdermastId FROM Ordermast " +
-                               " WHERE  OrderMast.R = 0 AND OrderMast.T = 0 AND OrderMast.BillNo = '" + sqlText(billNo) + "'";
+                               " WHERE  OrderMast.R = 0 AND OrderMast.T = 0 AND OrderMast.BillNo = '" + escapeSql(billNo) + "'";
             using (IDbConnection conn = dataBase.GetConnection())
             {
                 oldOrderMastID = (string)dataBase.ExecuteScalar(conn, CommandType.Text, sqlString);
