@@ -12,12 +12,12 @@ namespace DataAccess
         {
         }
 
-        private static string sqlText(string value)
+        private static string escapeSql(string value)
         {
             return value == null ? null : value.Replace("'", "''");
         }
 
-        private static string sqlTextList(string value)
+        private static string escapeSqlList(string value)
         {
             if (value == null)
             {
@@ -26,7 +26,7 @@ namespace DataAccess
             string[] ids = value.Split(new string[] { "','" }, StringSplitOptions.None);
             for (int i = 0; i < ids.Length; i++)
             {
-                ids[i] = sqlText(ids[i]);
+                ids[i] = escapeSql(ids[i]);
             }
             return string.Join("','", ids);
         }
@@ -37,21 +37,21 @@ namespace DataAccess
             string sqlString;
             DataBase dataBase = new DataBase();
 
-            string condition = "OrderMast.VcTypeId ='" + sqlText(vcTypeId) + "'";
+            string condition = "OrderMast.VcTypeId ='" + escapeSql(vcTypeId) + "'";
             if (acmastId != string.Empty)
             {
-                condition = condition + " AND OrderMast.AcmastId ='" + sqlText(acmastId) + "'";
+                condition = condition + " AND OrderMast.AcmastId ='" + escapeSql(acmastId) + "'";
                 if (acsubId == string.Empty)
                 {
                     AccountDB accDB = new AccountDB();
                     if (accDB.isHasSubAc(acmastId))
                     {
-                        condition = condition + " AND OrderMast.AcSubId ='" + sqlText(acsubId) + "'";
+                        condition = condition + " AND OrderMast.AcSubId ='" + escapeSql(acsubId) + "'";
                     }
                 }
                 else
                 {
-                    condition = condition + " AND OrderMast.AcSubId ='" + sqlText(acsubId) + "'";
+                    condition = condition + " AND OrderMast.AcSubId ='" + escapeSql(acsubId) + "'";
                 }
             }
 
@@ -79,7 +79,7 @@ namespace DataAccess
 
             if (orderMastIDlist != string.Empty)
             {
-                condition = condition + " AND pendingOrdlistview.OrderMastId IN ('" + sqlTextList(orderMastIDlist) + "')";
+                condition = condition + " AND pendingOrdlistview.OrderMastId IN ('" + escapeSqlList(orderMastIDlist) + "')";
             }
 
             DataSet ds;
@@ -108,7 +108,7 @@ namespace DataAccess
 
             if (orderMastIDList != string.Empty)
             {
-                sqlString = sqlString + " AND pendingOrdlistview.OrderMastId IN ('" + sqlTextList(orderMastIDList) + "')";
+                sqlString = sqlString + " AND pendingOrdlistview.OrderMastId IN ('" + escapeSqlList(orderMastIDList) + "')";
             }
 
             DataSet ds;
@@ -123,7 +123,7 @@ namespace DataAccess
             DataBase dataBase = new DataBase();
             string sqlString = "SELECT OrdtrackDet.ordTrackMastId,OrdtrackMast.PartyBillNo,OrdtrackMast.TrackNo " +
                 " FROM OrdtrackDet INNER JOIN OrdtrackMast ON OrdtrackDet.ordTrackMastId = OrdtrackMast.OrdtrackMastId " +
-                " WHERE OrdtrackDet.BilldetId ='" + sqlText(billDetID) + "'";
+                " WHERE OrdtrackDet.BilldetId ='" + escapeSql(billDetID) + "'";
             DataSet ds;
             using (IDbConnection conn = dataBase.GetConnection())
             {
@@ -154,7 +154,7 @@ namespace DataAccess
         {
             DataBase dataBase = new DataBase();
             string sqlString = " SELECT OrdtrackDet.ordTrackMastId, OrdtrackDet.BilldetId, OrdtrackDet.Qty " +
-            " FROM OrdtrackDet WHERE (OrdtrackDet.R = 0) AND OrdtrackDet.BillMastId = '" + sqlText(billmastID) + "'";
+            " FROM OrdtrackDet WHERE (OrdtrackDet.R = 0) AND OrdtrackDet.BillMastId = '" + escapeSql(billmastID) + "'";
 
             DataSet ds;
             using (IDbConnection conn = dataBase.GetConnection())
@@ -169,7 +169,7 @@ namespace DataAccess
         {
             DataBase dataBase = new DataBase();
             string sqlString = "SELECT OrdtrackMast.acmastid,OrdtrackMast.AcSubId, OrdtrackMast.UnitId,OrdtrackMast.ItBatchMastId" +
-                " FROM OrdtrackMast WHERE (OrdtrackMast.R = 0) AND OrdtrackMast.OrdtrackMastId = '" + sqlText(ordTrackMastID) + "'";
+                " FROM OrdtrackMast WHERE (OrdtrackMast.R = 0) AND OrdtrackMast.OrdtrackMastId = '" + escapeSql(ordTrackMastID) + "'";
 
             DataSet ds;
             using (IDbConnection conn = dataBase.GetConnection())
@@ -185,30 +185,30 @@ namespace DataAccess
         {
             DataBase dataBase = new DataBase();
 
-            string condition = "PendingOrdListView.VcTypeId ='" + sqlText(vctypeID) + "'";
+            string condition = "PendingOrdListView.VcTypeId ='" + escapeSql(vctypeID) + "'";
             if (orderMastID != string.Empty)
             {
-                condition = condition + " AND PendingOrdListView.OrderMastId ='" + sqlText(orderMastID) + "'";
+                condition = condition + " AND PendingOrdListView.OrderMastId ='" + escapeSql(orderMastID) + "'";
             }
             if (acmastID != string.Empty)
             {
-                condition = condition + " AND PendingOrdListView.AcmastId ='" + sqlText(acmastID) + "'";
+                condition = condition + " AND PendingOrdListView.AcmastId ='" + escapeSql(acmastID) + "'";
                 if (acSubID == string.Empty)
                 {
                     AccountDB accDB = new AccountDB();
                     if (accDB.isHasSubAc(acmastID))
                     {
-                        condition = condition + " AND PendingOrdListView.AcSubId ='" + sqlText(acSubID) + "'";
+                        condition = condition + " AND PendingOrdListView.AcSubId ='" + escapeSql(acSubID) + "'";
                     }
                 }
                 else
                 {
-                    condition = condition + " AND PendingOrdListView.AcSubId ='" + sqlText(acSubID) + "'";
+                    condition = condition + " AND PendingOrdListView.AcSubId ='" + escapeSql(acSubID) + "'";
                 }
             }
             if (itMastID != string.Empty)
             {
-                condition = condition + " AND PendingOrdListView.ItmastId ='" + sqlText(itMastID) + "'";
+                condition = condition + " AND PendingOrdListView.ItmastId ='" + escapeSql(itMastID) + "'";
             }
 
             return condition;
