@@ -62,7 +62,7 @@ namespace DataAccess
             }
         }
 
-        private static string quote(string value)
+        private static string escapeSql(string value)
         {
             return value == null ? null : value.Replace("'", "''");
         }
@@ -148,7 +148,7 @@ namespace DataAccess
         {
             DataBase database = new DataBase();
 
-            string strsql = "SELECT ProvTrMast.VcTypeId from ProvTrMast WHERE ProvTrMast.R = 0 and ProvTrMast.BillMastID='" + quote(displayId) + "'";
+            string strsql = "SELECT ProvTrMast.VcTypeId from ProvTrMast WHERE ProvTrMast.R = 0 and ProvTrMast.BillMastID='" + escapeSql(displayId) + "'";
 
             DataSet ds;
             using (IDbConnection con = database.GetConnection())
@@ -237,7 +237,7 @@ namespace DataAccess
                 + " INNER JOIN ProvTrDet ON AcMast.AcMastId = ProvTrDet.BalsheetAcSubID "
                 + "WHERE Acmast.R = 0 and "
                 + "(ProvTrDet.R = 0 ) "
-                + " and ProvTrDet.ProvTrMastId = '" + quote(provTrMastID) + "'"
+                + " and ProvTrDet.ProvTrMastId = '" + escapeSql(provTrMastID) + "'"
                 + " union all " +
                 " SELECT  AcMast.Account, AcMast.Name, "
                 + "ProvTrDet.IncomeExpAcMastID as AcMastId, ProvTrDet.IncomeExpAcMastID as AcHeadId,  "
@@ -246,7 +246,7 @@ namespace DataAccess
                 + " INNER JOIN ProvTrDet ON AcMast.AcMastId = ProvTrDet.IncomeExpAcSubID "
                 + "WHERE Acmast.R = 0 and "
                 + "(ProvTrDet.R = 0 ) "
-                + " and ProvTrDet.ProvTrMastId = '" + quote(provTrMastID) + "'"
+                + " and ProvTrDet.ProvTrMastId = '" + escapeSql(provTrMastID) + "'"
                 ;
             DataSet ds;
             using (IDbConnection con = database.GetConnection())
