@@ -76,33 +76,33 @@ namespace DataAccess
 
         private void replanceNewNo(DODS ds, IDbTransaction tran, DataBase dataBase)
         {
-            DataRow drLogmast = ds.Tables["DOMast"].Rows[0];
+            DataRow drDOMast = ds.Tables["DOMast"].Rows[0];
 
             LocDB db = new LocDB();
 
-            String pPfix = db.getBrPfix(drLogmast["LOCID"].ToString());
+            String pPfix = db.getBrPfix(drDOMast["LOCID"].ToString());
 
-            String sPfix = db.getBrPfix(drLogmast["SECID"].ToString());
+            String sPfix = db.getBrPfix(drDOMast["SECID"].ToString());
 
-            if (drLogmast["NoEntryType"].ToString() == "0")
+            if (drDOMast["NoEntryType"].ToString() == "0")
             {
-                String noMastId = drLogmast["NoMastId"].ToString();
-                String voTypeId = drLogmast["LocId"].ToString();
-                String voTypeSubID = drLogmast["SecId"].ToString();
-                DateTime logDt = DateTime.Parse(drLogmast["dt"].ToString());
+                String noMastId = drDOMast["NoMastId"].ToString();
+                String locId = drDOMast["LocId"].ToString();
+                String secId = drDOMast["SecId"].ToString();
+                DateTime dt = DateTime.Parse(drDOMast["dt"].ToString());
 
                 NomastDB numDB = new NomastDB();
 
-                Number number = numDB.newBillNo(noMastId, voTypeId, voTypeSubID, pPfix, sPfix, logDt, tran, dataBase);
+                Number number = numDB.newBillNo(noMastId, locId, secId, pPfix, sPfix, dt, tran, dataBase);
 
-                drLogmast["BillNo"] = number.no;
-                drLogmast["Pfix"] = number.pPfix;
-                drLogmast["Vcno"] = number.vcNo;
-                drLogmast["Sfix"] = number.sPfix;
+                drDOMast["BillNo"] = number.no;
+                drDOMast["Pfix"] = number.pPfix;
+                drDOMast["Vcno"] = number.vcNo;
+                drDOMast["Sfix"] = number.sPfix;
             }
             else
             {
-                drLogmast["BillNo"] =  drLogmast["Pfix"].ToString().Trim() + drLogmast["Vcno"].ToString().Trim() + drLogmast["Sfix"].ToString().Trim();
+                drDOMast["BillNo"] =  drDOMast["Pfix"].ToString().Trim() + drDOMast["Vcno"].ToString().Trim() + drDOMast["Sfix"].ToString().Trim();
             }
         }
 
