@@ -48,26 +48,26 @@ namespace DataAccess
 
         private void replanceNewNo(QuotationDS ds, IDbTransaction tran, DataBase dataBase)
         {
-            DataRow myL = ds.Tables["QuotMast"].Rows[0];
+            DataRow quotMastRow = ds.Tables["QuotMast"].Rows[0];
             LocDB lDb = new LocDB();
-            string locPfix = lDb.getBrPfix(myL["LOCID"].ToString());
-            string secPfix = lDb.getBrPfix(myL["SECID"].ToString());
-            if (myL["NoEntryType"].ToString() == "0")
+            string locPfix = lDb.getBrPfix(quotMastRow["LOCID"].ToString());
+            string secPfix = lDb.getBrPfix(quotMastRow["SECID"].ToString());
+            if (quotMastRow["NoEntryType"].ToString() == "0")
             {
-                string vcTypeId = myL["NoMastId"].ToString();
-                string locId = myL["LocId"].ToString();
-                string secId = myL["SecId"].ToString();
-                DateTime dt = DateTime.Parse(myL["dt"].ToString());
+                string noMastId = quotMastRow["NoMastId"].ToString();
+                string locId = quotMastRow["LocId"].ToString();
+                string secId = quotMastRow["SecId"].ToString();
+                DateTime dt = DateTime.Parse(quotMastRow["dt"].ToString());
                 NomastDB nDb = new NomastDB();
-                Number newNo = nDb.newBillNo(vcTypeId, locId, secId, locPfix, secPfix, dt, tran, dataBase);
-                myL["BillNo"] = newNo.no;
-                myL["Pfix"] = newNo.pPfix;
-                myL["Vcno"] = newNo.vcNo;
-                myL["Sfix"] = newNo.sPfix;
+                Number newNo = nDb.newBillNo(noMastId, locId, secId, locPfix, secPfix, dt, tran, dataBase);
+                quotMastRow["BillNo"] = newNo.no;
+                quotMastRow["Pfix"] = newNo.pPfix;
+                quotMastRow["Vcno"] = newNo.vcNo;
+                quotMastRow["Sfix"] = newNo.sPfix;
             }
             else
             {
-                myL["BillNo"] = myL["Pfix"].ToString().Trim() + myL["Vcno"].ToString().Trim() + myL["Sfix"].ToString().Trim();
+                quotMastRow["BillNo"] = quotMastRow["Pfix"].ToString().Trim() + quotMastRow["Vcno"].ToString().Trim() + quotMastRow["Sfix"].ToString().Trim();
             }
         }
 
