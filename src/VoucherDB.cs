@@ -86,12 +86,12 @@ namespace DataAccess
 			if(row["NoEntryType"].ToString() == "0")//Auto
 			{
                 string noMastID = row["NoMastId"].ToString();
-                string cmpID = row["LocId"].ToString();
-                string grpID = row["SecId"].ToString();
+                string locID = row["LocId"].ToString();
+                string secID = row["SecId"].ToString();
                 DateTime vchDt = DateTime.Parse(row["Dt"].ToString());
 
                 NomastDB noDB = new NomastDB();
-                Number no = noDB.newBillNo(noMastID, cmpID, grpID, locPrefix, secPrefix, vchDt, tran, dataBase);
+                Number no = noDB.newBillNo(noMastID, locID, secID, locPrefix, secPrefix, vchDt, tran, dataBase);
 
                 row["BillNo"] = no.no;
                 row["Pfix"] = no.pPfix;
