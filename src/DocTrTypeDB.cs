@@ -42,9 +42,9 @@ namespace DataAccess
             
             using (IDbConnection cn = dataBase.GetConnection())
             {
-                object trCounter = dataBase.ExecuteScalar(cn, CommandType.Text, strSql);
-                if (trCounter != null)
-                    return trCounter.ToString();
+                object noMastId = dataBase.ExecuteScalar(cn, CommandType.Text, strSql);
+                if (noMastId != null)
+                    return noMastId.ToString();
 
                 return string.Empty;
             }
