@@ -409,21 +409,21 @@ namespace DataAccess
         {
             DataSet ds;
             DataBase dataBase = new DataBase();
-            string addConditionStep1 = "POMast.VcTypeId ='"+escapeSql(vcTypeId)+"'";
+            string addCondition = "POMast.VcTypeId ='"+escapeSql(vcTypeId)+"'";
             if (acmastId!=string.Empty)
             {
-                addConditionStep1=addConditionStep1+" AND POMast.AcmastId ='"+escapeSql(acmastId)+"'";
+                addCondition=addCondition+" AND POMast.AcmastId ='"+escapeSql(acmastId)+"'";
                 if (acsubId == string.Empty)
                 {
                     AccountDB accDb = new AccountDB();
                     if (accDb.isHasSubAc(acmastId))
                     {
-                        addConditionStep1 = addConditionStep1+" AND POMast.AcSubId ='"+escapeSql(acsubId)+"'";
+                        addCondition = addCondition+" AND POMast.AcSubId ='"+escapeSql(acsubId)+"'";
                     }
                 }
                 else
                 {
-                    addConditionStep1=addConditionStep1+" AND POMast.AcSubId ='"+escapeSql(acsubId)+"'";
+                    addCondition=addCondition+" AND POMast.AcSubId ='"+escapeSql(acsubId)+"'";
                 }
             }
 
@@ -432,7 +432,7 @@ namespace DataAccess
 					+" PendingPO inner join POMast on PendingPO.POMastId=POMast.POmastid "
 					+" LEFT OUTER JOIN POAdd ON POMast.PoMastId ="
 					+" PoAdd.POMastId and POadd.r=0"
-					+" and Poadd.t = 0 WHERE "+addConditionStep1;
+					+" and Poadd.t = 0 WHERE "+addCondition;
 		
 			 using (IDbConnection dbConnection = dataBase.GetConnection())
              {               
