@@ -1,19 +1,12 @@
 namespace Common
 {
 	/// <summary>
-	/// Kind of entry a post saves: the words for a new entry are one value, the words for an edit another.
+	/// Kind of entry a post saves: a new entry or an edit.
 	/// </summary>
 	public enum EntryEnum
 	{
 		New = 0,
-		Add = New,
-		Insert = New,
-		Create = New,
-		AddNew = New,
-		NewEntry = New,
-		Save = New,
-		Update = 1,
-		EDT = Update
+		Update = 1
 	}
 
 	public enum EnumAllowClosedAccount

@@ -16,7 +16,7 @@ namespace DataAccess
             IDbTransaction tran = null;
             try
             {
-                if (entry == EntryEnum.Add)
+                if (entry == EntryEnum.New)
                 {
                     replanceTranNo(ds);
                 }
@@ -24,7 +24,7 @@ namespace DataAccess
                 using (IDbConnection conn = db.GetConnection())
                 {
                     tran = conn.BeginTransaction(IsolationLevel.ReadCommitted);
-                    if (entry == EntryEnum.Add)
+                    if (entry == EntryEnum.New)
                     {
                         replanceNewNo(ds, tran, db);
                     }
@@ -74,7 +74,7 @@ namespace DataAccess
         private bool tranValidate(ItmastDS ds, EntryEnum entry)
         {
             bool valid = true;
-            if (entry == EntryEnum.Add)
+            if (entry == EntryEnum.New)
             {
                 string itmastID = getItCodeByCitCode(ds.Tables["Itmast"].Rows[0]["CitCode"].ToString());
                 if (itmastID != null && itmastID != string.Empty 

@@ -86,7 +86,7 @@ namespace DataAccess
                 string langDictId = getLangDictIdByEngWord(myLangDictRow["EngWord"].ToString(), myLangDictRow["Lang"].ToString(), tran, dataBase);
                 if (langDictId != null && langDictId != string.Empty)
                 {
-                    if (entry == EntryEnum.Save)// for save
+                    if (entry == EntryEnum.New)// for save
                     {
                         isValid = false;
                     }

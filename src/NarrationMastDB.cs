@@ -62,7 +62,7 @@ namespace DataAccess
                 string strNarrationMastIDU = getNarrationMastIdByNarrationU(myNarrationMastRow["NarrationU"].ToString(), tran, dataBase,myNarrationMastRow["LocId"].ToString());
                 if ((strNarrationMastIDU != null) && (strNarrationMastIDU != ""))
                 {
-                    if (entry == EntryEnum.Insert)
+                    if (entry == EntryEnum.New)
                     {
                         isNarrationUNew = false;
                     }

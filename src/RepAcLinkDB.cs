@@ -124,7 +124,7 @@ namespace DataAccess
 			{
 				IDbTransaction tran = connection.BeginTransaction(IsolationLevel.ReadCommitted);
 		
-				if(entry == EntryEnum.EDT)
+				if(entry == EntryEnum.Update)
 				{
 					dataBase.UpdateDataset(repOrderDS,entry,tran);
 				}

@@ -56,7 +56,7 @@ namespace DataAccess.Tests
 		private string postBill()
 		{
 			TradeDS ds = bill();
-			inTran(ds, EntryEnum.NewEntry, true, (t, db) => tradeDB.post(ds, EntryEnum.NewEntry, t, db));
+			inTran(ds, EntryEnum.New, true, (t, db) => tradeDB.post(ds, EntryEnum.New, t, db));
 			return Id(ds);
 		}
 
@@ -129,8 +129,8 @@ namespace DataAccess.Tests
 		{
 			GtransferDB db = new GtransferDB();
 			TradeDS auto = bill("#AU"), manual = bill("#NM", 8);
-			inTran(auto, EntryEnum.Create, false, (t, d) => db.post(auto, EntryEnum.Create, t, d));
-			inTran(manual, EntryEnum.Create, false, (t, d) => db.post(manual, EntryEnum.Create, t, d));
+			inTran(auto, EntryEnum.New, false, (t, d) => db.post(auto, EntryEnum.New, t, d));
+			inTran(manual, EntryEnum.New, false, (t, d) => db.post(manual, EntryEnum.New, t, d));
 			string id = Id(auto);
 			DataRow[] list = Rows(db.getByCondi("Billmast.NoMastId = '" + noMast + "'", 0));
 			Assert.Equal(new[] { pfx + "1/A", "M8" }, list.Select(r => r["BillNo"].ToString()).OrderBy(n => n));

@@ -89,8 +89,8 @@ namespace DataAccess.Tests
 		public void DeliveryOrderTakesTranNoAndSectionNumber()
 		{
 			DODS a = Doc<DODS>("DOMast", "DODet", 0, sec), b = Doc<DODS>("DOMast", null, 0, sec2);
-			Assert.True(doDB.post(a, EntryEnum.Add));
-			Assert.True(doDB.post(b, EntryEnum.Add));
+			Assert.True(doDB.post(a, EntryEnum.New));
+			Assert.True(doDB.post(b, EntryEnum.New));
 			DODS loaded = new DODS();
 			doDB.fillByID(loaded, Id(a));
 			DataRow m = loaded.Tables["DOMast"].Rows[0];
@@ -104,7 +104,7 @@ namespace DataAccess.Tests
 		public void DeliveryOrderListsShowItsLines()
 		{
 			DODS ds = Doc<DODS>("DOMast", "DODet", 1, sec, 5);
-			doDB.post(ds, EntryEnum.Add);
+			doDB.post(ds, EntryEnum.New);
 			string id = Id(ds);
 			Assert.Equal("M5", Rows(doDB.getByCondi("DOMast.DOMastId = '" + id + "'", 0)).Single()["BillNo"]);
 			Assert.Equal("#M1", Rows(doDB.getentityproperty(id))[0]["mid"]);

@@ -16,7 +16,7 @@ namespace DataAccess.Tests
 			AddRow(ds.Tables["form515"], "Form515Id", id, "DT", day, "LocId", loc, "Secid", sec, "NoMastId", noMast, "Name", name, "GOODSMASTID", goodsId,
 				"DcNo", "DC1", "DcDate", day, "Net", 90m, "totqty", 8m, "VehicleNo", "KL-1", "GoodsDesc", "Pipes");
 			AddRow(ds.Tables["LogMast"], "LogMastId", NewId("#LG"), "FactTableId", id);
-			Assert.True(formDB.post(ds, EntryEnum.AddNew));
+			Assert.True(formDB.post(ds, EntryEnum.New));
 			return id;
 		}
 

@@ -14,7 +14,7 @@ namespace DataAccess.Tests
 			TableReportDS ds = new TableReportDS();
 			string id = NewId("#GT");
 			AddRow(ds.Tables["GQTblMast"], "GQTblMastID", id, "TableName", tableName, "Alias", alias, "mid", "#M1");
-			Assert.True(tableDB.post(ds, EntryEnum.Insert));
+			Assert.True(tableDB.post(ds, EntryEnum.New));
 			return id;
 		}
 
@@ -59,7 +59,7 @@ namespace DataAccess.Tests
 
 			TableReportDS dup = new TableReportDS();
 			AddRow(dup.Tables["GQTblMast"], "GQTblMastID", id, "TableName", "x");
-			Assert.Contains("[Updatefailure]", Assert.Throws<DALException>(() => tableDB.post(dup, EntryEnum.Insert)).Message);
+			Assert.Contains("[Updatefailure]", Assert.Throws<DALException>(() => tableDB.post(dup, EntryEnum.New)).Message);
 		}
 
 		[Fact]

@@ -26,7 +26,7 @@ namespace DataAccess.Tests
 		private string postItem(string code, string name, string[] units, params object[] more)
 		{
 			string id = NewId("#IT");
-			Assert.True(itmastDB.post(itemDs(id, code, name, units, more), EntryEnum.Add));
+			Assert.True(itmastDB.post(itemDs(id, code, name, units, more), EntryEnum.New));
 			return id;
 		}
 
@@ -67,12 +67,12 @@ namespace DataAccess.Tests
 		{
 			string code = NewId("C");
 			string first = postItem(code, NewId("Valve"), null);
-			Assert.False(itmastDB.post(itemDs(NewId("#IT"), code, NewId("Valve"), null, new object[0]), EntryEnum.Add));
+			Assert.False(itmastDB.post(itemDs(NewId("#IT"), code, NewId("Valve"), null, new object[0]), EntryEnum.New));
 			Assert.Equal(first, itmastDB.getItCodeByCitCode(code));
 			Assert.Single(itmastDB.getByCitCode(code).Tables[0].Rows);
 			string quoted = NewId("O'RING-");
 			postItem(quoted, NewId("Ring"), null);
-			Assert.False(itmastDB.post(itemDs(NewId("#IT"), quoted, NewId("Ring"), null, new object[0]), EntryEnum.Add));
+			Assert.False(itmastDB.post(itemDs(NewId("#IT"), quoted, NewId("Ring"), null, new object[0]), EntryEnum.New));
 		}
 
 		[Fact]

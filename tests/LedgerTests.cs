@@ -38,7 +38,7 @@ namespace DataAccess.Tests
 		{
 			ProvTrDS plain = provision("#401", null), withBill = provision("#403", NewId("#BM"));
 			Assert.True(provDB.post(plain, EntryEnum.New));
-			Assert.True(provDB.post(withBill, EntryEnum.Insert));
+			Assert.True(provDB.post(withBill, EntryEnum.New));
 			ProvTrDS loaded = new ProvTrDS();
 			provDB.fillByID(loaded, Id(plain));
 			Assert.Equal(2, loaded.Tables["ProvTrDet"].Rows.Count);
@@ -55,7 +55,7 @@ namespace DataAccess.Tests
 		{
 			ProvTrDS plain = provision("#401", null), withBill = provision("#403", NewId("#BM"));
 			provDB.post(plain, EntryEnum.New);
-			provDB.post(withBill, EntryEnum.Insert);
+			provDB.post(withBill, EntryEnum.New);
 			string id = Id(plain), billId = withBill.Tables["Billmast"].Rows[0]["BillmastId"].ToString();
 			Assert.Equal("#403", Rows(provDB.getentityproperty(billId)).Single()["VcTypeId"]);
 			Assert.Equal(new DateTime(2026, 4, 1), Rows(provDB.getByCondi("ProvTrMast.ProvTrMastId = '" + id + "'", "#401")).Single()["FromDt"]);

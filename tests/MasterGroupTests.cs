@@ -253,7 +253,7 @@ namespace DataAccess.Tests
 			ConfigCategoryDS ds = new ConfigCategoryDS();
 			id = id ?? NewId("#CC");
 			AddRow(ds.Tables["ConfigCategory"], "ConfigCategoryId", id, "Name", name, "ParentId", parent, "Type", 2);
-			Assert.True(configCatDB.post(ds, EntryEnum.Create));
+			Assert.True(configCatDB.post(ds, EntryEnum.New));
 			return id;
 		}
 
@@ -371,7 +371,7 @@ namespace DataAccess.Tests
 
 			repAcLinkDB.postOrder(ds, EntryEnum.New);
 			Assert.Equal(new[] { a, b }, Col(repAcLinkDB.getRepAcLinkList(acMast), "RepAcLinkID"));
-			repAcLinkDB.postOrder(ds, EntryEnum.EDT);
+			repAcLinkDB.postOrder(ds, EntryEnum.Update);
 			Assert.Equal(new[] { b, a }, Col(repAcLinkDB.getRepAcLinkList(acMast), "RepAcLinkID"));
 		}
 	}

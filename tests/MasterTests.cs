@@ -52,7 +52,7 @@ namespace DataAccess.Tests
 			LangDictDS ds = new LangDictDS();
 			string id = NewId("#LD");
 			AddRow(ds.Tables["LangDict"], "LangDictId", id, "EngWord", english, "Lang", lang, "LangWord", word);
-			Assert.True(new LangDictDB().post(ds, EntryEnum.Save));
+			Assert.True(new LangDictDB().post(ds, EntryEnum.New));
 			return id;
 		}
 
@@ -142,7 +142,7 @@ namespace DataAccess.Tests
 			NarrationMastDS ds = new NarrationMastDS();
 			string id = NewId("#NR");
 			AddRow(ds.Tables["NarrationMast"], "NarrationMastID", id, "LocId", loc, "NarrationU", text, "VcTypeId", vcTypeId, "TNO", TranDB.getTranNo(), "MID", "#MI1", "UN", "#U1");
-			Assert.True(new NarrationMastDB().post(ds, EntryEnum.Insert));
+			Assert.True(new NarrationMastDB().post(ds, EntryEnum.New));
 			return id;
 		}
 

@@ -75,7 +75,7 @@ namespace DataAccess.Tests
 		protected GoodsDS PostGrn(GoodsDS ds)
 		{
 			goodsDB.replanceTranNo(ds);
-			Post(ds, "GoodsMast", EntryEnum.Add, t => goodsDB.post(ds, EntryEnum.Add, t, db));
+			Post(ds, "GoodsMast", EntryEnum.New, t => goodsDB.post(ds, EntryEnum.New, t, db));
 			return ds;
 		}
 

@@ -93,7 +93,7 @@ namespace DataAccess.Tests
 			TableReportDS saved = new TableReportDS();
 			string id = NewId("#GT");
 			AddRow(saved.Tables["GQTblMast"], "GQTblMastID", id, "TableName", name + "3");
-			Assert.True(new TableReportDB().post(saved, EntryEnum.Insert));
+			Assert.True(new TableReportDB().post(saved, EntryEnum.New));
 			AddRow(ds.Tables["GQTblMast"], "GQTblMastID", id, "TableName", name + "3");
 			Assert.Throws<DALException>(() => version.insertAndTestDataSet(ds));
 		}
